@@ -1,0 +1,13 @@
+namespace Braroren.Selneren.Common.DTOs.Enums
+{
+	/// <summary>
+	/// Values follow declaration order from zero, so ResetOfMinMaxMeters is the default.
+	/// </summary>
+	public enum ConfigurationResetAndEraseOption
+	{
+		ResetOfMinMaxMeters,
+		EraseHistory,
+		ResetOfCounter,
+		FactoryReset
+	}
+}

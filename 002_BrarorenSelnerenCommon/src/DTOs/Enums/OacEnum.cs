@@ -1,0 +1,14 @@
+namespace Braroren.Selneren.Common.DTOs.Enums
+{
+	/// <summary>
+	/// DO1 is 0, so each member's value is its output number minus one.
+	/// </summary>
+	public enum OacEnum
+	{
+		DO1,
+		DO2,
+		DO3,
+		DO4,
+		DO5
+	}
+}

@@ -1,0 +1,11 @@
+namespace Braroren.Selneren.Common.DTOs.Enums
+{
+	public enum ProfileTypeEnum
+	{
+		/// <summary>
+		/// ProfileA is 0 and is the default value.
+		/// </summary>
+		ProfileA,
+		ProfileB
+	}
+}

@@ -1,0 +1,11 @@
+namespace Braroren.Selneren.Common.DTOs.Enums
+{
+	public enum ReportRequesterEnum
+	{
+		/// <summary>
+		/// None is 0 and is the default value.
+		/// </summary>
+		None,
+		IntegrityTesting
+	}
+}

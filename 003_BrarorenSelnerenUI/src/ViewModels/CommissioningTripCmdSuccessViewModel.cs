@@ -1,0 +1,98 @@
+using System.Windows.Input;
+using Braroren.Selneren.Bll.Interfaces;
+using Braroren.Selneren.Common.Dependency;
+using Braroren.Selneren.Common.Logging;
+using Braroren.Selneren.UI.Helpers;
+using Microsoft.Extensions.DependencyInjection;
+using Braroren.Selneren.UI.Validation;
+using Braroren.Selneren.Bll;
+using Braroren.Selneren.Bll.Implementations;
+using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Bll.Resources;
+using System.Windows;
+using System.Reflection.Emit;
+using System.Windows.Controls;
+using Braroren.Selneren.Common.DTOs.Enums;
+using Braroren.Selneren.UI.DTOs;
+
+namespace Braroren.Selneren.UI.ViewModels
+{
+    /// <summary>
+    /// Result page after a successful trip; in commissioning mode moves on to completion, in
+    /// testing mode ends the trip.
+    /// </summary>
+    public class CommissioningTripCmdSuccessViewModel : BaseViewModel
+    {
+        public ICommand NavigateBack { get; set; }
+        public ICommand NavigateNext { get; set; }
+
+        public CommissioningTripCmdSuccessViewModel()
+        {
+            NavigateBack = new RelayCommand(OnNavigateBack);
+            NavigateNext = new RelayCommand((x) => OnNavigateNext());
+        }
+        /// <summary>
+        /// Same button reads Next in commissioning mode and Quit in testing mode.
+        /// </summary>
+        public string NextButtonText
+        {
+            get
+            {
+                if (ConstantsProperties.IsCommissioningSelected)
+                    return Application.Current.FindResource("Next").ToString();
+                else
+
+                    return Application.Current.FindResource("QuitBreakerTrip").ToString();
+            }
+        }
+
+        /// <summary>
+        /// Testing mode clears the tripping flag set by the countdown before returning to the start
+        /// page.
+        /// </summary>
+        private void OnNavigateNext()
+        {
+            if (!ConstantsProperties.IsCommissioningSelected)
+            {
+                NavigateEvent.Invoke(ConstantsViewModel.TestingStartingPage);
+                ConstantsProperties.IsTriping = false;
+                return;
+            }
+            NavigateEvent.Invoke(ConstantsViewModel.CommissioningCompletedPage);
+        }
+
+        /// <summary>
+        /// MCCB devices go back to the switch off page, other devices to the reset page.
+        /// </summary>
+        private void OnNavigateBack(object obj)
+        {
+            var product = ConstantsProperties.GetProduct();
+            if (ProductService.IsProductMCCBElectronics(product.DeviceType) ||
+                    ProductService.IsProductMCCBSmart(product.DeviceType))
+            {
+                NavigateEvent.Invoke(ConstantsViewModel.TripSwitchOffMccbViewModel);
+
+            }
+            else
+            {
+                NavigateEvent.Invoke(ConstantsViewModel.TripResetOcrCircuitBreakerViewModel);
+            }            
+        }
+
+        public bool IsCommissioningSelected => ConstantsProperties.IsCommissioningSelected;
+
+        public override string Name => "CommissioningTripCmdSuccessViewModel";
+
+        public override string Title => "CommissioningTripCmdSuccessViewModel";
+
+        public override void Awake()
+        {
+        }
+        public override void Initialize()
+        {
+        }
+        public override void OnExit()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Braroren.Selneren.UI.ViewModels.Maintenance
+{
+    /// <summary>
+    /// Single type of maintenance setting.
+    /// </summary>
+    public enum SettingsMaintenanceTypeEnum
+    {
+        Prealarm
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Braroren.Selneren.UI.Views
+{
+    public partial class SettingsAlarmsView : UserControl
+    {
+        /// <summary>
+        /// Builds the controls from the XAML; the view model comes from outside.
+        /// </summary>
+        public SettingsAlarmsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Braroren.Selneren.UI.ViewModels;
+using System.Windows.Controls;
+
+namespace Braroren.Selneren.UI.Views
+{
+    public partial class SettingsConfigurationEnergyView : UserControl
+    {
+        /// <summary>
+        /// Builds the controls from the XAML; the view model comes from outside.
+        /// </summary>
+        public SettingsConfigurationEnergyView()
+        {
+            InitializeComponent();
+        }
+    }
+}

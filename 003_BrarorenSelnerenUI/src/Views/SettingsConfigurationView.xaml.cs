@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Braroren.Selneren.UI.Views
+{
+    public partial class SettingsConfigurationView : UserControl
+    {
+        /// <summary>
+        /// Builds the controls from the XAML; the view model comes from outside.
+        /// </summary>
+        public SettingsConfigurationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

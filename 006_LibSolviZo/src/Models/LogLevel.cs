@@ -1,0 +1,15 @@
+namespace LibSolviZo.Models
+{
+    /// <summary>
+    /// Log levels for filtering messages
+    /// </summary>
+    public enum LogLevel
+    {
+        /// <summary>
+        /// Values follow declaration order, 0 through 2, from most to least severe.
+        /// </summary>
+        ERROR,
+        WARNING,
+        INFORMATION
+    }
+}
