@@ -227,7 +227,7 @@ namespace Braroren.Selneren.Common
             return val;
         }
 
-        public static string ReplaceCurrentSeparatorWithCultureSeparator(string value)
+        public static string ReplaceCurrentSeparatorWithCultureSeparator(this string value)
         {
             if (!String.IsNullOrEmpty(value))
             {
@@ -245,7 +245,7 @@ namespace Braroren.Selneren.Common
             return value;
         }
 
-        public static decimal TryConvertToDecimal(string Value, out bool isNumber)
+        public static decimal TryConvertToDecimal(this string Value, out bool isNumber)
         {
             if (Value == null)
             {
@@ -268,7 +268,7 @@ namespace Braroren.Selneren.Common
         /// Builds a format such as "{0:0.00}" for decimalNumber 2, so 3.14159 becomes "3.14"; zero
         /// or a negative count rounds to a whole number, and the dot is always the separator.
         /// </summary>
-        public static string ConvertToFractionalDigitValue(decimal value, int decimalNumber)
+        public static string ConvertToFractionalDigitValue(this decimal value, int decimalNumber)
         {
             string sfirst = "{0:0";
             string s = "";
@@ -334,6 +334,7 @@ namespace Braroren.Selneren.Common
         public static Dictionary<string, object> ConvertAsciiResponsesToStringIfSomeContained(Dictionary<string, object> responsesNotConverted)
         {
             Dictionary<string, object> responsesConverted = new Dictionary<string, object>();
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             foreach (var response in responsesNotConverted)
             {

@@ -226,7 +226,7 @@ namespace LibSolviZo.Components
 
                     // A frame that grew beyond header, payload and trailer after encoding is
                     // refused with an exception rather than sent.
-                    if ((DLInfo != null) && (DLInfo.enc_buf.Length <= _max_data_size + _DH_size + _DT_size))
+                    if ((DLInfo != null) && (DLInfo.enc_buf.Length / 2 <= _max_data_size + _DH_size + _DT_size))
                     {
                         Log(LocalLogLevel.Level2, "Send", $"Tx Final buffer {DLInfo.enc_buf.SprintBuffer()}");
                         // The wait flag and expected ID are set before the frame is written. An

@@ -1020,9 +1020,10 @@ namespace LibSolviZo.Components
 
                 if (48 == aRegister.bit_length)
                 {
-                    object[] buffer = StructConverter.Unpack(iFormat, aEncodedStr, iByteNb);
-                    long firstValue = Convert.ToInt64(buffer[0]);
-                    long secondValue = Convert.ToInt64(buffer[1]);
+                    // Unpack decodes only the first field of "LH", so the low 32 bits and the
+                    // high 16 bits that EncodeValue packs are read one at a time.
+                    long firstValue = Convert.ToInt64(StructConverter.Unpack("<L", aEncodedStr, iByteNb)[0]);
+                    long secondValue = Convert.ToInt64(StructConverter.Unpack("<H", aEncodedStr, iByteNb + 4)[0]) << 32;
                     long _tmpValue = firstValue | secondValue;
 
                     if (aRegister.type == "signed")

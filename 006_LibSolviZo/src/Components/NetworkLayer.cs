@@ -253,7 +253,7 @@ namespace LibSolviZo.Components
 						_TargetID = retour.pid;
 						_Max_data_size = retour.PacketMaxSize - _NetworkLayerConfig.NH_size;
 						// The ACK is only built here. The caller must send retour.ack.
-						retour.ack = internalEncode(new NetworkInfo("", true, _Pid, PtpCommand.CMD_NETWORK_ACK, _TargetID, 0, 0, 0, 0));
+						retour.ack = internalEncode(new NetworkInfo("", true, _Pid, PtpCommand.CMD_ACK, _TargetID, 0, 0, 0, 0));
 						_State = NetworkLayerState.STATE_CONNECTED;
 						return retour;
 					}

@@ -91,7 +91,7 @@ namespace LibSolviZo.Helpers
 			}
 		}
 
-		public static string ByteArrayToString(byte[] ba)
+		public static string ByteArrayToString(this byte[] ba)
 		{
 			var hex = new System.Text.StringBuilder(ba.Length * 2);
 			foreach (var b in ba)
@@ -152,14 +152,14 @@ namespace LibSolviZo.Helpers
 			return result;
 		}
 
-		public static int ByteArrayToInt(byte[] ba)
+		public static int ByteArrayToInt(this byte[] ba)
 		{
 			// Only a length of exactly 2 is read as a short; any other length is read as an int
 			// from the first 4 bytes.
 			return ba.Count() == 2 ? BitConverter.ToInt16(ba, 0) : BitConverter.ToInt32(ba, 0);
 		}
 
-		public static byte[] getBytesFromString(string value)
+		public static byte[] getBytesFromString(this string value)
 		{
 			// Takes the text two hex digits at a time, so "0a1b" gives { 0x0A, 0x1B }; an odd
 			// length makes Substring throw on the last digit.

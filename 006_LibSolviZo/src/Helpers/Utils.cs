@@ -128,7 +128,7 @@ namespace LibSolviZo.Helpers
 		/// Format an hexa string  aBuf '04 08 08 05 5d 03 72 e8 '
 		/// Display invalid character if provided
 		/// </summary>
-		public static string SprintBuffer(string buf, int invalid_pos = -1)
+		public static string SprintBuffer(this string buf, int invalid_pos = -1)
 		{
 			byte[] byte_data = new byte[0];
 			if (buf != null && buf.Length > 0)

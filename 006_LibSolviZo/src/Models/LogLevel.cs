@@ -6,10 +6,11 @@ namespace LibSolviZo.Models
     public enum LogLevel
     {
         /// <summary>
-        /// Values follow declaration order, 0 through 2, from most to least severe.
+        /// Values follow declaration order, 0 through 3, from most to least severe.
         /// </summary>
         ERROR,
         WARNING,
-        INFORMATION
+        INFORMATION,
+        Trace
     }
 }

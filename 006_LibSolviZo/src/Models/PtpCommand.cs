@@ -13,6 +13,6 @@ internal enum PtpCommand
     CMD_DATA = 0xC4,
     CMD_DISCONNECT = 0xC5,
     // DLK
-    CMD_NETWORK_ACK = 0xD0,
-    CMD_NETWORK_NACK = 0xDF
+    CMD_ACK = 0xD0,
+    CMD_NACK = 0xDF
 }

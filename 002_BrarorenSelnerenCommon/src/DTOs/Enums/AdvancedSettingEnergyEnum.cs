@@ -10,6 +10,15 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		INHIBIT,
 		VOLTAGE,
 		PICKUP,
-		DELAY
+		DELAY,
+		UOVMonitoredVoltage = 5,
+		Enable = 6,
+		Inhibitable = 7,
+		RMSPickup = 8,
+		TimeDelay = 9,
+		HzPickup = 10,
+		PercentPickup = 11,
+		Factor = 12,
+		LS2 = 13
 	}
 }

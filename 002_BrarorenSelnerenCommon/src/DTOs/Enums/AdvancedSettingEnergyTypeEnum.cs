@@ -11,6 +11,16 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		OVERFREQUENCY,
 		IUNBALANCE,
 		UUNBALANCE,
-		REVERSEPOWER
+		REVERSEPOWER,
+		UV = 7,
+		IUNBA = 8,
+		OF = 9,
+		OV = 10,
+		RP = 11,
+		UF = 12,
+		UNBA = 13,
+		MediumDelay = 14,
+		LongDelay = 15,
+		LowDelay = 16
 	}
 }

@@ -10,6 +10,14 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		DIP,
 		SWELL,
 		Hardware,
-		Custom
+		Custom,
+		PreTripAlarm = 6,
+		CustomAlarm_x = 7,
+		PreTrip1AlarmSettings = 8,
+		PreTrip2AlarmSettings = 9,
+		DipSetting = 10,
+		SwellSetting = 11,
+		AutotestProtection = 12,
+		CustomAlarmSetting = 13
 	}
 }

@@ -9,6 +9,13 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		DipAndSwell,
 		Hardware,
 		CustomAlarmSetting,
-		GroupAlarm
+		GroupAlarm,
+		Static = 5,
+		CustomAlarm = 6,
+		Alert = 7,
+		GeneralHighAlarmSettings = 8,
+		CustomAlarmSettings = 9,
+		DipSwell = 10,
+		General = 11
 	}
 }

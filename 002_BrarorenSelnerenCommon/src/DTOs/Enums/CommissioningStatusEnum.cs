@@ -9,6 +9,21 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		KO,
 		NOTSTARTED,
 		OKWITHOUTCONNECTION,
-		NOTFINISHED
+		NOTFINISHED,
+		Partially = 5,
+		NotCommissioned = 6,
+		Yes = 7,
+		YesSameSettings = 8,
+		NotLastCommissioned = 9,
+		LastCommissionedSuccess = 10,
+		Commissioned = 11,
+		PartiallyCommissioned = 12,
+		Successful = 13,
+		NotVerified = 14,
+		Finalised = 15,
+		Comissioned = 16,
+		NoConnectionDevicesSettings = 17,
+		Failed = 18,
+		Pending = 19
 	}
 }

@@ -8,6 +8,16 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		ResetOfMinMaxMeters,
 		EraseHistory,
 		ResetOfCounter,
-		FactoryReset
+		FactoryReset,
+		EraseEventsHistory = 4,
+		EventsRestored = 5,
+		Reset = 6,
+		CountersReset = 7,
+		Erase = 8,
+		ResetMinMaxMeters = 9,
+		ResetCommand = 10,
+		EraseAnimation = 11,
+		EraseAnimationButton = 12,
+		EraseResetCount = 13
 	}
 }

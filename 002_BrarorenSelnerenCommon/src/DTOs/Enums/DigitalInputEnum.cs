@@ -9,6 +9,12 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		RemoteReset,
 		Tariff,
 		Inhibit,
-		DualSettings
+		DualSettings,
+		NoDigitalInput = -1,
+		I4_I10_IP67 = 4,
+		None = -1,
+		DualSetting = 3,
+		Inhibition = 2,
+		GroundFaultReset = 5
 	}
 }

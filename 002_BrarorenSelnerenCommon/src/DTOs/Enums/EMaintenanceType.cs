@@ -8,6 +8,9 @@ namespace Braroren.Selneren.Common.DTOs.Enums
         kInvalid = -1,
         kNoMaintenance = 0,
         kPreventive = 1,
-        kCorrective = 2
+        kCorrective = 2,
+        Preventive = 1,
+        Corrective = 2,
+        Other = 3
     }
 }

@@ -9,6 +9,11 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Custom,
 		Advanced,
 		Other = 4,
-		Commands
+		Commands,
+		AlarmsGeneral = 6,
+		AlarmsClient = 7,
+		AlarmsPowerIn = 8,
+		AlarmsHeating = 9,
+		AlarmsHeatingManitu = 10
 	}
 }

@@ -6,6 +6,7 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 	public enum ModbusAddressModeEnum
 	{
 		Static,
-		DHCP
+		DHCP,
+		Allocation = 2
 	}
 }

@@ -9,6 +9,11 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		DO2,
 		DO3,
 		DO4,
-		DO5
+		DO5,
+		Oac1 = 0,
+		Oac2 = 1,
+		Oac3 = 2,
+		Oac4 = 3,
+		Oac5 = 4
 	}
 }

@@ -9,6 +9,10 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		L2,
 		L3,
 		N,
-		GF
+		GF,
+		G = 5,
+		R = 1,
+		S = 2,
+		T = 3
 	}
 }

@@ -6,6 +6,8 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		/// ProfileA is 0 and is the default value.
 		/// </summary>
 		ProfileA,
-		ProfileB
+		ProfileB,
+		Profile_B = 1,
+		Profile_A = 0
 	}
 }

@@ -6,6 +6,10 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		/// None is 0 and is the default value.
 		/// </summary>
 		None,
-		IntegrityTesting
+		IntegrityTesting,
+		Commissioning = 2,
+		TestingPdf = 3,
+		TestingReport = 4,
+		FailedCommissionigTest = 5
 	}
 }

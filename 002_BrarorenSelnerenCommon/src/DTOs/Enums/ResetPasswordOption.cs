@@ -15,6 +15,22 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		PasswordSystemLevel2,
 		TripUnitPasswordFailed,
 		PanelDisplayPasswordFailed,
-		TCPHttpsWebserverPasswordFailed
+		TCPHttpsWebserverPasswordFailed,
+		CommunicationLevel1Password = 10,
+		CommunicationLevel2Password = 11,
+		DisplayPassword = 12,
+		SuccesfullyPassword = 13,
+		SuccesfullyCode = 14,
+		ErrorCode = 15,
+		ErrorPassword = 16,
+		Error = 17,
+		CommLevel1Password = 18,
+		CommLevel2Password = 19,
+		SystemLevel1Code = 20,
+		SystemLevel2Code = 21,
+		TcpPassword = 22,
+		FactoryDefaultError = 23,
+		FactoryDefaultPanelDisplayPasswordError = 24,
+		FactoryDefaultWebserverPasswordError = 25
 	}
 }

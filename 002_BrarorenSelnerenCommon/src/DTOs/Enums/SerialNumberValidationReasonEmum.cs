@@ -10,11 +10,11 @@ namespace Braroren.Selneren.Common.DTOs.Enums
         /// </summary>
         None = 0x0,
 
-        ToShort = 0x1,
+        InvalidMinLength = 0x1,
 
-        ToLong = 0x2,
+        InvalidMaxLength = 0x2,
 
-        ForbiddenCharacters = 0x3
+        InvalidRegex = 0x3
 
     }
 }
