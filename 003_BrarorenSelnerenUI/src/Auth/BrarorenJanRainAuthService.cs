@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
@@ -184,11 +185,9 @@ namespace Braroren.Selneren.UI.Auth
                     // "WEB_HAG-FR_B2B", with ui_locales "fr-FR".
                     var culture = new RegionInfo(ConstantsProperties.SystemsCulture.LCID);
                     // Params pour le login, WEB_<pays>_B2B
-                    var frontChannelParameters = new Parameters();
-                    frontChannelParameters.Add(ConstantOrigin, ConstantOriginValue + culture.TwoLetterISORegionName + ConstantOriginB2B,
-                        ParameterReplaceBehavior.None);
-                    frontChannelParameters.Add(ConstantUILocales, ConstantsProperties.SystemsCulture.Name,
-                        ParameterReplaceBehavior.None);
+                    var frontChannelParameters = new Dictionary<string, string>();
+                    frontChannelParameters.Add(ConstantOrigin, ConstantOriginValue + culture.TwoLetterISORegionName + ConstantOriginB2B);
+                    frontChannelParameters.Add(ConstantUILocales, ConstantsProperties.SystemsCulture.Name);
                     loginRequest.FrontChannelExtraParameters = frontChannelParameters;
 
                     // Test de la connection à Jain Rain

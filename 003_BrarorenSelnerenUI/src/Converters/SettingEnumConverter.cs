@@ -4,7 +4,6 @@ namespace Braroren.Selneren.UI.Converters
     using System.Globalization;
     using System.Windows.Data;
     using Braroren.Selneren.Bll;
-    using Braroren.Selneren.Common.DTOs.Parameters;
 
     public class SettingEnumConverter : IValueConverter
     {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using App = System.Windows.Application;
 
 namespace Braroren.Selneren.UI.DTOs
 {

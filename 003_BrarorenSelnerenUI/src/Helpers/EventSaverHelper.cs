@@ -1,5 +1,4 @@
 using Braroren.Selneren.Bll.Interfaces;
-using Braroren.Selneren.Bll.Interfaces.Handlers;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.Interfaces.Helpers;

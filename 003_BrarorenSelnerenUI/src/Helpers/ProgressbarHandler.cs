@@ -4,6 +4,7 @@ using Braroren.Selneren.Bll.Interfaces;
 using System.Windows;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.Constants;
+using Enums = Braroren.Selneren.Common.DTOs.Enums;
 
 namespace Braroren.Selneren.UI.Helpers
 {
@@ -120,7 +121,7 @@ namespace Braroren.Selneren.UI.Helpers
         {
             // In commissioning every curve is tested regardless of the curve choices; otherwise
             // only the selected ones are.
-            if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.LtdSelected)
+            if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.LtdSelected)
             {
                 if (!isLtdTestPointSkipped)
                 {
@@ -131,7 +132,7 @@ namespace Braroren.Selneren.UI.Helpers
             // "OFF" also skips its tests.
             if (bAddIsd)
             {
-                if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.StdSelected)
+                if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.StdSelected)
                 {
                     if (connectedDevice.Isd != ConstantStringOff)
                     {
@@ -140,7 +141,7 @@ namespace Braroren.Selneren.UI.Helpers
                     }
                 }
             }
-            if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.InstSelected)
+            if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.InstSelected)
             {
                 if (connectedDevice.Ii != ConstantStringOff)
                 {
@@ -152,7 +153,7 @@ namespace Braroren.Selneren.UI.Helpers
 
         private void AddTestSequence_Ig(ProductDto connectedDevice)
         {
-            if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.GfSelected)
+            if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.GfSelected)
             {
                 if (connectedDevice.Ig != ConstantStringOff)
                 {
@@ -170,7 +171,7 @@ namespace Braroren.Selneren.UI.Helpers
         {
             if (connectedDevice.In_proc != ConstantStringOff)
             {
-                if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.LtdSelected)
+                if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.LtdSelected)
                 {
                     if (!isLtdTestPointSkipped)
                     {
@@ -179,7 +180,7 @@ namespace Braroren.Selneren.UI.Helpers
                 }
                 if (bAddIsd)
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.StdSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.StdSelected)
                     {
                         if (connectedDevice.Isd != ConstantStringOff)
                         {
@@ -188,7 +189,7 @@ namespace Braroren.Selneren.UI.Helpers
                         }
                     }
                 }
-                if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.InstSelected)
+                if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.InstSelected)
                 {
                     if (connectedDevice.Ii != ConstantStringOff)
                     {
@@ -222,61 +223,61 @@ namespace Braroren.Selneren.UI.Helpers
                 // ground-fault tests.
                 if (connectedDevice.DeviceType == "ACB Sentinel LI")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(false, connectedDevice, isLtdTestPointSkipped);
                     }
                 }
                 else if (connectedDevice.DeviceType == "ACB Sentinel LSI" || connectedDevice.DeviceType == "ACB Sentinel Energy LSI")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(true, connectedDevice, isLtdTestPointSkipped);
                     }
                 }
                 else if (connectedDevice.DeviceType == "ACB Sentinel LSIG" || connectedDevice.DeviceType == "ACB Sentinel Energy LSIG")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.GfSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.GfSelected)
                     {
                         AddTestSequence_Ig(connectedDevice);
                     }
@@ -290,61 +291,61 @@ namespace Braroren.Selneren.UI.Helpers
             {
                 if (connectedDevice.DeviceType == "ACB Sentinel LI")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(false, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(false, connectedDevice, isLtdTestPointSkipped);
                     }
                 }
                 else if (connectedDevice.DeviceType == "ACB Sentinel LSI" || connectedDevice.DeviceType == "ACB Sentinel Energy LSI")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(true, connectedDevice, isLtdTestPointSkipped);
                     }
                 }
                 else if (connectedDevice.DeviceType == "ACB Sentinel LSIG" || connectedDevice.DeviceType == "ACB Sentinel Energy LSIG")
                 {
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L1IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L1IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L2IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L2IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.L3IsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.L3IsSelected)
                     {
                         AddTestSequence_Ir_Isd_Ii(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.NIsSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.NIsSelected)
                     {
                         AddTestSequence_IrN_IsdN_IiN(true, connectedDevice, isLtdTestPointSkipped);
                     }
-                    if (ConstantsProperties.IsCommissioningSelected || ConstantsProperties.TestingCurveChoices.GfSelected)
+                    if (ConstantsProperties.IsCommissioningSelected || Common.ConstantsProperties.TestingCurveChoices.GfSelected)
                     {
                         AddTestSequence_Ig(connectedDevice);
                     }

@@ -4,7 +4,6 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Services;
 using Braroren.Selneren.UI.DTOs;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -19,8 +18,8 @@ using System.Windows.Threading;
 using System.Collections.ObjectModel;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.DTOs.Testing;
-using Braroren.Selneren.UI.Models;
 using Braroren.Selneren.UI.Views;
+using Braroren.Selneren.UI.Constants;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -773,7 +772,7 @@ namespace Braroren.Selneren.UI.ViewModels
         private void OnNavigate(object obj)
         {
             OnExit();
-            NavigateEvent(nameof(CommissioningEnclosurePage));
+            NavigateEvent(CommissioningNavigationPage.CommissioningEnclosurePage);
         }
 
         public ICommand Navigate { get; set; }

@@ -7,8 +7,6 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Entities;
-using Braroren.Selneren.Common.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Braroren.Selneren.UI.ViewModels

@@ -2,11 +2,8 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Data;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.UI.Commands;
+using Braroren.Selneren.UI.Constants;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.Managers;
-using Braroren.Selneren.UI.Resources.Localization;
-using Braroren.Selneren.UI.Views.Flyout;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -367,7 +364,7 @@ namespace Braroren.Selneren.UI.ViewModels
             // The values must be saved before navigating, because the completion page reads the
             // selected device as this method leaves it.
             SaveCommissionedDeviceSettings();
-            NavigateEvent(nameof(CommissioningCompletedWithoutElectronicCheckPage));
+            NavigateEvent(CommissioningNavigationPage.CommissioningCompletedWithoutElectronicCheckPage);
         }
 
         private void SaveCommissionedDeviceSettings()
@@ -420,9 +417,9 @@ namespace Braroren.Selneren.UI.ViewModels
             // the trip tests are marked as not done.
             ConstantsProperties.DeviceSelected.TestResults = null;
             ConstantsProperties.DeviceSelected.SerialNumber = null;
-            ConstantsProperties.DeviceSelected.ProtectionSettingsStatus = nameof(ProtectionSettingsStatusEnum.Compliant);
-            ConstantsProperties.DeviceSelected.TripCommandStatus = nameof(TripCommandStatusEnum.NotDone);
-            ConstantsProperties.DeviceSelected.TripCurveTestStatus = nameof(TripCurveTestStatusEnum.NotDone);
+            ConstantsProperties.DeviceSelected.ProtectionSettingsStatus = CommissioningResultStatusConstants.Compliant;
+            ConstantsProperties.DeviceSelected.TripCommandStatus = CommissioningResultStatusConstants.NotDone;
+            ConstantsProperties.DeviceSelected.TripCurveTestStatus = CommissioningResultStatusConstants.NotDone;
 
             // Any existing status object is updated in place, so other data it holds is kept. A
             // new object is created only when none exists.
@@ -442,7 +439,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void OnNavigate(object obj)
         {
-            NavigateEvent(nameof(CommissioningEnclosurePage));
+            NavigateEvent(CommissioningNavigationPage.CommissioningEnclosurePage);
         }
         #endregion
 

@@ -8,7 +8,6 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.UI.DTOs;
 using System.Windows.Input;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.UI.Models;
 using Braroren.Selneren.Common.Constants;
 using System.Collections.Specialized;
 using System.Globalization;

@@ -7,17 +7,11 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
-using Braroren.Selneren.UI.Managers;
 using System.Windows.Input;
-using Braroren.Selneren.Bll.Resources;
-using Braroren.Selneren.Bll.Models;
-using Braroren.Selneren.Common.Enumerations;
-using Braroren.Selneren.Bll.Implementations.DeviceServices;
 using Braroren.Selneren.Common.DTOs.Enums;
 using System.Windows.Controls;
 using Braroren.Selneren.Common.Interfaces.Helpers;
-using Braroren.Selneren.Common.DTOs.Constants;
+using Braroren.Selneren.UI.Constants;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -99,16 +93,16 @@ namespace Braroren.Selneren.UI.ViewModels
                     
              }
             if (RadioButtonNoResult)
-                    NavigateEvent(ConstantsViewModel.CommissioningTripPage);           
+                    NavigateEvent(CommissioningNavigationPage.CommissioningTripPage);           
         }
         public void GoNextClicked()
         {
-            NavigateEvent(ConstantsViewModel.CommissioningTestSecondPage);
+            NavigateEvent(CommissioningNavigationPage.CommissioningTestSecondPage);
         }
 
         private void OnNavigateBack(object obj)
         {
-            NavigateEvent(ConstantsViewModel.CommissioningDeviceSettingsPage);
+            NavigateEvent(CommissioningNavigationPage.CommissioningDeviceSettingsPage);
         }
         public ICommand NavigateBack { get; set; }
         public override string Name => "CommissioningTestViewModel";

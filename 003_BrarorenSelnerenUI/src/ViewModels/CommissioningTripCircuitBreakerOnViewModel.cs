@@ -4,8 +4,7 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.Interfaces.Helpers;
-using Braroren.Selneren.Common.Logging;
-using Braroren.Selneren.UI.Validation;
+using Braroren.Selneren.UI.Constants;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.ComponentModel;
@@ -85,10 +84,10 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     if (IsCommissioningSelected)
                     {
-                        NavigateEvent?.Invoke(ConstantsViewModel.CommissioningTripSecondPage);
+                        NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripSecondPage);
                         return;
                     }
-                    NavigateEvent?.Invoke(ConstantsViewModel.TestingTripSecondPage);
+                    NavigateEvent?.Invoke(TestingNavigationPage.TestingTripSecondPage);
                 }
             }
             else
@@ -100,10 +99,10 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     if (IsCommissioningSelected)
                     {
-                        NavigateEvent?.Invoke(ConstantsViewModel.CommissioningEnclosurePage);
+                        NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
                         return;
                     }
-                    NavigateEvent?.Invoke(ConstantsViewModel.TestingStartingPage);
+                    NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
                 });
             }
         }
@@ -111,28 +110,28 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             if (IsCommissioningSelected)
             {
-                NavigateEvent(ConstantsViewModel.CommissioningTripCountdownViewModel);
+                NavigateEvent(CommissioningNavigationPage.CommissioningTripCountdownViewModel);
                 return;
             }
-            NavigateEvent?.Invoke(ConstantsViewModel.TestingTripCountdownViewModel);
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingTripCountdownViewModel);
         }
         private void OnNavigateBack(object obj)
         {
             if (IsCommissioningSelected)
             {
-                NavigateEvent(ConstantsViewModel.CommissioningTripPage);
+                NavigateEvent(CommissioningNavigationPage.CommissioningTripPage);
                 return;
             }
-            NavigateEvent?.Invoke(ConstantsViewModel.TestingStartingPage);
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
         }
         private void OnCancelBrakerTrip(object obj)
         {
             if (IsCommissioningSelected)
             {
-                NavigateEvent(ConstantsViewModel.CommissioningTripPage);
+                NavigateEvent(CommissioningNavigationPage.CommissioningTripPage);
                 return;
             }
-            NavigateEvent?.Invoke(ConstantsViewModel.TestingStartingPage);
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
         }
 
         public override string Name => "CommissioningTripCircuitBreakerOnViewModel";

@@ -2,15 +2,12 @@ using System;
 using System.Windows.Input;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
 using Braroren.Selneren.UI.Helpers;
 using Microsoft.Extensions.DependencyInjection;
-using Braroren.Selneren.UI.Validation;
 using Braroren.Selneren.Bll;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.Constants;
 using System.Collections.Generic;
-using Braroren.Selneren.Bll.Resources;
 using System.Threading.Tasks;
 using System.Windows;
 using System.IO;
@@ -18,6 +15,7 @@ using System.Reflection.Emit;
 using System.Windows.Controls;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.Constants;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -54,10 +52,10 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             if (IsCommissioningSelected)
             {
-                NavigateEvent.Invoke(ConstantsViewModel.CommissioningEnclosurePage);
+                NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
                 return;
             }
-            NavigateEvent?.Invoke(ConstantsViewModel.TestingStartingPage);
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
         }
 
         /// <summary>
@@ -70,17 +68,17 @@ namespace Braroren.Selneren.UI.ViewModels
             if (ProductService.IsProductMCCBElectronics(product.DeviceType) ||
                     ProductService.IsProductMCCBSmart(product.DeviceType))
             {
-                NavigateEvent(ConstantsViewModel.TripSwitchBreakerPage);
+                NavigateEvent(TestingNavigationPage.TripSwitchBreakerPage);
 
             }
             else if (IsCommissioningSelected)
             {
-                NavigateEvent?.Invoke(ConstantsViewModel.CommissioningTripSecondPage);
+                NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripSecondPage);
                 return;
             }
             else
             {
-                NavigateEvent?.Invoke(ConstantsViewModel.TestingTripSecondPage);
+                NavigateEvent?.Invoke(TestingNavigationPage.TestingTripSecondPage);
                 return;
             }
 

@@ -2,15 +2,12 @@ using System;
 using System.Windows.Input;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
 using Braroren.Selneren.UI.Helpers;
 using Microsoft.Extensions.DependencyInjection;
-using Braroren.Selneren.UI.Validation;
 using Braroren.Selneren.Bll;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.Constants;
 using System.Collections.Generic;
-using Braroren.Selneren.Bll.Resources;
 using System.Threading.Tasks;
 using System.Windows;
 using System.IO;
@@ -18,6 +15,7 @@ using System.Reflection.Emit;
 using System.Windows.Controls;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.Constants;
 using System.Globalization;
 
 namespace Braroren.Selneren.UI.ViewModels
@@ -63,7 +61,7 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             if (!ConstantsProperties.IsCommissioningSelected)
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TestingStartingPage);
+                NavigateEvent.Invoke(TestingNavigationPage.TestingStartingPage);
                 ConstantsProperties.IsTriping = false;
                 return;
             }
@@ -81,7 +79,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 ConstantsProperties.DeviceSelected.CommissionedStatus.ErrorMessages = new List<string> { Application.Current.FindResource("CommisioningTripCannotBeAcknowledged").ToString() };
                 ConstantsProperties.DeviceSelected.CommissionedStatus.LastCommissioningDate = DateTime.Now;
             }
-            NavigateEvent.Invoke(ConstantsViewModel.CommissioningEnclosurePage);
+            NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
         }
         /// <summary>
         /// Text depends on the mode at read time, so Initialize raises a change notification each
@@ -109,17 +107,17 @@ namespace Braroren.Selneren.UI.ViewModels
             if (ProductService.IsProductMCCBElectronics(product.DeviceType) ||
                     ProductService.IsProductMCCBSmart(product.DeviceType))
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TripSwitchBreakerPage);
+                NavigateEvent.Invoke(TestingNavigationPage.TripSwitchBreakerPage);
 
             }
             else if (ConstantsProperties.GetProduct().IsTrippingCommandTested)
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TripResetOcrCircuitBreakerViewModel);
+                NavigateEvent.Invoke(CommissioningNavigationPage.TripResetOcrCircuitBreakerViewModel);
                 return;
             }
             else
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TripCloseOcrAcknowledgePopupViewModel);
+                NavigateEvent.Invoke(CommissioningNavigationPage.TripCloseOcrAcknowledgePopupViewModel);
                 return;
             }
 

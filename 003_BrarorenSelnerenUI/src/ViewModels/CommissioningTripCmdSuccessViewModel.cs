@@ -1,19 +1,17 @@
 using System.Windows.Input;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
 using Braroren.Selneren.UI.Helpers;
 using Microsoft.Extensions.DependencyInjection;
-using Braroren.Selneren.UI.Validation;
 using Braroren.Selneren.Bll;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.Constants;
-using Braroren.Selneren.Bll.Resources;
 using System.Windows;
 using System.Reflection.Emit;
 using System.Windows.Controls;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.Constants;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -54,11 +52,11 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             if (!ConstantsProperties.IsCommissioningSelected)
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TestingStartingPage);
+                NavigateEvent.Invoke(TestingNavigationPage.TestingStartingPage);
                 ConstantsProperties.IsTriping = false;
                 return;
             }
-            NavigateEvent.Invoke(ConstantsViewModel.CommissioningCompletedPage);
+            NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningCompletedPage);
         }
 
         /// <summary>
@@ -70,12 +68,12 @@ namespace Braroren.Selneren.UI.ViewModels
             if (ProductService.IsProductMCCBElectronics(product.DeviceType) ||
                     ProductService.IsProductMCCBSmart(product.DeviceType))
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TripSwitchOffMccbViewModel);
+                NavigateEvent.Invoke(CommissioningNavigationPage.TripSwitchOffMccbViewModel);
 
             }
             else
             {
-                NavigateEvent.Invoke(ConstantsViewModel.TripResetOcrCircuitBreakerViewModel);
+                NavigateEvent.Invoke(CommissioningNavigationPage.TripResetOcrCircuitBreakerViewModel);
             }            
         }
 

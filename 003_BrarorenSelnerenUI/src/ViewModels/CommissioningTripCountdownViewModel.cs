@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.UI.Validation;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows.Threading;
 using Braroren.Selneren.Bll.Implementations;
@@ -12,8 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Braroren.Selneren.Common.DTOs;
-using Braroren.Selneren.Bll.Resources.ViewModel;
-using Braroren.Selneren.Common.Logging;
+using Braroren.Selneren.UI.Constants;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -109,10 +107,10 @@ namespace Braroren.Selneren.UI.ViewModels
             _dispatcherTimer.Stop();
             if (IsCommissioningSelected)
             {
-                NavigateEvent?.Invoke(ConstantsViewModel.CommissioningTripPage);
+                NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripPage);
                 return;
             }
-            NavigateEvent?.Invoke(ConstantsViewModel.TestingStartingPage);
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
         }
         /// <summary>
         /// Timer uses its default zero interval, so the trip fires on the first tick after Start
@@ -138,13 +136,13 @@ namespace Braroren.Selneren.UI.ViewModels
                     // Both modes go to the same MCCB page.
                     if (IsCommissioningSelected)
                     {
-                        NavigateEvent.Invoke(ConstantsViewModel.TripMiddlePositionMccbViewModel);
+                        NavigateEvent.Invoke(CommissioningNavigationPage.TripMiddlePositionMccbViewModel);
                         return;
                     }
-                    NavigateEvent.Invoke(ConstantsViewModel.TripMiddlePositionMccbViewModel);
+                    NavigateEvent.Invoke(CommissioningNavigationPage.TripMiddlePositionMccbViewModel);
                     return;
                 }
-                NavigateEvent.Invoke(ConstantsViewModel.TripCloseOcrAcknowledgePopupViewModel);
+                NavigateEvent.Invoke(CommissioningNavigationPage.TripCloseOcrAcknowledgePopupViewModel);
             };
             // When disconnected, the timer is never started, so no trip command is sent.
             if (!_deviceHandler.IsConnected())
@@ -152,7 +150,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 OnExit();
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    NavigateEvent.Invoke(ConstantsViewModel.CommissioningEnclosurePage);
+                    NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
                 });
                 return;
             }

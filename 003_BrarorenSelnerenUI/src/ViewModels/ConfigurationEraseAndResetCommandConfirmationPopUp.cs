@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.DTOs.RequestResponseClasses;
 using Braroren.Selneren.Common.Dependency;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;

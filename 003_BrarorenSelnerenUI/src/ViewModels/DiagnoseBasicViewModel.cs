@@ -1,11 +1,8 @@
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs.Data;
-using Braroren.Selneren.Common.DTOs.ExcelRow.Diagnose;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Log;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.DTOs.ViewModels.Enumerations;
 using Braroren.Selneren.UI.Views;
 using Microsoft.Extensions.DependencyInjection;
 using System;

@@ -1,12 +1,9 @@
-using Braroren.Selneren.Bll.Handlers;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Data;
 using Braroren.Selneren.UI.Converters;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.Utilities;
-using Library.Enums;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
-using Braroren.Selneren.Bll.Handlers;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.Utilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -492,6 +490,18 @@ namespace Braroren.Selneren.UI.ViewModels
         public void RemoveFilter(string filterName)
         {
             Application.Current.Dispatcher.Invoke(() => { if (filters.Remove(filterName)) { CollectionView.Refresh(); } });
+        }
+
+        /// <summary>
+        /// Empties the keyword and drops every predicate, so the list shows all events again.
+        /// </summary>
+        private void ClearFilters()
+        {
+            _keywordFilter = string.Empty;
+            OnPropertyChanged(nameof(KeywordFilter));
+            OnPropertyChanged(nameof(IsClearFilterEnabled));
+            filters.Clear();
+            CollectionView?.Refresh();
         }
         #endregion
 

@@ -3,7 +3,6 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.messages;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.ComponentModel;

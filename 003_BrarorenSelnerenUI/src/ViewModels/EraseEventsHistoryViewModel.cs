@@ -5,7 +5,6 @@ using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.Interfaces.Helpers;
 using Braroren.Selneren.UI.Helpers;
-using Braroren.Selneren.UI.ViewModels.Tools;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.UI.ViewModels.Tools;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Windows.Input;

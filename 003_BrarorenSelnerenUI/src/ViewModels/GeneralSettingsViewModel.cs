@@ -16,26 +16,11 @@ namespace Braroren.Selneren.UI.ViewModels
         private readonly ILogger _logger = LogManager.GetCurrentClassLogger();
         private readonly IDeviceHandler _deviceHandler;
         private readonly MainWindowViewModel _mainWindowViewModel;
-        private readonly DispatcherTimer _dispatcherTimerAnimationForAlarms = new DispatcherTimer
-        {
-            Priority = DispatcherPriority.Background
-        };
-        private readonly DispatcherTimer _dispatcherTimerAnimationForProtection = new DispatcherTimer
-        {
-            Priority = DispatcherPriority.Background
-        };
-        private readonly DispatcherTimer _dispatcherTimerAnimationForAdvancedProtection = new DispatcherTimer
-        {
-            Priority = DispatcherPriority.Background
-        };
-        private readonly DispatcherTimer _dispatcherTimerAnimationForPasswords = new DispatcherTimer
-        {
-            Priority = DispatcherPriority.Background
-        };
-        private readonly DispatcherTimer _dispatcherTimerAnimationForConfiguration = new DispatcherTimer
-        {
-            Priority = DispatcherPriority.Background
-        };
+        private readonly DispatcherTimer _dispatcherTimerAnimationForAlarms = new DispatcherTimer(DispatcherPriority.Background);
+        private readonly DispatcherTimer _dispatcherTimerAnimationForProtection = new DispatcherTimer(DispatcherPriority.Background);
+        private readonly DispatcherTimer _dispatcherTimerAnimationForAdvancedProtection = new DispatcherTimer(DispatcherPriority.Background);
+        private readonly DispatcherTimer _dispatcherTimerAnimationForPasswords = new DispatcherTimer(DispatcherPriority.Background);
+        private readonly DispatcherTimer _dispatcherTimerAnimationForConfiguration = new DispatcherTimer(DispatcherPriority.Background);
         private bool _isProtectionSelected;
         private bool _isAlarmsSelected;
         private bool _isConfigurationSelected;
@@ -139,7 +124,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
                     // The full-screen transparent loading pop-up covers the two-second interval
                     // set in the constructor before the new tab is initialised.
-                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), fullscreen: true, IsTransparent: true);
+                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
                     _dispatcherTimerAnimationForAlarms.Start();
                 }
@@ -227,7 +212,7 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsPasswordSettingsSelected = false;
                     };
 
-                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), fullscreen: true, IsTransparent: true);
+                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
                     _dispatcherTimerAnimationForAdvancedProtection.Start();
                 }
@@ -326,7 +311,7 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsPasswordSettingsSelected = false;
                     };
 
-                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), fullscreen: true, IsTransparent: true);
+                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
                     _dispatcherTimerAnimationForConfiguration.Start();
                 }
@@ -415,7 +400,7 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsConfigurationSelected = false;
                     };
 
-                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), fullscreen: true, IsTransparent: true);
+                    _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
                     _dispatcherTimerAnimationForPasswords.Start();
                 }
@@ -541,7 +526,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 ProtectionViewModel.SelectedTab = nameof(SettingsProtectionViewModel);
             };
 
-            _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), fullscreen: true, IsTransparent: true);
+            _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
             _mainWindowViewModel.ChangePopUpVisibility(true);
             _dispatcherTimerAnimationForProtection.Start();
             return result;

@@ -14,7 +14,6 @@ using Braroren.Selneren.UI.Converters;
 using Braroren.Selneren.UI.DTOs;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
-using DeviceType = Braroren.Selneren.UI.DTOs.DeviceType;
 
 namespace Braroren.Selneren.UI.ViewModels
 {

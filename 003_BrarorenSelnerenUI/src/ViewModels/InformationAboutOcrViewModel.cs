@@ -2,7 +2,6 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
-using Braroren.Selneren.Common.Exceptions.Infrastructure;
 using Braroren.Selneren.UI.Converters;
 using Braroren.Selneren.UI.Interfaces.Providers;
 using Microsoft.Extensions.DependencyInjection;

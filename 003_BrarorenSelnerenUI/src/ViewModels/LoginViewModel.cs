@@ -182,7 +182,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     // window is replaced.
                     await Task.Delay(3000);
                     break;
-                case EBrarorenJanRainAuthResult.eShowLoginPage:
+                case EBrarorenJanRainAuthResult.eAuthenticateBySignIn:
                     break;
                 default:
                     LogManager.GetCurrentClassLogger().Info($"This case should never happen (LoginViewModel - Login)");
@@ -227,7 +227,7 @@ namespace Braroren.Selneren.UI.ViewModels
                                     mainWindowViewModel.Awake();
                                 }
                                 break;
-                            case EBrarorenJanRainAuthResult.eShowLoginPage:
+                            case EBrarorenJanRainAuthResult.eAuthenticateBySignIn:
                                 SafetyInstructionsView safetyInstructionsView2 = new SafetyInstructionsView(new SafetyInstructionsViewModel());
                                 safetyInstructionsView2.Show();
 

@@ -11,7 +11,6 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.LocalizableStrings;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Braroren.Selneren.UI.ViewModels
@@ -305,7 +304,7 @@ namespace Braroren.Selneren.UI.ViewModels
             };
             dispatcherTimer.Interval = new TimeSpan(0, 0, 5);
             ((DeleteAnimationViewModel)_mainWindowViewModel.ChangePopUp(
-                    new DeleteAnimationViewModel(), showCloseButton: true, showBackButton: true))
+                    new DeleteAnimationViewModel(), true, true))
                 .SetButtonOption(ConfigurationResetAndEraseOption.Reset);
             dispatcherTimer.Start();
             // Keyed by each product check's result, so at most two entries exist, true and false;

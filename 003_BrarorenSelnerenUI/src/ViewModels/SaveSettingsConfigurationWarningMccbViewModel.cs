@@ -92,7 +92,7 @@ namespace Braroren.Selneren.UI.ViewModels
             aTimer.Interval = new TimeSpan(0, 0, 5);
 
             _mainWindowViewModel.ChangePopUp(new SettingProtectionChangedViewModel(),
-                showCloseButton: true, showBackButton: true);
+                true, true);
             // Visibility is toggled only when hidden, since calling the toggle while shown would
             // hide the new pop-up.
             if (!_mainWindowViewModel.PopUpVisibility)

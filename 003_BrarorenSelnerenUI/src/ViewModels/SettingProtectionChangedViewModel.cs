@@ -1,7 +1,6 @@
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
-using Braroren.Selneren.UI.Implementations.Providers;
 using Braroren.Selneren.UI.Interfaces.Providers;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows;

@@ -159,7 +159,7 @@ namespace Braroren.Selneren.UI.ViewModels
             if (AutotestProtection != _device.AutotestProtection)
             {
                 _mainWindowViewModel.ChangePopUp(new ChangeAutotestProtectionValueViewModel(),
-                    showCloseButton: true, showBackButton: true);
+                    true, true);
 
                 _mainWindowViewModel.ChangePopUpVisibility();
             }

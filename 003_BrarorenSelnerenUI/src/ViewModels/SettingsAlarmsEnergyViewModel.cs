@@ -1,6 +1,5 @@
 using Helpers;
 using Braroren.Selneren.Bll.Interfaces;
-using Braroren.Selneren.Bll.Loggers;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
@@ -8,8 +7,6 @@ using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Alarms;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.Properties;
-using Braroren.Selneren.UI.ViewModelLocation;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
 using System;
@@ -815,7 +812,7 @@ namespace Braroren.Selneren.UI.ViewModels
             var verifyWindow = (VerifySettingsViewModel)this._mainWindowViewModel.ChangePopUp(new VerifySettingsViewModel(), true, true);
             // The save counts as successful only when every edited setting read back equal to what
             // was written.
-            verifyWindow.SetSaveStatus(IsSaveSuccess: !unreadValues.Any(), unreadValues);
+            verifyWindow.SetSaveStatus(!unreadValues.Any(), unreadValues);
 
         }
         /// <summary>

@@ -19,7 +19,6 @@ using Braroren.Selneren.Common.DTOs.Alarms;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.Events;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
 

@@ -1,11 +1,9 @@
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.UI.DTOs;
 using Braroren.Selneren.UI.ViewModels;
-using Braroren.Selneren.UI.ViewModels.MainWindow;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;

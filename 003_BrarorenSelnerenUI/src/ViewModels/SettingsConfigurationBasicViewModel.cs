@@ -1,10 +1,8 @@
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logging;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.UI.Interfaces.Providers;
-using Braroren.Selneren.UI.ViewModels.MainWindow;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Windows.Input;

@@ -3,8 +3,6 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Extentions;
-using Braroren.Selneren.Common.Utilitarian;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.UI.DTOs;
 using Braroren.Selneren.UI.ViewModels.Settings.Configuration;

@@ -527,7 +527,7 @@ namespace Braroren.Selneren.UI.ViewModels
             var listOfSettingsToClear = settingsToClear.ToList();
             foreach (var setting in listOfSettingsToClear)
             {
-                var settingToRevoke = SettingsChanged.FirstOrDefault(entry => (entry.Setting == setting.Setting.Value) && entry.SettingType == setting.SettingType);
+                var settingToRevoke = SettingsChanged.FirstOrDefault(entry => ((int)entry.Setting == (int)setting.Setting.Value) && entry.SettingType == setting.SettingType);
                 if (settingToRevoke != null)
                 {
                     SettingsChanged.Remove(settingToRevoke);
@@ -544,9 +544,9 @@ namespace Braroren.Selneren.UI.ViewModels
                 // Only this method adds entries, and it adds one only when no matching entry
                 // exists. So there is at most one entry per setting and section type, which the
                 // Single call below relies on.
-                if (SettingsChanged.Any(entry => (entry.Setting == setting.Setting.Value) && entry.SettingType == setting.SettingType))
+                if (SettingsChanged.Any(entry => ((int)entry.Setting == (int)setting.Setting.Value) && entry.SettingType == setting.SettingType))
                 {
-                    var editedSetting = SettingsChanged.Single(entry => (entry.Setting == setting.Setting.Value) && entry.SettingType == setting.SettingType);
+                    var editedSetting = SettingsChanged.Single(entry => ((int)entry.Setting == (int)setting.Setting.Value) && entry.SettingType == setting.SettingType);
                     // A null ActualValue means there is nothing to write, so the pending entry is
                     // removed rather than kept with a null value.
                     if (setting.ActualValue == null)

@@ -10,7 +10,6 @@ using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.DTOs.Interfaces;
 using Braroren.Selneren.Common.Dependency;
 
 using Braroren.Selneren.UI.Helpers;

@@ -334,7 +334,7 @@ namespace Braroren.Selneren.UI.ViewModels
             });
 
             // The ZSI rows are added for every frame size except P1.
-            if (connectedDevice.FrameSize != FrameSizeEnum.P1.ToString())
+            if (connectedDevice.FrameSize != ConstantFrameSize.P1)
             {
                 DeviceSettingEnergy tdsZsiStd = new DeviceSettingEnergy
                 {
@@ -432,7 +432,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 SavedI2TValue = i2tGround,
             });
 
-            if (connectedDevice.FrameSize != FrameSizeEnum.P1.ToString())
+            if (connectedDevice.FrameSize != ConstantFrameSize.P1)
             {
                 DeviceSettingEnergy tgZsiG = new DeviceSettingEnergy
                 {

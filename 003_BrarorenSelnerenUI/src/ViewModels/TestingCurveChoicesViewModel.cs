@@ -11,9 +11,6 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Bll.Implementations;
 using System.Windows.Media;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.UI.Models.TestReports;
-using Braroren.Selneren.UI.Services;
-using Braroren.Selneren.UI.Models;
 
 namespace Braroren.Selneren.UI.ViewModels
 {
@@ -67,17 +64,17 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void SetTestingCurveChoices()
         {
-            ConstantsProperties.TestingCurveChoices.GfSelected = GfSelected;
-            ConstantsProperties.TestingCurveChoices.L1IsSelected = L1IsSelected;
-            ConstantsProperties.TestingCurveChoices.L2IsSelected = L2IsSelected;
-            ConstantsProperties.TestingCurveChoices.L3IsSelected = L3IsSelected;
-            ConstantsProperties.TestingCurveChoices.NIsSelected = NIsSelected;
-            ConstantsProperties.TestingCurveChoices.StdSelected = StdSelected;
-            ConstantsProperties.TestingCurveChoices.LtdSelected= LtdSelected;
-            ConstantsProperties.TestingCurveChoices.InstSelected = InstSelected;
+            Common.ConstantsProperties.TestingCurveChoices.GfSelected = GfSelected;
+            Common.ConstantsProperties.TestingCurveChoices.L1IsSelected = L1IsSelected;
+            Common.ConstantsProperties.TestingCurveChoices.L2IsSelected = L2IsSelected;
+            Common.ConstantsProperties.TestingCurveChoices.L3IsSelected = L3IsSelected;
+            Common.ConstantsProperties.TestingCurveChoices.NIsSelected = NIsSelected;
+            Common.ConstantsProperties.TestingCurveChoices.StdSelected = StdSelected;
+            Common.ConstantsProperties.TestingCurveChoices.LtdSelected= LtdSelected;
+            Common.ConstantsProperties.TestingCurveChoices.InstSelected = InstSelected;
             // When the Ir control has not been built yet, the stored multiple falls back to 6, the
             // same value Initialize gives the control at start.
-            ConstantsProperties.TestingCurveChoices.Ir = Ir?.Value ?? 6;
+            Common.ConstantsProperties.TestingCurveChoices.Ir = Ir?.Value ?? 6;
         }
 
         private void SelectAll(object obj)

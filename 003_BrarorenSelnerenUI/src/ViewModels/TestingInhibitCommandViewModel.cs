@@ -1,14 +1,12 @@
 using Braroren.Selneren.UI.DTOs;
 using System;
 using System.Collections.Generic;
-using Braroren.Selneren.UI.Extensions;
 using Braroren.Selneren.UI.Providers;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.DTOs;
 using Microsoft.Extensions.DependencyInjection;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Bll.Modules.ACB.FrontPanelAndDisplay;
 using Braroren.Selneren.Bll.Implementations;
 using System.Windows;
 using System.Windows.Input;

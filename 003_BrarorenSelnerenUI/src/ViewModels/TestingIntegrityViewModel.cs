@@ -2,13 +2,13 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
-using Braroren.Selneren.Common.DTOs.Commands;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.DTOs.Testing;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.UI.DTOs;
 using Braroren.Selneren.UI.Helpers;
 using Braroren.Selneren.UI.Interfaces.Providers;
+using Braroren.Selneren.UI.Constants;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
@@ -388,13 +388,13 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     if (!IsExecuting)
                     {
-                        NavigateEvent?.Invoke(nameof(CommissioningTripPage));
+                        NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripPage);
                         return;
                     }
                     NavigateEvent?.Invoke(nameof(CommissioningTestIntegrityViewModel));
                     return;
                 }
-                NavigateEvent?.Invoke(nameof(TestingStartingPage));
+                NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
             });
         }
 
@@ -414,7 +414,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 NavigateEvent?.Invoke(nameof(CommissioningTestIntegrityViewModel));
                 return;
             }
-            NavigateEvent?.Invoke(nameof(TestingStartingPage));
+            NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     NavigateEvent?.Invoke(nameof(CommissioningTestIntegrityViewModel));
                     return;
                 }
-                NavigateEvent?.Invoke(nameof(TestingStartingPage));
+                NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
             });
             var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
                 .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
@@ -707,7 +707,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     NavigateEvent?.Invoke(nameof(CommissioningTestIntegrityViewModel));
                     return;
                 }
-                NavigateEvent?.Invoke(nameof(TestingStartingPage));
+                NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
             });
             var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
                 .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);

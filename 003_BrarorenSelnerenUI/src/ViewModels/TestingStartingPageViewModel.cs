@@ -153,7 +153,7 @@ namespace Braroren.Selneren.UI.ViewModels
                             return;
                         }
 
-                        _mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), isPopUp: true, showRedPage: true);
+                        _mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), true, true);
                         return;
                     }
                     // With no popup open, losing the connection reloads this page.
@@ -310,14 +310,14 @@ namespace Braroren.Selneren.UI.ViewModels
         /// </summary>
         private bool PassesFirstSecurityCheck()
         {
-            var firstCheckView = (FirstStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new FirstStepCommissioningVerificationViewModel(), isPopUp: true, showRedPage: true);
-            firstCheckView.SetIsCommissioningWithoutConnectionLinkVisible(isVisible: false);
+            var firstCheckView = (FirstStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new FirstStepCommissioningVerificationViewModel(), true, true);
+            firstCheckView.SetIsCommissioningWithoutConnectionLinkVisible(false);
             return IsDeviceConnected = firstCheckView.SecurityCheckPassed();
         }
 
         private bool PassesSecondSecurityCheck()
         {
-            var secondCheckView = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), isPopUp: true, showRedPage: true);
+            var secondCheckView = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
             secondCheckView.SetWarningText(ConstantsProperties.IsCommissioningSelected
                 ? Application.Current.FindResource("ReadyToProtectWarning").ToString()
                 : Application.Current.FindResource("ReadyToProtectWarningTesting").ToString());
@@ -330,14 +330,14 @@ namespace Braroren.Selneren.UI.ViewModels
         /// </summary>
         private bool PassesThirdSecurityCheck()
         {
-            var thirdCheckView = _mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), isPopUp: true, showRedPage: true);
+            var thirdCheckView = _mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
             ((ForthStepCommissioningVerificationViewModel)thirdCheckView).SetWarningText(Application.Current.FindResource("LtdDifferentError").ToString());
             return ((ForthStepCommissioningVerificationViewModel)thirdCheckView).ThirdSecurityCheckPassed();
         }
 
         private bool PassesFourthSecurityCheck()
         {
-            var thirdCheckView = _mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), isPopUp: true, showRedPage: true);
+            var thirdCheckView = _mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
             ((ForthStepCommissioningVerificationViewModel)thirdCheckView).SetWarningText(Application.Current.FindResource("ProfileBSelected").ToString());
             return ((ForthStepCommissioningVerificationViewModel)thirdCheckView).FourthSecurityCheckPassed();
         }
@@ -443,7 +443,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// </summary>
         public void GenerateReport()
         {
-            var vm = (InformationsForReportPopupViewModel)_mainWindowViewModel.ChangePopUp(new InformationsForReportPopupViewModel(_dataService), isPopUp: true, showRedPage: true);
+            var vm = (InformationsForReportPopupViewModel)_mainWindowViewModel.ChangePopUp(new InformationsForReportPopupViewModel(_dataService), true, true);
             vm.Awake();
             vm.SetGenerateReportAction(GeneratePdfReport);
 
@@ -644,7 +644,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ShowGenerateReportView(object obj)
         {
-            var vm = (SelectTestForReportViewModel)_mainWindowViewModel.ChangePopUp(new SelectTestForReportViewModel(), isPopUp: true, showRedPage: true);
+            var vm = (SelectTestForReportViewModel)_mainWindowViewModel.ChangePopUp(new SelectTestForReportViewModel(), true, true);
             vm.Awake();
             vm.SetGenerateReportAction(GenerateReport);
 
@@ -655,7 +655,7 @@ namespace Braroren.Selneren.UI.ViewModels
         }
         private void GeneratePdfReport()
         {
-            _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), isPopUp: true, showRedPage: true);
+            _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
             if (!_mainWindowViewModel.PopUpVisibility)
             {
                 _mainWindowViewModel.ChangePopUpVisibility(null);
@@ -724,7 +724,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 }
                 return;
             }
-            var advertisePopup = (AdvertiseBeforeTestViewModel)_mainWindowViewModel.ChangePopUp(new AdvertiseBeforeTestViewModel(), isPopUp: true, showRedPage: true);
+            var advertisePopup = (AdvertiseBeforeTestViewModel)_mainWindowViewModel.ChangePopUp(new AdvertiseBeforeTestViewModel(), true, true);
             advertisePopup.SetGoNextAction(GoNextClicked);
 
             if (!_mainWindowViewModel.PopUpVisibility)
@@ -806,8 +806,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     // No connection: the first check is shown with the
                     // commissioning-without-connection link hidden.
-                    var firstCheckView = (FirstStepCommissioningVerificationViewModel)_mainWindowViewModel?.ChangePopUp(new FirstStepCommissioningVerificationViewModel(), isPopUp: true, showRedPage: true);
-                    if (firstCheckView != null) firstCheckView.SetIsCommissioningWithoutConnectionLinkVisible(isVisible: false);
+                    var firstCheckView = (FirstStepCommissioningVerificationViewModel)_mainWindowViewModel?.ChangePopUp(new FirstStepCommissioningVerificationViewModel(), true, true);
+                    if (firstCheckView != null) firstCheckView.SetIsCommissioningWithoutConnectionLinkVisible(false);
                     _mainWindowViewModel?.ChangePopUpVisibility(true);
                 }
             }

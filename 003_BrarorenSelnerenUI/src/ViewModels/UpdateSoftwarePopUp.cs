@@ -7,7 +7,6 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Implementations.Updater;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Logger;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
 using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;

@@ -4,7 +4,6 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.Interfaces;
-using Braroren.Selneren.Common.Objects.Enums;
 using Braroren.Selneren.UI.Helpers;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;

@@ -5,9 +5,7 @@ using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
-using Braroren.Selneren.Common.Configurations;
 using Braroren.Selneren.Common.Dependency;
-using Braroren.Selneren.Common.Utils.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Braroren.Selneren.UI.ViewModels

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Braroren.Selneren.Common.Utils;
 using System.Windows.Threading;
 
 namespace Braroren.Selneren.UI.Views

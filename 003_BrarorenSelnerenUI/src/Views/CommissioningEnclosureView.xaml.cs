@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Braroren.Selneren.Common.Utils;
 
 namespace Braroren.Selneren.UI.Views
 {

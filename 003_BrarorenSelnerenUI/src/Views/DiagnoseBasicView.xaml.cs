@@ -12,11 +12,7 @@ using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.UI.DTOs;
 using Braroren.Selneren.UI.Helpers;
-using Braroren.Selneren.UI.Mock;
-using Braroren.Selneren.UI.Resources.Langs;
-using Braroren.Selneren.UI.ViewModels.Interfaces;
 using Microsoft.Win32;
-using Language = Braroren.Selneren.UI.Enums.Language;
 
 namespace Braroren.Selneren.UI.Views
 {

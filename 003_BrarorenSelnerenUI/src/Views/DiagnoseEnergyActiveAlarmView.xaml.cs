@@ -9,9 +9,6 @@ using Braroren.Selneren.Bll;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.UI.DTOs;
-using Braroren.Selneren.UI.DTOs.General;
-using Braroren.Selneren.UI.Mock;
-using Braroren.Selneren.UI.Resources.Langs;
 using Braroren.Selneren.UI.Helpers;
 
 namespace Braroren.Selneren.UI.Views

@@ -106,7 +106,7 @@ namespace Braroren.Selneren.UI.Views
                     // Uses the regional list separator (for example ";" in French cultures) so
                     // spreadsheet programs split the columns. Falls back to "," when no culture is
                     // set.
-                    string separator = Constants.ConstantsProperties.SystemsCulture?.TextInfo.ListSeparator ?? ",";
+                    string separator = Common.Constants.ConstantsProperties.SystemsCulture?.TextInfo.ListSeparator ?? ",";
                     string typeHeader = Application.Current.FindResource("Type").ToString();
                     string descriptionHeader = Application.Current.FindResource("Description").ToString();
                     string dataHeader = Application.Current.FindResource("Data").ToString();

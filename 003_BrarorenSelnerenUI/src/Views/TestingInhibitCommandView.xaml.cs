@@ -1,4 +1,3 @@
-using Braroren.Selneren.UI.Control;
 using Braroren.Selneren.UI.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

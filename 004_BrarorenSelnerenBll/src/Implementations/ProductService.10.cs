@@ -17,6 +17,22 @@ namespace Braroren.Selneren.Bll.Implementations
     public partial class ProductService : IProductService
     {
         /// <summary>
+        /// Ir1 knob (coarse long-time setting): knob position to the factor of In.
+        /// </summary>
+        private static readonly Dictionary<string, string> Ir1Values = new Dictionary<string, string>
+        {
+            { "0", "0.4" }, { "1", "0.5" }, { "2", "0.6" }, { "3", "0.7" }, { "4", "0.8" }, { "5", "0.9" }, { "6", "1" }
+        };
+
+        /// <summary>
+        /// Ir2 knob (fine long-time setting): knob position to the factor applied on top of Ir1.
+        /// </summary>
+        private static readonly Dictionary<string, string> Ir2Values = new Dictionary<string, string>
+        {
+            { "0", "0.9" }, { "1", "0.92" }, { "2", "0.94" }, { "3", "0.96" }, { "4", "0.98" }, { "5", "1" }
+        };
+
+        /// <summary>
         /// Read the oac signal sources
         /// </summary>
         public void ReadOACsignalSource()

@@ -4,16 +4,11 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using NLog;
-using Braroren.Selneren.Bll.Converters;
 using Braroren.Selneren.Bll.Interfaces;
-using Braroren.Selneren.Common.Comparer;
-using Braroren.Selneren.Common.Comparer.Interfaces;
 using Braroren.Selneren.Common.Constants;
-using Braroren.Selneren.Common.Converters.ToDto;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.Exceptions;
 using Braroren.Selneren.Product;
 
 namespace Braroren.Selneren.Bll.Implementations

@@ -5,10 +5,7 @@ using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Alarms;
 using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.DTOs.ProtectionCurves;
-using Braroren.Selneren.Common.Enums;
 using Braroren.Selneren.Common.Helpers;
-using Braroren.Selneren.Common.Ranges;
 using Newtonsoft.Json;
 using NLog;
 using System;
@@ -655,6 +652,60 @@ namespace Braroren.Selneren.Bll.Implementations
             ConstantsProperties.GetProduct().InhibitStatus = response.TryGetValue(propertyString, out object result) && string.Compare(result.ToString(), "True", true, CultureInfo.CurrentCulture) == 0 ? true : false;
 
             return ConstantsProperties.GetProduct().InhibitStatus;
+        }
+
+        /// <summary>
+        /// The inhibit acts through the digital input, so it is authorized only while the digital
+        /// input is assigned to Inhibit. The assignment read is stored on the product.
+        /// </summary>
+        public bool IsInhibitAuthorized()
+        {
+            string propertyString = "Digital Input";
+
+            var response = _deviceManager.GetData(new List<string> { propertyString });
+
+            ConstantsProperties.GetProduct().DigitalInput = response.TryGetValue(propertyString, out object result)
+                ? ConvertDigitalInput.GetDigitalInputTypeFromString(result?.ToString())
+                : DigitalInputEnum.Invalid;
+
+            return ConstantsProperties.GetProduct().DigitalInput == DigitalInputEnum.Inhibit;
+        }
+
+        public bool IsUVInhibitable() => ReadInhibitable("UV Inhibitable", value => ConstantsProperties.GetProduct().UVInhibitable = value);
+
+        public bool IsOVInhibitable() => ReadInhibitable("OV Inhibitable", value => ConstantsProperties.GetProduct().OVInhibitable = value);
+
+        public bool IsUFInhibitable() => ReadInhibitable("UF Inhibitable", value => ConstantsProperties.GetProduct().UFInhibitable = value);
+
+        public bool IsOFInhibitable() => ReadInhibitable("OF Inhibitable", value => ConstantsProperties.GetProduct().OFInhibitable = value);
+
+        public bool IsINBAInhibitable() => ReadInhibitable("INBA Inhibitable", value => ConstantsProperties.GetProduct().INBAInhibitable = value);
+
+        public bool IsUNBAInhibitable() => ReadInhibitable("UNBA Inhibitable", value => ConstantsProperties.GetProduct().UNBAInhibitable = value);
+
+        public bool IsRpInhibitable() => ReadInhibitable("Rp Inhibitable", value => ConstantsProperties.GetProduct().RpInhibitable = value);
+
+        /// <summary>
+        /// Reads one Inhibitable flag: a missing property counts as false, like IsInhibitEnable.
+        /// The product gets the display value (Enable or Disable) through store.
+        /// </summary>
+        private bool ReadInhibitable(string propertyString, Action<string> store)
+        {
+            var response = _deviceManager.GetData(new List<string> { propertyString });
+
+            var isInhibitable = response.TryGetValue(propertyString, out object result) && string.Compare(result?.ToString(), "True", true, CultureInfo.CurrentCulture) == 0;
+            store(isInhibitable ? ConstantDisplayEnable : ConstantDisplayDisable);
+
+            return isInhibitable;
+        }
+
+        /// <summary>
+        /// Reads the identification and then all the protection settings of the device.
+        /// </summary>
+        public void ReadAllData()
+        {
+            ReadAllIdentificationInformations();
+            ReadAllDeviceSettingsValues();
         }
         #endregion
     }

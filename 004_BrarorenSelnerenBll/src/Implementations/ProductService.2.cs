@@ -7,7 +7,6 @@ using Braroren.Selneren.Common.DTOs;
 using NLog;
 using System.Windows;
 using Braroren.Selneren.Common.DTOs.Data;
-using Braroren.Selneren.Common.Extensions;
 using System.Globalization;
 
 namespace Braroren.Selneren.Bll.Implementations

@@ -6,7 +6,6 @@ using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Converters;
-using Braroren.Selneren.Common.Response;
 using Braroren.Selneren.Product;
 using NLog;
 

@@ -7,6 +7,7 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.DTOs.Converters;
@@ -19,6 +20,23 @@ namespace Braroren.Selneren.Bll.Implementations
     /// </summary>
     public partial class ProductService : IProductService
     {
+        /// <summary>
+        /// Ir1 knob of MCCBs: for each nominal rating In (A), the Ir1 current in amperes at each
+        /// knob position (0.4, 0.5 ... 1 times In).
+        /// </summary>
+        private static readonly Dictionary<string, List<string>> Ir1ValuesMCCB =
+            new[] { 16, 25, 32, 40, 50, 63, 80, 100, 125, 160, 200, 250, 320, 400, 500, 630 }.ToDictionary(
+                rating => rating.ToString(CultureInfo.InvariantCulture),
+                rating => new[] { 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 }.Select(factor => (rating * factor).ToString(CultureInfo.InvariantCulture)).ToList());
+
+        /// <summary>
+        /// Ir2 knob of MCCBs (fine setting): knob position to the factor applied on top of Ir1.
+        /// </summary>
+        private static readonly Dictionary<string, string> Ir2ValuesMCCB = new Dictionary<string, string>
+        {
+            { "0", "0.9" }, { "1", "0.92" }, { "2", "0.94" }, { "3", "0.96" }, { "4", "0.98" }, { "5", "1" }
+        };
+
         public void ReadAdvancedSettingsValuesForEnergy()
         {
             var readDataNames = new List<string>

@@ -3,7 +3,7 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.Utils;
+using static Braroren.Selneren.Common.Utils;
 using NLog;
 using System;
 using System.Collections.Generic;

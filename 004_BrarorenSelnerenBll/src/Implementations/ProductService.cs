@@ -5,12 +5,9 @@ using System.Linq;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs.Data;
-using Braroren.Selneren.Common.DTOs.Device;
 using Braroren.Selneren.Common.DTOs.Enums;
-using Braroren.Selneren.Common.DTOs.EQP;
 using Braroren.Selneren.Common.Helpers;
 using Braroren.Selneren.Product;
-using Braroren.Selneren.Product.Exceptions;
 using NLog;
 
 namespace Braroren.Selneren.Bll.Implementations

@@ -78,6 +78,10 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Maintenanceprealarm = 190,
 		Tripalarm = 191,
 		Lowbatteryalarm = 192,
+		/// <summary>
+		/// Of the names below, those read from the active alarm bit field carry their bit, so
+		/// several share a value with a name above (LOW_BATTERY and Lowbatteryalarm are 192).
+		/// </summary>
 		Ulpg = 193,
 		Ae = 194,
 		Uo = 195,

@@ -59,6 +59,10 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Overloadalarm = 26,
 		Nosourceselected = 49,
 		Generalhighalarm = 28,
+		/// <summary>
+		/// The names below carry the bit index of the group alarm and output-contact source
+		/// fields, so several share a value with a name above.
+		/// </summary>
 		Alarm16 = 16,
 		Alarm15 = 15,
 		Alarm14 = 14,

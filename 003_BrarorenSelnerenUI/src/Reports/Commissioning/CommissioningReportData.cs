@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Braroren.Selneren.Bll.Extensions;
-using Braroren.Selneren.Bll.Helpers;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs.Data;
-using Braroren.Selneren.UI.Converters.Reports;
 using Braroren.Selneren.UI.Helpers;
 
 namespace Braroren.Selneren.UI.Reports.Commissioning

@@ -2,7 +2,6 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
-using Braroren.Selneren.UI.ViewModels.Components.Warnings;
 using Microsoft.Extensions.DependencyInjection;
 using NLog;
 using System.Windows;

@@ -1,19 +1,6 @@
 using Braroren.Selneren.Common;
-using Braroren.Selneren.Common.Models.Maintenance;
-using Braroren.Selneren.UI.BLL;
-using Braroren.Selneren.UI.Configuration.Interface;
-using Braroren.Selneren.UI.Events;
-using Braroren.Selneren.UI.Events.Profibus;
-using Braroren.Selneren.UI.Events.UI;
-using Braroren.Selneren.UI.Profibus;
-using Braroren.Selneren.UI.Resources;
-using Braroren.Selneren.UI.Resources.Localization;
-using Braroren.Selneren.UI.ViewModels.Dashboard;
-using Braroren.Selneren.UI.ViewModels.Helpers;
-using Braroren.Selneren.UI.ViewModels.UserCustomControl;
 using NLog;
 using System.Windows;
-using static Braroren.Selneren.UI.ViewModels.UserCustomControl.TitleAndValueAndInfoAndIconViewModel;
 
 namespace Braroren.Selneren.UI.ViewModels.Maintenance
 {

@@ -16,12 +16,11 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.UI.Converters;
 using Braroren.Selneren.UI.DTOs;
 using Braroren.Selneren.UI.Helpers;
-using Braroren.Selneren.UI.UserControls;
-using Braroren.Selneren.UI.Views.BreakerConfigurator;
 using Braroren.Selneren.UI.Views.Maintenance;
 
 using NLog;
 
+using App = System.Windows.Application;
 using PrealarmSettings = Braroren.Selneren.UI.ViewModels.Components.Maintenance.PrealarmSettings;
 
 namespace Braroren.Selneren.UI.ViewModels.Maintenance
@@ -991,7 +990,7 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
             // 9950 + 100 is ignored instead of becoming 10000.
             if (converted && step <= selectedItem.Maximum)
             {
-                selectedItem.ActualValue = Utils.ConvertToFractionalDigitValue(step);
+                selectedItem.ActualValue = Utils.ConvertToFractionalDigitValue(step, 0);
             }
         }
 
@@ -1010,7 +1009,7 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
             // at 150.
             if (converted && step >= selectedItem.Minimun)
             {
-                selectedItem.ActualValue = Utils.ConvertToFractionalDigitValue(step);
+                selectedItem.ActualValue = Utils.ConvertToFractionalDigitValue(step, 0);
             }
         }
     }

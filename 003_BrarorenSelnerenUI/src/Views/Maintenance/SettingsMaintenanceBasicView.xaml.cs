@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Braroren.Selneren.Common.Models;
 using Braroren.Selneren.UI.Controls;
 
 namespace Braroren.Selneren.UI.Views.Maintenance

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Helpers;
-using Braroren.Selneren.Common.Models;
 using Braroren.Selneren.UI.Controls;
 
 namespace Braroren.Selneren.UI.Views.Maintenance

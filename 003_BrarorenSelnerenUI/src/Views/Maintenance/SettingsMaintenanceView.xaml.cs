@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Braroren.Selneren.Common.Models;
 using Braroren.Selneren.UI.Controls;
-using Braroren.Selneren.UI.DataTypes;
-using Braroren.Selneren.UI.DataTypes.IEDInformationTable;
 using Braroren.Selneren.UI.ViewModels;
 
 namespace Braroren.Selneren.UI.Views.Maintenance

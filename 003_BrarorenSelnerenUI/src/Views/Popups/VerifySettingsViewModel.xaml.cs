@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Braroren.Selneren.Common.Models;
 using Braroren.Selneren.UI.Controls;
 using Braroren.Selneren.UI.ViewModels;
 

@@ -1,4 +1,3 @@
-using Braroren.Selneren.UI.Support;
 using NLog;
 using System.Timers;
 using System.Windows;

@@ -69,9 +69,6 @@ namespace Braroren.Selneren.UI.Interfaces.Providers.ProfileInfo
         public int updated_at { get; set; }
         public string email { get; set; }
         public bool email_verified { get; set; }
-        /// <summary>
-        /// Address has no definition in this namespace, so it resolves to a type from another one.
-        /// </summary>
         public Address address { get; set; }
         public ProfessionalAddress professional_address { get; set; }
         public string phone_number { get; set; }

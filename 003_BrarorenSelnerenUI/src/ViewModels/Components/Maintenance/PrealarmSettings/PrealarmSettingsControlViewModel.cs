@@ -130,7 +130,7 @@ namespace Braroren.Selneren.UI.ViewModels.Components.Maintenance.PrealarmSetting
 
 			Trigger2.InitialValue = product.MaintenanceOperationCycleThreshold;
 
-			Trigger3.InitialValue = product.MaintenanceTripEnable ? MaintenanceTripEnum.ShortCircuitTripping : MaintenanceTripEnum.Disabled;
+			Trigger3.InitialValue = product.MaintenanceTripEnable ? MaintenanceTripEnum.ShortCircuitTripping : MaintenanceTripEnum.Disable;
 		}
 
 		public override void Awake()

@@ -5,7 +5,6 @@ using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.Interfaces.Providers;
-using Braroren.Selneren.UI.ViewModels.Generic;
 
 namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.DigitalInput
 {

@@ -9,7 +9,6 @@ using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.Interfaces.Providers;
-using Braroren.Selneren.UI.ViewModels.Generic;
 using NLog;
 
 namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Measurements
