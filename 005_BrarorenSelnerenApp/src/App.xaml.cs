@@ -135,7 +135,7 @@ namespace Braroren.Selneren.App
             #region Dependency Injection
 
             // Registered as a ready-made instance, so every consumer shares these flag values.
-            IDeveloperHelper developerHelper = new DeveloperHelper(showDeveloperTab: false, showProductionAndLifeTimeInNumberOpen: true);
+            IDeveloperHelper developerHelper = new DeveloperHelper(false, true);
 
             // Adding Windows and/or user control
             DependencyInjection.ServiceCollection()
