@@ -103,13 +103,10 @@ namespace WkHtmlToPdfDotNet
             var pdf = new Document(settings.GlobalSettings.Orientation == Orientation.Landscape ? PageSize.A4.Rotate() : PageSize.A4, 36, 36, 72, 72);
             var writer = PdfWriter.GetInstance(pdf, output);
             pdf.AddTitle(settings.GlobalSettings.DocumentTitle ?? string.Empty);
+            pdf.Open();
             foreach (var objectSettings in settings.Objects)
             {
                 writer.PageEvent = new HeaderFooter(objectSettings);
-                if (!pdf.IsOpen())
-                {
-                    pdf.Open();
-                }
                 foreach (var element in Parse(objectSettings.HtmlContent))
                 {
                     pdf.Add(element);

@@ -479,7 +479,7 @@ namespace Braroren.Selneren.Bll.Implementations
                     }
                 }
             }
-            catch (InvalidOperationException e)
+            catch (Exception e) when (e is InvalidOperationException || e is WebException)
             {
                 LogManager.GetCurrentClassLogger().Error(e);
                 isSuccessfull = false;

@@ -160,9 +160,9 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		OvercurrentFaultAtEnableESTAffett = 190,
 		OCRControl = 191,
 		PREWARNING = 192,
-		LOW_BATTERY = 192,
-		PRETRIP_TRIP_IMMINENT = 180,
-		MAINTENANCE_IMMINENT = 190,
-		TRIP_IMMINENT = 191
+		LOW_BATTERY = Lowbatteryalarm,
+		PRETRIP_TRIP_IMMINENT = Pretripalarm1,
+		MAINTENANCE_IMMINENT = Maintenanceprealarm,
+		TRIP_IMMINENT = Tripalarm
 	}
 }

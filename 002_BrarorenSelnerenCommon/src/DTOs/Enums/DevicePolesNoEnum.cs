@@ -9,17 +9,17 @@ namespace Braroren.Selneren.Common.DTOs.Enums
         ZEROPOLE = 0,
         ThreePoles = 3,
         FourPoles = 4,
-        Four = 4,
-        P1 = 0,
-        NotInitialized = 0,
-        None = 0,
-        Three = 3,
+        Four = FourPoles,
+        P1 = Unknown,
+        NotInitialized = Unknown,
+        None = Unknown,
+        Three = ThreePoles,
         FourThree = 5,
-        N = 0,
+        N = Unknown,
         P2P4_4P = 6,
-        P3 = 3,
-        _4 = 4,
-        none = 0,
-        Poles4 = 4
+        P3 = ThreePoles,
+        _4 = FourPoles,
+        none = Unknown,
+        Poles4 = FourPoles
     }
 }

@@ -10,11 +10,11 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Tariff,
 		Inhibit,
 		DualSettings,
-		NoDigitalInput = -1,
+		NoDigitalInput = Invalid,
 		I4_I10_IP67 = 4,
-		None = -1,
-		DualSetting = 3,
-		Inhibition = 2,
+		None = Invalid,
+		DualSetting = DualSettings,
+		Inhibition = Inhibit,
 		GroundFaultReset = 5
 	}
 }

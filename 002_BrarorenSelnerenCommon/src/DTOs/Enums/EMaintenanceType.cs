@@ -9,8 +9,8 @@ namespace Braroren.Selneren.Common.DTOs.Enums
         kNoMaintenance = 0,
         kPreventive = 1,
         kCorrective = 2,
-        Preventive = 1,
-        Corrective = 2,
+        Preventive = kPreventive,
+        Corrective = kCorrective,
         Other = 3
     }
 }

@@ -10,10 +10,14 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Advanced,
 		Other = 4,
 		Commands,
-		AlarmsGeneral = 6,
-		AlarmsClient = 7,
-		AlarmsPowerIn = 8,
-		AlarmsHeating = 9,
-		AlarmsHeatingManitu = 10
+		/// <summary>
+		/// Section names of the product service: trips, custom alarms, advanced alarms, breaker
+		/// operations and the rest.
+		/// </summary>
+		AlarmsGeneral = Trip,
+		AlarmsClient = Custom,
+		AlarmsPowerIn = Advanced,
+		AlarmsHeating = Commands,
+		AlarmsHeatingManitu = Other
 	}
 }

@@ -10,10 +10,10 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		DO3,
 		DO4,
 		DO5,
-		Oac1 = 0,
-		Oac2 = 1,
-		Oac3 = 2,
-		Oac4 = 3,
-		Oac5 = 4
+		Oac1 = DO1,
+		Oac2 = DO2,
+		Oac3 = DO3,
+		Oac4 = DO4,
+		Oac5 = DO5
 	}
 }

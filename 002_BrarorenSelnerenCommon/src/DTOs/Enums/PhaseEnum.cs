@@ -10,9 +10,9 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		L3,
 		N,
 		GF,
-		G = 5,
-		R = 1,
-		S = 2,
-		T = 3
+		G = 6,
+		R = 7,
+		S = 8,
+		T = 9
 	}
 }

@@ -7,7 +7,7 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		/// </summary>
 		ProfileA,
 		ProfileB,
-		Profile_B = 1,
-		Profile_A = 0
+		Profile_B = ProfileB,
+		Profile_A = ProfileA
 	}
 }
