@@ -118,7 +118,10 @@ namespace ExpertPdf.HtmlToPdf
 
         private static void ShowText(PdfContentByte canvas, int alignment, float x, string text, string fontName, float size, Color color)
         {
-            var font = FontFactory.GetFont(fontName ?? "Arial", BaseFont.IDENTITY_H, BaseFont.EMBEDDED, size > 0 ? size : 8, Font.NORMAL, new BaseColor(color.R, color.G, color.B));
+            var fontColor = new BaseColor(color.R, color.G, color.B);
+            var font = fontName == null
+                ? new Font(Font.HELVETICA, size > 0 ? size : 8, Font.NORMAL, fontColor)
+                : FontFactory.GetFont(fontName, BaseFont.IDENTITY_H, BaseFont.EMBEDDED, size > 0 ? size : 8, Font.NORMAL, fontColor);
             ColumnText.ShowTextAligned(canvas, alignment, new Phrase(text ?? string.Empty, font), x, 24, 0);
         }
     }
