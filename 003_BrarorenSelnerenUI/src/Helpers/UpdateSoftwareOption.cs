@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Braroren.Selneren.Common.Constants;
 using Microsoft.Extensions.Configuration;
@@ -40,7 +41,7 @@ namespace Braroren.Selneren.UI.Helpers
             {
                 // If the stored time is missing or cannot be parsed, the choice never lapses and
                 // stays set.
-                if (DateTime.TryParse(configuration.GetSection(UpdateOption)[DontShowMeAgainUtcDateTimeSection], out var dontShowMeAgainUtcDateTime))
+                if (DateTime.TryParse(configuration.GetSection(UpdateOption)[DontShowMeAgainUtcDateTimeSection], CultureInfo.InvariantCulture, DateTimeStyles.None, out var dontShowMeAgainUtcDateTime))
                 {
                     // The saved text has no time zone. It is marked as UTC so that it compares
                     // correctly with UtcNow.
@@ -73,9 +74,9 @@ namespace Braroren.Selneren.UI.Helpers
             dynamic jsonObj = JsonConvert.DeserializeObject(json);
 
             jsonObj[UpdateOption][DontShowMeAgainSection] = updateOption.ToString();
-            // The time is written with the current culture's default format and read back with
-            // DateTime.TryParse under the same culture.
-            jsonObj[UpdateOption][DontShowMeAgainUtcDateTimeSection] = updateOption ? DateTime.UtcNow.ToString() : string.Empty;
+            // The time is written and read back in the invariant culture: it is written after the
+            // UI language has set the thread culture and read at start-up under the system culture.
+            jsonObj[UpdateOption][DontShowMeAgainUtcDateTimeSection] = updateOption ? DateTime.UtcNow.ToString(CultureInfo.InvariantCulture) : string.Empty;
 
             string output = JsonConvert.SerializeObject(jsonObj, Formatting.Indented);
             File.WriteAllText(ConstantsProperties.AppSettingsLocalApplicationDataFolderFile, output);

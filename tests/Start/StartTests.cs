@@ -1,0 +1,182 @@
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Braroren.Selneren.Bll;
+using Braroren.Selneren.Bll.Implementations;
+using Braroren.Selneren.Bll.Implementations.Updater;
+using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.UI.Helpers;
+using Microsoft.Extensions.Configuration;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Braroren.Selneren.Tests.Start
+{
+    /// <summary>
+    /// The start-up rules that run without WPF, on the settings file as App sets it up: the
+    /// shipped ApplicationSettings.json copied into LocalApplicationData. On Linux that folder is
+    /// $XDG_DATA_HOME, pointed here at a temporary folder; on Windows the user's own file is put
+    /// back afterwards.
+    /// </summary>
+    public sealed class StartTests : IDisposable
+    {
+        private readonly string _dataHome = Directory.CreateTempSubdirectory().FullName;
+        private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly CultureInfo _previousCulture = CultureInfo.CurrentCulture;
+        private readonly ApplicationVersion _previousVersion = ConstantsProperties.SoftwareVersion;
+        private readonly string _previousSettings;
+
+        public StartTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
+            _previousSettings = File.Exists(SettingsFile) ? File.ReadAllText(SettingsFile) : null;
+            Directory.CreateDirectory(ConstantsProperties.RessourcesLocalApplicationDataFolder);
+            File.Copy(Path.Join(AppContext.BaseDirectory, "ApplicationSettings.json"), SettingsFile, true);
+        }
+
+        public void Dispose()
+        {
+            if (_previousSettings != null)
+            {
+                File.WriteAllText(SettingsFile, _previousSettings);
+            }
+            else
+            {
+                File.Delete(SettingsFile);
+            }
+            File.Delete(DataService.UpdateFile);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+            Directory.Delete(_dataHome, true);
+            CultureInfo.CurrentCulture = _previousCulture;
+            ConstantsProperties.SoftwareVersion = _previousVersion;
+        }
+
+        private static string SettingsFile => ConstantsProperties.AppSettingsLocalApplicationDataFolderFile;
+
+        /// <summary>
+        /// Read the way App reads the settings at start-up.
+        /// </summary>
+        private static IConfiguration Settings() => new ConfigurationBuilder().AddJsonFile(SettingsFile).Build();
+
+        [Fact]
+        public void UpdateOption_SavedChoiceIsReadBackAtTheNextStart_AndAnUnsetChoiceShowsTheReminder()
+        {
+            Assert.False(UpdateSoftwareOption.GetUpdateSoftwareOption(Settings()));
+
+            UpdateSoftwareOption.SetUpdateSoftwareOption(true);
+
+            Assert.True(ConstantsProperties.UserSoftwareUpdateOption);
+            Assert.True(UpdateSoftwareOption.GetUpdateSoftwareOption(Settings()));
+            Assert.NotEmpty(Settings()["UpdateOption:dontShowMeAgainUtcDateTime"]);
+
+            UpdateSoftwareOption.SetUpdateSoftwareOption(false);
+
+            Assert.False(UpdateSoftwareOption.GetUpdateSoftwareOption(Settings()));
+            Assert.Equal(("False", ""), (Settings()["UpdateOption:dontShowMeAgain"], Settings()["UpdateOption:dontShowMeAgainUtcDateTime"]));
+        }
+
+        [Fact]
+        public void UpdateOption_DontShowMeAgainHoldsForSixMonths_ThenLapsesAndIsCleared_WhateverTheCulture()
+        {
+            UpdateSoftwareOption.SetUpdateSoftwareOption(true);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+
+            SetChoiceTime(DateTime.UtcNow.AddMonths(-6).AddMinutes(5));
+            Assert.True(UpdateSoftwareOption.GetUpdateSoftwareOption(Settings()));
+
+            SetChoiceTime(DateTime.UtcNow.AddMonths(-6).AddMinutes(-5));
+            Assert.False(UpdateSoftwareOption.GetUpdateSoftwareOption(Settings()));
+            Assert.Equal(("False", ""), (Settings()["UpdateOption:dontShowMeAgain"], Settings()["UpdateOption:dontShowMeAgainUtcDateTime"]));
+        }
+
+        /// <summary>
+        /// DataService keeps the user data DPAPI-protected in the settings file, which only Windows
+        /// provides: elsewhere the write fails, nothing is remembered and every start signs in.
+        /// </summary>
+        [Theory]
+        [InlineData(1, true, true)]
+        [InlineData(29, true, true)]
+        [InlineData(1, false, false)]
+        [InlineData(31, true, false)]
+        public void RememberedUserData_IsUsedOnlyWhenCompleteAndAtMostThirtyDaysOld(int daysOld, bool complete, bool used)
+        {
+            var dataService = new DataService();
+            var user = new BrarorenUserData
+            {
+                FamilyName = "Lind", GivenName = "Ada", Email = complete ? "ada@example.org" : null, MyBrarorenDataTypeOfUser = "installer",
+                UpdatedAt = DateTimeOffset.UtcNow.AddDays(-daysOld).ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture),
+            };
+
+            Assert.Equal(used, user.isValid() && !user.isTimeout());
+            Assert.Equal(OperatingSystem.IsWindows(), dataService.WriteBrarorenUserDataToFile(user));
+            var remembered = new BrarorenUserData();
+            Assert.Equal(used && OperatingSystem.IsWindows(), dataService.ReadBrarorenUserDataFromFile(remembered));
+        }
+
+        /// <summary>
+        /// The update file is served from this test through a loopback proxy, so the request for
+        /// the update server's address never leaves the machine. No file (404) means no update.
+        /// </summary>
+        [Theory]
+        [InlineData("1.2.4", true)]
+        [InlineData("1.10.0", true)]
+        [InlineData("2.0.0", true)]
+        [InlineData("1.2.3", false)]
+        [InlineData("1.1.9", false)]
+        [InlineData(null, false)]
+        public void SoftwareUpdate_IsOfferedOnlyWhenTheUpdateFileHasAHigherVersion(string serverVersion, bool offered)
+        {
+            ConstantsProperties.SoftwareVersion = new ApplicationVersion { Version = "1.2.3", Date = "01.02.2026" };
+            var updateFile = serverVersion == null ? null
+                : $"<UpdateFileContent><Version>{serverVersion}</Version><Title>New</Title><Message>New version</Message></UpdateFileContent>";
+
+            var (update, request) = ServeThroughLoopbackProxy(updateFile, () => new DataService().SoftwareUpdateProcess());
+
+            Assert.StartsWith("GET http://updates.example/PowerSetup/UpdateFileHPS.xml ", request);
+            Assert.Equal(offered ? serverVersion : null, update?.Version);
+        }
+
+        private static void SetChoiceTime(DateTime utcTime)
+        {
+            var json = JObject.Parse(File.ReadAllText(SettingsFile));
+            json["UpdateOption"]["dontShowMeAgainUtcDateTime"] = utcTime.ToString(CultureInfo.InvariantCulture);
+            File.WriteAllText(SettingsFile, json.ToString());
+        }
+
+#pragma warning disable SYSLIB0014 // DataService downloads with WebClient, which takes WebRequest's default proxy.
+        private static (UpdateFileSerializable, string) ServeThroughLoopbackProxy(string body, Func<UpdateFileSerializable> download)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var served = Task.Run(async () =>
+            {
+                using var client = await listener.AcceptTcpClientAsync();
+                using var stream = client.GetStream();
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                var requestLine = await reader.ReadLineAsync();
+                while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+                {
+                }
+                var content = Encoding.UTF8.GetBytes(body ?? "");
+                var head = $"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\nContent-Length: {content.Length}\r\nConnection: close\r\n\r\n";
+                await stream.WriteAsync(Encoding.ASCII.GetBytes(head).Concat(content).ToArray());
+                return requestLine;
+            });
+            var previousProxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
+            try
+            {
+                var update = download();
+                return (update, served.Wait(5000) ? served.Result : null);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = previousProxy;
+                listener.Stop();
+            }
+        }
+#pragma warning restore SYSLIB0014
+    }
+}
