@@ -7,22 +7,21 @@ namespace Braroren.Selneren.Tests
     /// <summary>
     /// Drives DeviceManager as the program creates it: ComApi finds the FTDI stand-in's cable,
     /// whose far end is the simulated device, and the library loads the dictionary and refinement
-    /// the tests write into Resources.
+    /// shipped in Resources.
     /// </summary>
     public sealed class DeviceManagerTests : IDisposable
     {
         private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new(TestDictionary.Registers, TestDictionary.Frames);
+        private readonly DeviceSimulator _device = new();
         private readonly DeviceManager _manager = new();
 
         public DeviceManagerTests()
         {
-            TestDictionary.WriteResources();
-            _device.Set(1, 2);
-            _device.SetText(2, "MC1234");
-            _device.Set(3, 250);
-            _device.Set(4, 1125);
-            _device.Set(6, 42, index: 3);
+            _device.Set("Trip unit type", 7);
+            _device.SetText("Custom Field 1", "MC1234");
+            _device.Set("Ir", 250);
+            _device.Set("Tr", 1125);
+            _device.Set("Setting History Ir", 42, 3);
             Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
         }
 
@@ -36,40 +35,40 @@ namespace Braroren.Selneren.Tests
         [Fact]
         public void GetData_ReadsValuesByNameAndAliasFromTheDevice()
         {
-            var values = _manager.GetData(["Trip unit type", "Serial number", "In", "Ir"]);
+            var values = _manager.GetData(["Trip unit type", "Custom Field 1", "Ir", "Tr"]);
 
             Assert.Equal("LSI", values["Trip unit type"]);
-            Assert.Equal("MC1234", values["Serial number"]);
-            Assert.Equal(250m, values["In"]);
-            Assert.Equal(112.5m, values["Ir"]);
+            Assert.Equal("MC1234", values["Custom Field 1"]);
+            Assert.Equal(250m, values["Ir"]);
+            Assert.Equal(112.5m, values["Tr"]);
         }
 
         [Fact]
         public void GetIndexedData_ReadsTheValueAtTheGivenIndex()
         {
-            var values = _manager.GetIndexedData(["Output contact counter"], [new("Output contact index", 3)]);
+            var values = _manager.GetIndexedData(["Setting History Ir"], [new("History slot index", 3)]);
 
-            Assert.Equal(42m, values["Output contact counter"]);
+            Assert.Equal(42m, values["Setting History Ir"]);
         }
 
         [Fact]
         public void SetData_WritesValuesThatALaterReadReturns()
         {
-            Assert.True(_manager.SetData([new("In", 400), new("Ir", 250.5)]));
+            Assert.True(_manager.SetData([new("Ir", 400), new("Tr", 250.5)]));
 
-            Assert.Equal(400, _device.Get(3));
-            Assert.Equal(2505, _device.Get(4));
-            var values = _manager.GetData(["In", "Ir"]);
-            Assert.Equal(400m, values["In"]);
-            Assert.Equal(250.5m, values["Ir"]);
+            Assert.Equal(400, _device.Get("Ir"));
+            Assert.Equal(2505, _device.Get("Tr"));
+            var values = _manager.GetData(["Ir", "Tr"]);
+            Assert.Equal(400m, values["Ir"]);
+            Assert.Equal(250.5m, values["Tr"]);
         }
 
         [Fact]
         public void SendCommand_SendsTheNamedCommandWithItsParameter()
         {
-            Assert.True(_manager.SendCommand([new("Log section", 2)], "Reset Logs Reset Log Section"));
+            Assert.True(_manager.SendCommand([new("Log section id", 2)], "Reset Logs Reset Log Section"));
 
-            Assert.Equal(2, _device.Get(7));
+            Assert.Equal(2, _device.Get("Log section id"));
         }
 
         [Fact]
@@ -105,12 +104,12 @@ namespace Braroren.Selneren.Tests
         [Fact]
         public void GetData_GivesKoForAFrameTheDeviceAnswersWithAnErrorStatus()
         {
-            _device.Refuse(0x21, 0x01, 2);
+            _device.Refuse(0x07, 0x01, 2);
 
-            var values = _manager.GetData(["Trip unit type", "In"]);
+            var values = _manager.GetData(["Trip unit type", "Ir"]);
 
             Assert.Equal("LSI", values["Trip unit type"]);
-            Assert.Equal("KO", values["In"]);
+            Assert.Equal("KO", values["Ir"]);
         }
 
         [Fact]
@@ -118,7 +117,7 @@ namespace Braroren.Selneren.Tests
         {
             Environment.SetEnvironmentVariable(PortVariable, null);
 
-            Assert.Empty(_manager.GetData(["In"]));
+            Assert.Empty(_manager.GetData(["Ir"]));
         }
     }
 }

@@ -8,8 +8,11 @@ namespace Braroren.Selneren.Tests.Helpers
     /// Link frames are COBS(header, payload, CRC-16 big-endian) then 0x00; each data frame is
     /// acknowledged and answered: connect C0 with C1, echo C2 with C3, data C4 with
     /// [cmd, scmd|0x80, status, data]; disconnect C5 ends the session. Register values live in a
-    /// store keyed by register id and index (the first request register of an indexed read; -1
-    /// otherwise); frames whose answer carries no data store their request values.
+    /// store keyed by register id and index (the request values of an indexed read, joined by "/";
+    /// empty otherwise); frames whose answer carries no data store their request values unindexed
+    /// and, when they carry more than one, also under the first one's value (an index and its
+    /// settings).
+    /// A register nothing has set reads as its dictionary minimum.
     /// </summary>
     public sealed class DeviceSimulator : IDisposable
     {
@@ -17,8 +20,10 @@ namespace Braroren.Selneren.Tests.Helpers
         private readonly TcpListener _listener = new(IPAddress.Loopback, 0);
         private readonly Dictionary<int, Reg> _registers;
         private readonly Frame[] _frames;
-        private readonly Dictionary<(int Reg, long Index), byte[]> _store = new();
+        private readonly Dictionary<(int Reg, string Index), byte[]> _store = new();
         private readonly Dictionary<(int Cmd, int Scmd), byte> _refusals = new();
+        private readonly List<(int Cmd, int Scmd)> _received = new();
+        private readonly List<(int Reg, byte[] Value)> _writes = new();
         private Socket _client;
         private int _frameId;
 
@@ -26,22 +31,46 @@ namespace Braroren.Selneren.Tests.Helpers
         public int Echoes { get; private set; }
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
-        public DeviceSimulator(IEnumerable<Reg> registers, Frame[] frames)
+        public DeviceSimulator()
         {
-            _registers = registers.ToDictionary(r => r.Id);
-            _frames = frames;
+            _registers = TestDictionary.Registers.ToDictionary(r => r.Id);
+            _frames = TestDictionary.Frames;
             _listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
-        public void Set(int reg, long value, long index = -1) => Store(reg, index, BitConverter.GetBytes(value));
+        public void Set(string name, long value, params long[] index) => Store(TestDictionary.Id(name), Key(index), BitConverter.GetBytes(value));
 
-        public void SetText(int reg, string text) => Store(reg, -1, text.Select(c => (byte)c).ToArray());
+        public void SetText(string name, string text, params long[] index) => Store(TestDictionary.Id(name), Key(index), text.Select(c => (byte)c).ToArray());
 
-        public long Get(int reg, long index = -1)
+        public long Get(string name, params long[] index)
         {
             lock (_store)
-                return ToLong(_store[(reg, index)]);
+                return ToLong(_store[(TestDictionary.Id(name), Key(index))]);
+        }
+
+        private static string Key(IEnumerable<long> index) => string.Join("/", index);
+
+        public string GetText(string name)
+        {
+            lock (_store)
+                return new string(_store[(TestDictionary.Id(name), "")].TakeWhile(b => b != 0).Select(b => (char)b).ToArray());
+        }
+
+        /// <summary>
+        /// The raw values written to this register, oldest first.
+        /// </summary>
+        public long[] Writes(string name)
+        {
+            lock (_store) return _writes.Where(w => w.Reg == TestDictionary.Id(name)).Select(w => ToLong(w.Value)).ToArray();
+        }
+
+        /// <summary>
+        /// Whether the device received the frame with this command and subcommand.
+        /// </summary>
+        public bool Received(int cmd, int scmd)
+        {
+            lock (_store) return _received.Contains((cmd, scmd));
         }
 
         private static long ToLong(byte[] bytes) => BitConverter.ToInt64(bytes.Concat(new byte[8]).Take(8).ToArray());
@@ -54,7 +83,7 @@ namespace Braroren.Selneren.Tests.Helpers
             lock (_store) _refusals[(cmd, scmd)] = status;
         }
 
-        private void Store(int reg, long index, byte[] bytes)
+        private void Store(int reg, string index, byte[] bytes)
         {
             lock (_store) _store[(reg, index)] = bytes.Concat(new byte[_registers[reg].Bytes]).Take(_registers[reg].Bytes).ToArray();
         }
@@ -138,6 +167,7 @@ namespace Braroren.Selneren.Tests.Helpers
                 return [.. head, 4];
             lock (_store)
             {
+                _received.Add((frame.Cmd, frame.Scmd));
                 if (_refusals.TryGetValue((frame.Cmd, frame.Scmd), out byte status))
                     return [.. head, status];
                 var values = new Dictionary<int, byte[]>();
@@ -150,14 +180,21 @@ namespace Braroren.Selneren.Tests.Helpers
                 if (frame.Response.Length == 0)
                 {
                     foreach (var value in values)
-                        _store[(value.Key, -1)] = value.Value;
+                    {
+                        _writes.Add((value.Key, value.Value));
+                        _store[(value.Key, "")] = value.Value;
+                        if (values.Count > 1 && value.Key != frame.Request[0])
+                            _store[(value.Key, Key([ToLong(values[frame.Request[0]])]))] = value.Value;
+                    }
                     return [.. head, 0];
                 }
-                long index = frame.Request.Length > 0 ? ToLong(values[frame.Request[0]]) : -1;
+                string index = Key(frame.Request.Select(reg => ToLong(values[reg])));
                 return [.. head, 0, .. frame.Response.SelectMany(reg => values.TryGetValue(reg, out byte[] v) ? v
-                    : _store.TryGetValue((reg, index), out v) ? v : new byte[_registers[reg].Bytes])];
+                    : _store.TryGetValue((reg, index), out v) ? v : Initial(_registers[reg]))];
             }
         }
+
+        private static byte[] Initial(Reg reg) => BitConverter.GetBytes(reg.Length > 0 ? 0 : reg.Min).Concat(new byte[reg.Bytes]).Take(reg.Bytes).ToArray();
 
         private static void Send(Socket client, int header, byte[] payload)
         {

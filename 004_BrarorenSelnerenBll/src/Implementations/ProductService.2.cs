@@ -559,8 +559,8 @@ namespace Braroren.Selneren.Bll.Implementations
                             ? ConstantDisplayOn
                             : ConstantDisplayOff;
                     ConstantsProperties.GetProduct().Rating = dico["Nominal rating - In"].ToString();
-                    ConstantsProperties.GetProduct().LastCommissioning = dico["Custom Field 2"].ToString() ?? "-";
-                    ConstantsProperties.GetProduct().ProductName = dico["Custom Field 1"].ToString() ?? "-";
+                    ConstantsProperties.GetProduct().LastCommissioning = dico["Custom Field 2"].ToString().TrimEnd('\0') ?? "-";
+                    ConstantsProperties.GetProduct().ProductName = dico["Custom Field 1"].ToString().TrimEnd('\0') ?? "-";
                     ConstantsProperties.GetProduct().MaintenanceType =
                         ConvertMaintenanceType.GetEMaintenanceTypeFromString(dico["Maintenance Type"]
                             .ToString());

@@ -264,8 +264,8 @@ namespace Braroren.Selneren.Bll.Implementations
                     ConstantsProperties.GetProduct().Rating = registerData["Nominal rating - In"].ToString();
                     if (ConstantsProperties.GetProduct().DeviceType != "MCCB LSnI")
                     {
-                        ConstantsProperties.GetProduct().CustomField1 = registerData["Custom field 1"].ToString();
-                        ConstantsProperties.GetProduct().LastCommissioning = registerData["Custom Field 2"].ToString();
+                        ConstantsProperties.GetProduct().CustomField1 = registerData["Custom field 1"].ToString().TrimEnd('\0');
+                        ConstantsProperties.GetProduct().LastCommissioning = registerData["Custom Field 2"].ToString().TrimEnd('\0');
                     }
                     // The text is compared to ConstantDisplayOn case-insensitively under the
                     // current culture, so any other text, including an empty string, means false.
