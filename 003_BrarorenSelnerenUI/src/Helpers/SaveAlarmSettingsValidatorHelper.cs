@@ -40,15 +40,19 @@ namespace Helpers
 					switch (editedSetting.SettingTypeEnum)
 					{
 						case "Prealarms":
+						case "Alert":
 							editedSettingValue = ValidateAlarm(editedSetting);
 							break;
 						case "DipAndSwell":
+						case "DipSwell":
 							editedSettingValue = ValidateDipAndSwell(editedSetting);
 							break;
 						case "GroupAlarm":
+						case "GeneralHighAlarmSettings":
 							editedSettingValue = ValidateGroupAlarm(editedSetting);
 							break;
 						case "Hardware":
+						case "General":
 							editedSettingValue = ValidateHardwareMode(editedSetting);
 							break;
 					}
@@ -64,20 +68,26 @@ namespace Helpers
 			{
 				case "PTA1":
 				case "PTA2":
+				case "PreTrip1AlarmSettings":
+				case "PreTrip2AlarmSettings":
 					// No null-conditional here, so a missing PTA1 or PTA2 entry throws
 					// NullReferenceException.
 					editedSettingValue = AlarmSettingList.FirstOrDefault(item => item.Setting.ToString() == editedSetting.SettingEnum).OnOffValueText;
 					break;
 				case "PreTripAlarmPickupThreshold":
 				case "PreTripAlarmPickupTimedelay":
+				case "PreTrip1PickupIrThreshold":
+				case "PreTrip1PickupTrThreshold":
 					// Both the threshold and the time delay of the first pre-alarm live in the
 					// PTA1 entry's value list, matched by enum name.
-					editedSettingValue = AlarmSettingList.FirstOrDefault(item => item.Setting == AlarmSettingEnum.PTA1)?.AlarmSettingsValueList
+					editedSettingValue = AlarmSettingList.FirstOrDefault(item => item.Setting is AlarmSettingEnum.PTA1 or AlarmSettingEnum.PreTrip1AlarmSettings)?.AlarmSettingsValueList
 						.FirstOrDefault(alarm => alarm.AlarmSettingValueEnum.ToString() == editedSetting.SettingEnum)?.ActualValue;
 					break;
 				case "PreTripAlarm2PickupThreshold":
 				case "PreTripAlarm2PickupTimedelay":
-					editedSettingValue = AlarmSettingList.FirstOrDefault(item => item.Setting == AlarmSettingEnum.PTA2)?.AlarmSettingsValueList
+				case "PreTrip2PickupIrThreshold":
+				case "PreTrip2PickupTrThreshold":
+					editedSettingValue = AlarmSettingList.FirstOrDefault(item => item.Setting is AlarmSettingEnum.PTA2 or AlarmSettingEnum.PreTrip2AlarmSettings)?.AlarmSettingsValueList
 						.FirstOrDefault(alarm => alarm.AlarmSettingValueEnum.ToString() == editedSetting.SettingEnum)?.ActualValue;
 					break;
 			}
@@ -88,9 +98,9 @@ namespace Helpers
 		{
 			var editedSettingValue = string.Empty;
 			// For custom alarms the type string carries the alarm's text and the setting string
-			// "Custom" asks for its on/off state. Any other setting string names a value inside
+			// "Custom" (the energy page's "CustomAlarmSetting") asks for its on/off state. Any other setting string names a value inside
 			// that alarm.
-			if (editedSetting.SettingEnum == "Custom")
+			if (editedSetting.SettingEnum is "Custom" or "CustomAlarmSetting")
 			{
 				// Unlike the else branch, a missing entry here throws rather than yielding null.
 				editedSettingValue = CustomAlarmSettingList
@@ -112,16 +122,20 @@ namespace Helpers
 			{
 				case "DIP":
 				case "SWELL":
+				case "DipSetting":
+				case "SwellSetting":
 					// Throws if the list has no DIP or SWELL entry, since the result is
 					// dereferenced directly.
 					editedSettingValue = DipAndSwellSettingList.FirstOrDefault(item => item.Setting.ToString() == editedSetting.SettingEnum).OnOffValueText;
 					break;
 				case "DipFactor":
-					editedSettingValue = DipAndSwellSettingList.FirstOrDefault(item => item.Setting == AlarmSettingEnum.DIP)
+				case "DipFactorSetting":
+					editedSettingValue = DipAndSwellSettingList.FirstOrDefault(item => item.Setting is AlarmSettingEnum.DIP or AlarmSettingEnum.DipSetting)
 					?.AlarmSettingsValueList.FirstOrDefault(alarm => alarm.AlarmSettingValueEnum.ToString() == editedSetting.SettingEnum)?.ActualValue;
 					break;
 				case "SwellFactor":
-					editedSettingValue = DipAndSwellSettingList.FirstOrDefault(item => item.Setting == AlarmSettingEnum.SWELL)
+				case "SwellFactorSetting":
+					editedSettingValue = DipAndSwellSettingList.FirstOrDefault(item => item.Setting is AlarmSettingEnum.SWELL or AlarmSettingEnum.SwellSetting)
 					?.AlarmSettingsValueList.FirstOrDefault(alarm => alarm.AlarmSettingValueEnum.ToString() == editedSetting.SettingEnum)?.ActualValue;
 					break;
 			}
@@ -147,11 +161,11 @@ namespace Helpers
 		private string ValidateHardwareMode(EditedSetting editedSetting)
 		{
 			var editedSettingValue = string.Empty;
-			// Only the setting string "Hardware" is looked up. It is used both to pick the list
+			// Only the setting string "Hardware" (the energy page's "AutotestProtection") is looked up. It is used both to pick the list
 			// entry and the value inside it.
-			if (editedSetting.SettingEnum == "Hardware")
+			if (editedSetting.SettingEnum is "Hardware" or "AutotestProtection")
 			{
-				editedSettingValue = HardwareSettingList.FirstOrDefault(item => item.Setting == AlarmSettingEnum.Hardware)
+				editedSettingValue = HardwareSettingList.FirstOrDefault(item => item.Setting.ToString() == editedSetting.SettingEnum)
 					?.AlarmSettingsValueList.FirstOrDefault(alarm => alarm.AlarmSettingValueEnum.ToString() == editedSetting.SettingEnum)?.ActualValue;
 			}
 			return editedSettingValue;

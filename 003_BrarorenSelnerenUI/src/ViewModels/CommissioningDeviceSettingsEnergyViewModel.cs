@@ -133,12 +133,12 @@ namespace Braroren.Selneren.UI.ViewModels
             if (ProductService.IsProductMCCBSmart(null))
             {
                 _deviceHandler.ReadAllDataForHomePageForMccb();
-                _deviceHandler.ReadDeviceSettingsValuesForMCCB();
+                _deviceHandler.ReadDeviceSettingsValuesForMccbSmart();
             }
             else
             {
                 _deviceHandler.ReadAllDataForHomePage();
-                _deviceHandler.ReadAllDeviceSettingsValues();
+                _deviceHandler.ReadDeviceSettingsValuesForEnergy();
             }
         }
 

@@ -342,7 +342,8 @@ namespace Braroren.Selneren.UI.ViewModels
                     TestingIntegrityViewModel.Initialize();
                     _dispatcherTimer.Start();
                     break;
-                case nameof(TripSwitchBreakerViewModel):
+                // The aborted and failed trip pages send the testing key for this page.
+                case nameof(TripSwitchBreakerViewModel) or "TripSwitchBreakerPage":
                     SelectedViewModel = TripSwitchBreakerViewModel;
                     TripSwitchBreakerViewModel.Initialize();
                     _dispatcherTimer.Start();

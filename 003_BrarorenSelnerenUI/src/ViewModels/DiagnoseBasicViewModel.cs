@@ -710,6 +710,11 @@ namespace Braroren.Selneren.UI.ViewModels
             // Starts from an empty collection, so events from an earlier visit are not shown while
             // the new read runs.
             Events = new ObservableCollection<Event>();
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                CollectionView = CollectionViewSource.GetDefaultView(Events);
+                CollectionView.Filter = FilterEvents;
+            });
 
             // ClearFilters refreshes the collection view, so it is run on the UI thread.
             Application.Current.Dispatcher.Invoke(ClearFilters);

@@ -401,6 +401,11 @@ public class DiagnoseEnergyActiveAlarmViewModel : DiagnoseBaseViewModel, IDataEr
         // A fresh collection is created each time the screen is entered. It is then cleared on the
         // dispatcher thread.
         Events = new System.Collections.ObjectModel.ObservableCollection<Event>();
+        Application.Current.Dispatcher.Invoke(() =>
+        {
+            CollectionView = CollectionViewSource.GetDefaultView(Events);
+            CollectionView.Filter = FilterEvents;
+        });
 
         // update events clear
         Application.Current.Dispatcher.Invoke(ClearEvents);

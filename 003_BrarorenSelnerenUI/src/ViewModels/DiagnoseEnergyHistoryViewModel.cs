@@ -553,7 +553,11 @@ namespace Braroren.Selneren.UI.ViewModels
             Events = new System.Collections.ObjectModel.ObservableCollection<Event>();
             // GetDefaultView must run on the UI thread. The view is tied to this specific Events
             // instance, so it is recreated here.
-            Application.Current.Dispatcher.Invoke(() => CollectionView = CollectionViewSource.GetDefaultView(Events));
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                CollectionView = CollectionViewSource.GetDefaultView(Events);
+                CollectionView.Filter = FilterEvents;
+            });
             bool isConnected = _deviceHandler.IsConnected();
             IsDeviceConnected = isConnected;
             if (!_readData.IsBusy)

@@ -309,6 +309,8 @@ namespace Braroren.Selneren.UI.ViewModels
 
             Application.Current.Dispatcher.Invoke(() =>
             {
+                CollectionView = CollectionViewSource.GetDefaultView(Events);
+                CollectionView.Filter = FilterEvents;
                 ClearFilters();
             });
 

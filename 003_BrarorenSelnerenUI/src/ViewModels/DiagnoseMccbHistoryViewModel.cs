@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.Extensions.DependencyInjection;
 using IServiceProvider = System.IServiceProvider;
@@ -526,6 +527,11 @@ namespace Braroren.Selneren.UI.ViewModels
             // A fresh collection on each visit, so events from an earlier visit never show before
             // the new read.
             Events = new ObservableCollection<Event>();
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                CollectionView = CollectionViewSource.GetDefaultView(Events);
+                CollectionView.Filter = FilterEvents;
+            });
             Application.Current.Dispatcher.Invoke(SetFiltersVisibility);
             IsDeviceConnected = isConnected;
 

@@ -125,20 +125,27 @@ namespace Braroren.Selneren.UI.ViewModels
                     TitleText = Application.Current.FindResource("DisplayPassword").ToString();
                     Password = productDto.DisplayPassword;
                     break;
-                // The password and code variants share the same text. Only success or error is
-                // shown.
+                // The password and code variants share the same text, as do the results of the
+                // simple password resets. Only success or error is shown.
                 case ResetPasswordOption.SuccesfullyPassword:
                 case ResetPasswordOption.SuccesfullyCode:
+                case ResetPasswordOption.TripUnitPassword:
+                case ResetPasswordOption.PanelDisplayPassword:
+                case ResetPasswordOption.TCPHttpsWebserverPassword:
                     TitleText = Application.Current.FindResource("ErrorInformationLoginTitle").ToString();
                     Password = Application.Current.FindResource("PasswordResetSuccessfully").ToString();
                     break;
                 case ResetPasswordOption.ErrorCode:
                 case ResetPasswordOption.ErrorPassword:
                 case ResetPasswordOption.Error:
+                case ResetPasswordOption.FactoryDefaultError:
+                case ResetPasswordOption.FactoryDefaultPanelDisplayPasswordError:
+                case ResetPasswordOption.FactoryDefaultWebserverPasswordError:
                     TitleText = Application.Current.FindResource("ErrorInformationLoginTitle").ToString();
                     Password = Application.Current.FindResource("PasswordResetWithError").ToString();
                     break;
                 case ResetPasswordOption.CommLevel1Password:
+                case ResetPasswordOption.CommunicationLevel1Password:
                     if (_saveStatus)
                     {
                         TitleText = Application.Current.FindResource("CommLevel1Password").ToString();
@@ -151,6 +158,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     }
                     break;
                 case ResetPasswordOption.CommLevel2Password:
+                case ResetPasswordOption.CommunicationLevel2Password:
                     if (_saveStatus)
                     {
                         TitleText = Application.Current.FindResource("CommLevel2Password").ToString();
@@ -163,6 +171,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     }
                     break;
                 case ResetPasswordOption.SystemLevel1Code:
+                case ResetPasswordOption.PasswordSystemLevel1:
                     if (_saveStatus)
                     {
                         TitleText = Application.Current.FindResource("PasswordSystemLevel1").ToString();
@@ -175,6 +184,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     }
                     break;
                 case ResetPasswordOption.SystemLevel2Code:
+                case ResetPasswordOption.PasswordSystemLevel2:
                     if (_saveStatus)
                     {
                         TitleText = Application.Current.FindResource("PasswordSystemLevel2").ToString();

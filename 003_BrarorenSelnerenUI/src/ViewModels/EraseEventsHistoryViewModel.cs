@@ -425,7 +425,7 @@ namespace Braroren.Selneren.UI.ViewModels
             // The cast result is used without a null check, so ChangePopUp must hand back the
             // DeleteAnimationViewModel it was given.
             var deleteAnimationViewModel = _mainWindowViewModel.ChangePopUp(new DeleteAnimationViewModel(), true, true) as DeleteAnimationViewModel;
-            deleteAnimationViewModel.SetButtonOption(ConfigurationResetAndEraseOption.EventsRestored);
+            deleteAnimationViewModel.SetButtonOption(ConfigurationResetAndEraseOption.EraseAnimationButton);
             myDispatchTimer.Start();
         }
         #endregion Methods

@@ -101,7 +101,7 @@ namespace Braroren.Selneren.UI.ViewModels
             // The cast result is used without a null check, so ChangePopUp must return the
             // DeleteAnimationViewModel passed in.
             var deleteAnimationViewModel = _mainWindowViewModel.ChangePopUp(new DeleteAnimationViewModel(), true, true) as DeleteAnimationViewModel;
-            deleteAnimationViewModel.SetButtonOption(ConfigurationResetAndEraseOption.CountersReset);
+            deleteAnimationViewModel.SetButtonOption(ConfigurationResetAndEraseOption.FactoryReset);
             myDispatchTimer.Start();
             _deviceHandler.FactoryReset();
         }

@@ -149,7 +149,7 @@ namespace Braroren.Selneren.UI.ViewModels
             // The cast assumes ChangePopUp returns the same instance it was given; if it returned
             // anything else, this would throw an InvalidCastException.
             var popUp = (SimpleResetPasswordPopUp)_mainWindowViewModel.ChangePopUp(new SimpleResetPasswordPopUp(), true, true);
-            popUp.SetButtonOption(ResetPasswordOption.TcpPassword);
+            popUp.SetButtonOption(ResetPasswordOption.TCPHttpsWebserverPassword);
             _mainWindowViewModel.ChangePopUpVisibility(true);
         }
 
@@ -200,7 +200,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 return;
             }
             var popUp = (SimpleResetPasswordPopUp)_mainWindowViewModel.ChangePopUp(new SimpleResetPasswordPopUp(), true, true);
-            popUp.SetButtonOption(ResetPasswordOption.DisplayPassword);
+            popUp.SetButtonOption(ResetPasswordOption.PanelDisplayPassword);
             _mainWindowViewModel.ChangePopUpVisibility(true);
         }
 

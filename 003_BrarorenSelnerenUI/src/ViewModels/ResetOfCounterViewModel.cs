@@ -305,7 +305,7 @@ namespace Braroren.Selneren.UI.ViewModels
             dispatcherTimer.Interval = new TimeSpan(0, 0, 5);
             ((DeleteAnimationViewModel)_mainWindowViewModel.ChangePopUp(
                     new DeleteAnimationViewModel(), true, true))
-                .SetButtonOption(ConfigurationResetAndEraseOption.Reset);
+                .SetButtonOption(ConfigurationResetAndEraseOption.EraseResetCount);
             dispatcherTimer.Start();
             // Keyed by each product check's result, so at most two entries exist, true and false;
             // when several checks give the same result the later entry overwrites the earlier one,

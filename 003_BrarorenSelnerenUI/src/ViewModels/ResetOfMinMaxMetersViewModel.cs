@@ -283,7 +283,7 @@ namespace Braroren.Selneren.UI.ViewModels
             };
             timer.Interval = new TimeSpan(0, 0, 5);
             ((DeleteAnimationViewModel)_mainWindowViewModel.ChangePopUp(new DeleteAnimationViewModel())).SetButtonOption(
-                ConfigurationResetAndEraseOption.Reset);
+                ConfigurationResetAndEraseOption.EraseAnimation);
             timer.Start();
             
             // Reset Count

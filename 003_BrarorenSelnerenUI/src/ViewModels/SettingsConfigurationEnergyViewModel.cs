@@ -461,7 +461,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 var viewModel =
                     (ConfigurationEraseAndResetCommandConfirmationPopUp)
                     _mainWindowViewModel.ChangePopUp(new ConfigurationEraseAndResetCommandConfirmationPopUp(Init));
-                viewModel.SetButtonOption(ConfigurationResetAndEraseOption.Erase);
+                viewModel.SetButtonOption(ConfigurationResetAndEraseOption.EraseEventsHistory);
             }
             else
             {
@@ -483,7 +483,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 var viewModel =
                     (ConfigurationEraseAndResetCommandConfirmationPopUp)
                     _mainWindowViewModel.ChangePopUp(new ConfigurationEraseAndResetCommandConfirmationPopUp(Init));
-                viewModel.SetButtonOption(ConfigurationResetAndEraseOption.ResetMinMaxMeters);
+                viewModel.SetButtonOption(ConfigurationResetAndEraseOption.ResetOfMinMaxMeters);
             }
             else
             {

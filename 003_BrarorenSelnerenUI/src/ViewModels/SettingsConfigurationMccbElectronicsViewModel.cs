@@ -90,7 +90,7 @@ namespace Braroren.Selneren.UI.ViewModels
             {
                 ((ConfigurationEraseAndResetCommandConfirmationPopUp)_mainWindowViewModel
                 .ChangePopUp(new ConfigurationEraseAndResetCommandConfirmationPopUp(Init), true, true))
-                    .SetButtonOption(ConfigurationResetAndEraseOption.ResetCommand);
+                    .SetButtonOption(ConfigurationResetAndEraseOption.ResetOfCounter);
             }
             else
             {

@@ -580,7 +580,7 @@ namespace Braroren.Selneren.UI.ViewModels
             if (IsSaveBannerVisible)
             {
                 var popUp = _mainWindowViewModel.ChangePopUp(new ConfigurationEraseAndResetCommandConfirmationPopUp(Init), true, true) as ConfigurationEraseAndResetCommandConfirmationPopUp;
-                popUp.SetButtonOption(ConfigurationResetAndEraseOption.Erase);
+                popUp.SetButtonOption(ConfigurationResetAndEraseOption.EraseEventsHistory);
             }
             else
             {
@@ -609,7 +609,7 @@ namespace Braroren.Selneren.UI.ViewModels
             if (IsSaveBannerVisible)
             {
                 var popUp = _mainWindowViewModel.ChangePopUp(new ConfigurationEraseAndResetCommandConfirmationPopUp(Init), true, true) as ConfigurationEraseAndResetCommandConfirmationPopUp;
-                popUp.SetButtonOption(ConfigurationResetAndEraseOption.ResetMinMaxMeters);
+                popUp.SetButtonOption(ConfigurationResetAndEraseOption.ResetOfMinMaxMeters);
             }
             else
             {

@@ -28,7 +28,11 @@ namespace Braroren.Selneren.UI.ViewModels
         public ICommand CancelCommand { get; }
         public ICommand CloseFromXCommand { get; }
 
-        public override string Name { get => "SettingMaintenanceConfirmationViewModel"; }
+        /// <summary>
+        /// The parent's Name is appended, as for the performing pop-up, so the basic and energy
+        /// pages each get their own cached pop-up bound to themselves.
+        /// </summary>
+        public override string Name { get => "SettingMaintenanceConfirmationViewModel" + _settingsMaintenanceViewModel?.Name; }
         public override string Title { get => "SettingMaintenanceConfirmationViewModel"; }
 
         public SettingsMaintenanceConfirmationViewModel(SettingsMaintenanceBaseViewModel settingsMaintenanceViewModel)

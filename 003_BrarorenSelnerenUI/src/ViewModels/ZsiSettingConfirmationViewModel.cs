@@ -39,7 +39,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        public string SettingType => DeviceSetting?.Setting == DeviceSettingEnum.GF ? "GF" : "STD";
+        public string SettingType => DeviceSetting?.Setting == DeviceSettingEnum.ZsiG ? "GF" : "STD";
         public string SettingValue => DeviceSetting?.ActualValue;
 
         public DeviceSetting DeviceSetting
@@ -126,9 +126,9 @@ namespace Braroren.Selneren.UI.ViewModels
             _mainWindowViewModel.ChangePopUp(new SettingProtectionChangedViewModel(), true, true);
             timer.Start();
             
-            // Any setting that is not GF, including a null DeviceSetting, goes to the short-time
+            // Any setting that is not the ground ZSI row (ZsiG), including a null DeviceSetting, goes to the short-time
             // call, and that call then dereferences DeviceSetting.
-            if (DeviceSetting?.Setting == DeviceSettingEnum.GF)
+            if (DeviceSetting?.Setting == DeviceSettingEnum.ZsiG)
             {
                 _deviceHandler.SetLogicalSelectivityGround(DeviceSetting.ActualValue);
             }

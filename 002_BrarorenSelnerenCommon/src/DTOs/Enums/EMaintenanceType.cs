@@ -11,6 +11,6 @@ namespace Braroren.Selneren.Common.DTOs.Enums
         kCorrective = 2,
         Preventive = kPreventive,
         Corrective = kCorrective,
-        Other = 3
+        Other = kNoMaintenance
     }
 }

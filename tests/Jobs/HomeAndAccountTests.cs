@@ -1,0 +1,175 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using Braroren.Selneren.Bll.Implementations;
+using Braroren.Selneren.Bll.Interfaces;
+using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Common.Dependency;
+using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Product;
+using Braroren.Selneren.Tests.Helpers;
+using Braroren.Selneren.UI.Helpers;
+using Braroren.Selneren.UI.ViewModels;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Braroren.Selneren.Tests.Jobs
+{
+    /// <summary>
+    /// Job 1 (home page, device information, config-id edit, connect/disconnect check) through
+    /// ProductService as DeviceHandler calls it, on the simulated MCCB trip unit; job 8 (user
+    /// account page and language choice) through the view models that run without WPF, with
+    /// DataService's update check served by a loopback proxy and its files in a temporary
+    /// LocalApplicationData (XDG_DATA_HOME).
+    /// </summary>
+    public sealed class HomeAndAccountTests : IDisposable
+    {
+        private const string PortVariable = "FTD2XX_TCP_PORT";
+        private readonly DeviceSimulator _device = new();
+        private readonly ServiceProvider _provider;
+        private readonly IProductService _service;
+        private readonly string _dataHome = Directory.CreateTempSubdirectory().FullName;
+        private readonly string _savedDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly IServiceProvider _savedProvider = DependencyInjection.ServiceProvider;
+        private readonly (UserProfile, ApplicationVersion, string) _savedConstants =
+            (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage);
+        private readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
+
+        private static ProductDto Product => ConstantsProperties.GetProduct();
+
+        public HomeAndAccountTests()
+        {
+            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
+            Directory.CreateDirectory(DataService.RessourcesLocalApplicationDataFolder);
+            _provider = new ServiceCollection()
+                .AddSingleton<IDeviceManager, DeviceManager>()
+                .AddSingleton<IBusinessService, BusinessService>()
+                .AddSingleton<IProductService, ProductService>()
+                .AddSingleton<IDataService, DataService>()
+                .BuildServiceProvider();
+            _service = _provider.GetRequiredService<IProductService>();
+        }
+
+        public void Dispose()
+        {
+            _service.Disconnect();
+            _provider.Dispose();
+            _device.Dispose();
+            Environment.SetEnvironmentVariable(PortVariable, null);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _savedDataHome);
+            Directory.Delete(_dataHome, true);
+            DependencyInjection.ServiceProvider = _savedProvider;
+            (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage) = _savedConstants;
+            WebRequest.DefaultWebProxy = _savedProxy;
+        }
+
+        [Fact]
+        public void HomePage_ConnectionCheckPicksTheMccbDashboard_InformationEditsReachTheDevice_AndALostDeviceReadsAsDisconnected()
+        {
+            _device.Set("Trip unit type", 7);
+            _device.Set("Serial number", 4711);
+            _device.SetText("Identification Field", "CFG-1", 0);
+
+            // DeviceHandler's two-second check connects; MainWindowViewModel then reads the identity.
+            Assert.True(_service.IsConnected());
+            _service.ReadSerialNumber();
+            _service.ReadProductCodeId();
+            Assert.Equal(("4711", "CFG-1"), (Product.SerialNumber, Product.ProductCodeId));
+
+            // HomePageViewModel.ReloadData: the device type picks the MCCB dashboard.
+            _service.ReadDeviceType();
+            _service.ReadProductRange();
+            Assert.Equal("MCCB LSI", Product.DeviceType);
+            Assert.True(ProductService.IsProductMCCBElectronics(Product.DeviceType));
+            Assert.False(ProductService.IsProductACBEnergy(Product.DeviceType) || ProductService.IsProductMCCBSmart(Product.DeviceType));
+
+            // EditConfigIdViewModel.SaveConfigId for its three options, then
+            // InformationAboutOcrViewModel.Awake reads them back as it does for an MCCB LSI.
+            _service.SetConfigId("CFG-2");
+            _service.SetCustomField1("Feeder 7");
+            _service.SetLastCommissiong("13/12/2026");
+            _service.ReadAllIdentificationInformationsForMccb();
+            _service.ReadCustomFieldsForMccb();
+            Assert.Equal(("CFG-2", "Feeder 7", "13/12/2026"), (Product.ProductCodeId, Product.CustomField1, Product.LastCommissioning));
+
+            // A write the device refuses leaves the information page on the device's value.
+            _device.Refuse(0x1E, 0x02, 3);
+            _service.SetConfigId("CFG-3");
+            _service.ReadProductCodeId();
+            Assert.Equal("CFG-2", Product.ProductCodeId);
+
+            // The device goes away: the next check reads disconnected, which shows the disconnect pop-up.
+            _device.Dispose();
+            Assert.False(_service.IsConnected());
+        }
+
+        [Fact]
+        public void AccountPage_ShowsTheCompanyAndTheNewerVersion_LinksFollowTheChosenLanguage_AndAnEmptyCompanyIsHidden()
+        {
+            DependencyInjection.ServiceProvider = _provider;
+            ConstantsProperties.SoftwareVersion = new ApplicationVersion { Version = "1.2.0", Date = "01.06.2025" };
+            // A stored language makes the page apply it through WPF's resources; none is stored here.
+            ConstantsProperties.SelectedLanguage = null;
+            ConstantsProperties.CurrentUserProfile = new UserProfile("1", "Ada", "Lind", "ada@example.org", "Lind Electric", "1 Rue Haute", "75001", "Paris", "France", "active");
+            string update = "<UpdateFileContent><Version>1.3.0</Version><Title>New release</Title><Message>A new version</Message>"
+                + "<MessageMultiLanguages><DE>Eine neue Version</DE></MessageMultiLanguages></UpdateFileContent>";
+            using var server = ServeUpdateFiles(update, update, null);
+
+            var account = new UserAccountViewModel(null);
+
+            Assert.Equal(("Ada Lind", "Lind Electric", "1 Rue Haute", "75001 Paris", "France"),
+                (account.Username, account.CompanyName, account.CompanyAddressLine1, account.CompanyAddressLine2, account.CompanyAddressLine3));
+            Assert.True(account.IsCompanyDataAvailable);
+            Assert.Equal((true, "1.3.0", "1.2.0", new DateTime(2025, 6, 1)), (account.IsUpdateButtonEnable, account.LastVersion, account.CurrentVersion, account.CurrentVersionDate));
+            Assert.Contains("/_en/", account.MyAccountLink);
+
+            // The language page maps the chosen name to its code and hands it on to be applied;
+            // the account page's links follow it when the page is shown again.
+            var language = new ChangeLanguageViewModel();
+            string applied = null;
+            language.ChangeLanguage += (s, e) => applied = ((ChangeLanguageEventArgs)e).SelectedLanguage;
+            language.SelectedLanguage = "Deutsch";
+            Assert.Equal(("DE", "DE"), (applied, ConstantsProperties.SelectedLanguage));
+            account.Awake();
+            Assert.Contains("/_de/", account.MyAccountLink);
+            Assert.Equal(LanguageSelection.LanguageOptions().Order(), LanguageSelection.LanguageMapping().Keys.Order());
+
+            // A profile without company data hides the block; with no update published the
+            // installed version shows as the latest and the update button stays off.
+            ConstantsProperties.SelectedLanguage = null;
+            ConstantsProperties.CurrentUserProfile = new UserProfile("2", "Bo", "Berg", "bo@example.org", null, null, null, null, null, null);
+            var bare = new UserAccountViewModel(null);
+            Assert.False(bare.IsCompanyDataAvailable);
+            Assert.Equal((false, "1.2.0"), (bare.IsUpdateButtonEnable, bare.LastVersion));
+        }
+
+        /// <summary>
+        /// Answers the update check's downloads in turn through the default web proxy, a loopback
+        /// listener, so no request leaves the machine; a null body answers 404 (nothing published).
+        /// </summary>
+        private static TcpListener ServeUpdateFiles(params string[] bodies)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                foreach (string body in bodies)
+                {
+                    using Socket client = listener.AcceptSocket();
+                    var request = new StringBuilder();
+                    var buffer = new byte[1024];
+                    while (!request.ToString().Contains("\r\n\r\n"))
+                        request.Append(Encoding.ASCII.GetString(buffer, 0, client.Receive(buffer)));
+                    byte[] content = Encoding.UTF8.GetBytes(body ?? "");
+                    client.Send([.. Encoding.ASCII.GetBytes($"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\n"
+                        + $"Content-Length: {content.Length}\r\nConnection: close\r\n\r\n"), .. content]);
+                }
+            });
+            WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
+            return listener;
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Text;
+using Braroren.Selneren.Bll.Implementations;
+using Braroren.Selneren.Bll.Interfaces;
+using Braroren.Selneren.Common;
+using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Common.DTOs.Alarms;
+using Braroren.Selneren.Common.DTOs.Enums;
+using Braroren.Selneren.Product;
+using Braroren.Selneren.Tests.Helpers;
+using Braroren.Selneren.UI.DTOs;
+using ExcelDataReader;
+using Helpers;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Braroren.Selneren.Tests.Jobs
+{
+    /// <summary>
+    /// Settings jobs: the ProductService and helper calls their view models make (through
+    /// DeviceHandler), in the same order and with the same arguments, against the simulated ACB
+    /// Sentinel Energy trip unit (the FTDI cable's refinement replaced by the Energy one, as in
+    /// ProductServiceTests). The view models start DispatcherTimers and read WPF resources, so
+    /// they cannot run here.
+    /// </summary>
+    public sealed class SettingsTests : IDisposable
+    {
+        private const string PortVariable = "FTD2XX_TCP_PORT";
+        private readonly DeviceSimulator _device = new();
+        private readonly ServiceProvider _provider;
+        private readonly IProductService _service;
+        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
+
+        private static ProductDto Product => ConstantsProperties.GetProduct();
+
+        public SettingsTests()
+        {
+            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
+            _provider = new ServiceCollection()
+                .AddSingleton<IDeviceManager, DeviceManager>()
+                .AddSingleton<IBusinessService, BusinessService>()
+                .AddSingleton<IProductService, ProductService>()
+                .BuildServiceProvider();
+            _service = _provider.GetRequiredService<IProductService>();
+            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
+            Given(("Trip unit type", 5));
+        }
+
+        public void Dispose()
+        {
+            _service.Disconnect();
+            _provider.Dispose();
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Environment.SetEnvironmentVariable(PortVariable, null);
+            _device.Dispose();
+        }
+
+        private void Given(params (string Name, long Value)[] values)
+        {
+            foreach (var (name, value) in values)
+                _device.Set(name, value);
+        }
+
+        private static AlarmSettingEnergy Row(AlarmSettingEnum setting, string onOff, params (AlarmSettingValueEnum Value, string Actual)[] values) => new()
+        {
+            Setting = setting, OnOffValue = onOff,
+            AlarmSettingsValueList = new ObservableCollection<AlarmSettingValue>(values.Select(v => new AlarmSettingValue { AlarmSettingValueEnum = v.Value, ActualValue = v.Actual }))
+        };
+
+        /// <summary>
+        /// SettingsAlarmsEnergyViewModel.SaveDeviceSettings after the user switched pre-trip alarm 2
+        /// on, set its threshold and ticked the "Test trip" group alarm: the enable batch, the
+        /// value batch, then SetGroupAlarms' word (the read-back word with that bit set); then
+        /// Initialize rereads and ValidateSaveSettings asks the validator, under the types the page
+        /// gives its rows, for each edited setting's read-back value. A delay beyond the
+        /// register's range is refused, so its read-back differs and the save is reported failed.
+        /// </summary>
+        [Fact]
+        public void AlarmsEnergy_SavedAlarmsAreReadBackAndAValueTheDeviceRefusedIsReported()
+        {
+            Given(("General alarm source availablility bit field", 0b111), ("General high alarm settings", 0b010), ("Pre Trip Alarm 2 Pickup Timedelay", 200));
+            _service.ReadGroupAlarmsForEnergy();
+            var testTrip = new GroupAlarmSetting(Product.GroupAlarms.Single(a => a.Alarm == GroupAlarmSettingEnum.Testtrip)) { IsSelected = true };
+
+            _service.SetDataForProtectionSettings([new("Pre Trip Alarm 2 Enable", 1)]);
+            _service.SetDataForProtectionSettings([new("Pre Trip Alarm 2 Pickup Threshold", "85"), new("Pre Trip Alarm 2 Pickup Timedelay", "9000")]);
+            var word = new StringBuilder(Product.GeneralHighAlarmSetting) { [2] = testTrip.IsSelected ? '1' : '0' };
+            _service.SetDataForProtectionSettings([new("General high alarm settings", Utils.FromBinaryToBigInt(new string(word.ToString().Reverse().ToArray())).ToString())]);
+            _service.ReadAlarmsValueForEnergy();
+            _service.ReadGroupAlarmsForEnergy();
+
+            Assert.Equal(0b110, _device.Get("General high alarm settings"));
+            var validator = new SaveAlarmSettingsValidatorHelper
+            {
+                AlarmSettingList = [Row(AlarmSettingEnum.PreTrip2AlarmSettings, Product.PreTripAlarm2Enable,
+                    (AlarmSettingValueEnum.PreTrip2PickupIrThreshold, Product.PreTripAlarm2PickupThreshold), (AlarmSettingValueEnum.PreTrip2PickupTrThreshold, Product.PreTripAlarm2PickupTimedelay))],
+                GroupAlarmSettingList = Product.GroupAlarms.Where(a => a.IsAvailable).Select(a => new GroupAlarmSetting(a)).ToList()
+            };
+            string ReadBack(string type, object setting) => validator.ValidateSetting(new EditedSetting { SettingTypeEnum = type, SettingEnum = setting.ToString() });
+
+            Assert.Equal("ON", ReadBack(nameof(AlarmSettingTypeEnum.Alert), AlarmSettingEnum.PreTrip2AlarmSettings));
+            Assert.Equal(85m, decimal.Parse(ReadBack(nameof(AlarmSettingTypeEnum.Alert), AlarmSettingValueEnum.PreTrip2PickupIrThreshold)));
+            Assert.Equal("ON", ReadBack(nameof(AlarmSettingTypeEnum.GeneralHighAlarmSettings), testTrip.Alarm));
+            Assert.Equal("OFF", ReadBack(nameof(AlarmSettingTypeEnum.GeneralHighAlarmSettings), GroupAlarmSettingEnum.Autotestalarm));
+            Assert.Equal(20m, decimal.Parse(ReadBack(nameof(AlarmSettingTypeEnum.Alert), AlarmSettingValueEnum.PreTrip2PickupTrThreshold)));
+        }
+    }
+}

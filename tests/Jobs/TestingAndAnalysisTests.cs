@@ -1,0 +1,224 @@
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Braroren.Selneren.Bll.Implementations;
+using Braroren.Selneren.Bll.Interfaces;
+using Braroren.Selneren.Common;
+using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Common.Dependency;
+using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Common.DTOs.Enums;
+using Braroren.Selneren.Product;
+using Braroren.Selneren.Tests.Helpers;
+using Braroren.Selneren.Tests.UI;
+using Braroren.Selneren.UI.ViewModels;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Braroren.Selneren.Tests.Jobs
+{
+    /// <summary>
+    /// Testing and Analysis jobs against the simulated trip unit. DeviceHandler starts
+    /// DispatcherTimers, so the view models get an IDeviceHandler that hands each call, under the
+    /// same name, to the ProductService built as App builds it (the one rename DeviceHandler makes,
+    /// IsMCCBReadyToProtect, included). The view models that need no WPF at run time (ZSI, PTA,
+    /// inhibit test) are driven through their commands; for the others the calls their commands
+    /// make are replayed in order.
+    /// </summary>
+    public sealed class TestingAndAnalysisTests : IDisposable
+    {
+        private const string PortVariable = "FTD2XX_TCP_PORT";
+        private readonly DeviceSimulator _device = new();
+        private readonly ServiceProvider _provider;
+        private readonly IProductService _service;
+        private readonly IDeviceHandler _handler;
+        private readonly IServiceProvider _previousProvider = DependencyInjection.ServiceProvider;
+        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
+        private readonly List<object> _pages = [];
+
+        private static ProductDto Product => ConstantsProperties.GetProduct();
+
+        public TestingAndAnalysisTests()
+        {
+            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
+            _provider = new ServiceCollection()
+                .AddSingleton<IDeviceManager, DeviceManager>()
+                .AddSingleton<IBusinessService, BusinessService>()
+                .AddSingleton<IProductService, ProductService>()
+                .BuildServiceProvider();
+            _service = _provider.GetRequiredService<IProductService>();
+            _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
+                _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == (name == "IsMCCBReadyToProtect" ? "IsMCCBReadReadyToProtect" : name)
+                    && m.GetParameters().Length == args.Length).Invoke(_service, args));
+            DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).BuildServiceProvider();
+        }
+
+        public void Dispose()
+        {
+            DependencyInjection.ServiceProvider = _previousProvider;
+            _service.Disconnect();
+            _provider.Dispose();
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Environment.SetEnvironmentVariable(PortVariable, null);
+            _device.Dispose();
+        }
+
+        private void Given(params (string Name, long Value)[] values)
+        {
+            foreach (var (name, value) in values)
+                _device.Set(name, value);
+        }
+
+        /// <summary>
+        /// Plays an ACB Sentinel Energy LSIG: the Energy refinement stands in for the FTDI cable's.
+        /// </summary>
+        private void UseAcbEnergy()
+        {
+            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
+            Given(("Trip unit type", 5));
+        }
+
+        /// <summary>
+        /// TestingStartingPageViewModel.Awake reads the type and the testing data, offers ZSI, OAC
+        /// and PTA on an MCCB Smart, and the trip command on an ACB asks IsBreakerOpen first.
+        /// </summary>
+        [Fact]
+        public void TestingStartingPage_ReadsTheTypeAndSwitchedOffProtections_AndTheTripCommandReadsTheBreakerState()
+        {
+            Given(("Trip unit type", 9), ("Short Protection", 0), ("Instantaneous Protection", 1), ("Port state: AX", 1));
+
+            _handler.ReadDeviceType();
+            _handler.ReadDataForTestingPage();
+            Assert.Equal(("MCCB Energy", "OFF", null), (Product.DeviceType, Product.Isd, Product.Ii));
+            Assert.True(ProductService.IsProductMCCBSmart(Product.DeviceType));
+
+            Assert.True(TestingStartingPageViewModel.IsBreakerOpen(_handler, out var open));
+            Assert.False(open);
+            Given(("Port state: AX", 0));
+            Assert.True(TestingStartingPageViewModel.IsBreakerOpen(_handler, out open) && open);
+        }
+
+        /// <summary>
+        /// TestingIntegrityViewModel: home page data, the MCCB settings, then ready-to-protect from
+        /// the green LED after the wait.
+        /// </summary>
+        [Fact]
+        public void TestingIntegrity_ReadyToProtectFollowsTheGreenLed()
+        {
+            Given(("Trip unit type", 7), ("Led RTP Green Status", 1));
+
+            _handler.ReadAllDataForHomePage();
+            _handler.ReadDeviceSettingsValuesForMCCB();
+            Assert.True(_handler.IsMCCBReadyToProtect());
+            Given(("Led RTP Green Status", 0));
+            Assert.False(_handler.IsMCCBReadyToProtect());
+            Assert.False(Product.LedRtpGreenStatus);
+        }
+
+        /// <summary>
+        /// ZSI and PTA pages: each link drives its output, marks the test done, and Finish
+        /// goes back to the testing start page. An ACB without ground
+        /// protection has no ground-fault output, so Open all leaves it alone.
+        /// </summary>
+        [Fact]
+        public void ZsiAndPtaTests_DriveTheirOutputsAndMarkTheTestsDone()
+        {
+            Given(("Trip unit type", 9));
+            _handler.ReadDeviceType();
+            var zsi = new ZsiTestViewModel();
+            zsi.SetNavigateEvent(_pages.Add);
+            zsi.Initialize();
+            zsi.CloseAllCommand.Execute(null);
+            zsi.GfOpenClickedEvent.Execute(null);
+            var pta = new PtaTestViewModel();
+            pta.SetNavigateEvent(_pages.Add);
+            pta.Initialize();
+            pta.PTAClosedClickedEvent.Execute(null);
+            pta.FinishClickedEvent.Execute(null);
+
+            Assert.True(zsi.IsGfVisible && zsi.IsStdClosed && zsi.IsGfOpen && !zsi.IsGfClosed);
+            Assert.Equal([1], _device.Writes("Lsp Short Output Port State"));
+            Assert.Equal([1, 0], _device.Writes("Lsp Ground Output Port State"));
+            Assert.Equal(1, _device.Get("Pap Port State"));
+            Assert.Equal(("Done", true, "Done", true), (Product.ZsiStatus, Product.IsZsiTested, Product.PtaStatus, Product.IsPtaTested));
+            Assert.Equal(["TestingStartingPage"], _pages);
+
+            Product.DeviceType = "ACB Sentinel LSI";
+            zsi.Initialize();
+            zsi.OpenAllCommand.Execute(null);
+            Assert.False(zsi.IsGfVisible || zsi.IsGfOpen);
+            Assert.Equal([1, 0], _device.Writes("Lsp Short Output Port State"));
+            Assert.Equal([1, 0], _device.Writes("Lsp Ground Output Port State"));
+        }
+
+        /// <summary>
+        /// TestingInhibitCommandViewModel (Commands, inhibit test): the page shows the device's
+        /// inhibit setting and which protections it holds back; switching it on writes it once,
+        /// and setting the value it already has writes nothing.
+        /// </summary>
+        [Fact]
+        public void InhibitCommandTest_SwitchingInhibitOnWritesItOnceAndShowsTheInhibitedProtections()
+        {
+            UseAcbEnergy();
+            Given(("Inhibit Status", 0), ("Digital Input", 2), ("UV Inhibitable", 1));
+            var page = new TestingInhibitCommandViewModel();
+
+            page.Initialize();
+            Assert.True(page.IsInhibitAuthorized && page.IsUnderVoltageOn);
+            Assert.False(page.IsInhibitSettingOn || page.IsUnderVoltageStatus);
+
+            page.IsInhibitSettingOn = true;
+            page.IsInhibitSettingOn = true;
+            Assert.Equal([1], _device.Writes("Inhibit Status"));
+            Assert.True(page.IsUnderVoltageStatus && Product.InhibitEnable);
+            Assert.False(page.IsReversePowerStatus);
+        }
+
+        /// <summary>
+        /// DiagnoseEnergyActiveAlarmViewModel reads the bit fields; EventConvertor then looks up
+        /// "ActiveAlarm" + the alarm's name as a resource, for every alarm the read can raise.
+        /// </summary>
+        [Fact]
+        public void EnergyActiveAlarms_BitFieldsBecomeAlarmsWhoseResourceKeysExistInEveryLanguage()
+        {
+            UseAcbEnergy();
+            Given(("Active alarm bit field 0-31", (1 << 5) | (1 << 8)), ("Active alarm bit field 160-191", 1 << 2));
+
+            _handler.ReadActiveAlarmsForEnergy();
+
+            Assert.Equal([AlarmEnum.ActivePowerLimit, AlarmEnum.VoltageLimit, AlarmEnum.LSLoad2], Product.ActiveAlarms.Where(a => a.IsActive).Select(a => a.Alarm));
+            var resources = Path.Combine(FindUp("005_BrarorenSelnerenApp"), "src", "Resources");
+            foreach (var language in Directory.GetFiles(resources, "??.xaml"))
+            {
+                var keys = Regex.Matches(File.ReadAllText(language), "x:Key=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToHashSet();
+                Assert.All(Product.ActiveAlarms, a => Assert.Contains($"ActiveAlarm{a.Alarm}", keys));
+            }
+        }
+
+        /// <summary>
+        /// DiagnoseAcbCountersViewModel: the counters page (Energy adds the advanced protection
+        /// counters) and the output contact counters.
+        /// </summary>
+        [Fact]
+        public void AcbCounters_ReadTheTripAndOutputContactCounters()
+        {
+            UseAcbEnergy();
+            Given(("Operating time", 7200), ("LTD Trip Counter", 3), ("OV trip counter", 2), ("Total Trip Counter", 9));
+            _device.Set("Output contact counter", 14, 2);
+
+            _handler.ReadAllCountersPageForAcb();
+            _handler.ReadOacCounters();
+
+            Assert.Equal(("ACB Sentinel Energy LSIG", "7200", 3, 2, 9), (Product.DeviceType, Product.OperationgTime, Product.LtdTripCounter, Product.OVtripCounter, Product.TotalTripCounter));
+            Assert.Equal(14, Product.DO3Counter);
+        }
+
+        private static string FindUp(string name)
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, name)))
+                dir = dir.Parent;
+            return Path.Combine(dir.FullName, name);
+        }
+    }
+}
