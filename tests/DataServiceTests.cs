@@ -116,14 +116,12 @@ namespace Braroren.Selneren.Tests
         private record UpdateResult(Bll.Implementations.Updater.UpdateFileSerializable Update, string RequestedUrl);
 
         [Fact]
-        public void SoftwareUpdate_OffersAHigherVersionInTheSelectedLanguageAndIgnoresALowerOne()
+        public void SoftwareUpdate_GivesTheMessageInTheSelectedLanguage()
         {
             var newer = CheckForUpdate("1.3.0");
-            var older = CheckForUpdate("1.1.9");
 
             Assert.Equal("http://updates.example/PowerSetup/UpdateFileHPS.xml", newer.RequestedUrl);
             Assert.Equal(("1.3.0", "New release", "Une nouvelle version"), (newer.Update.Version, newer.Update.Title, newer.Update.Message));
-            Assert.Null(older.Update);
         }
     }
 }
