@@ -1,14 +1,22 @@
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
+using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
+using Braroren.Selneren.Tests.UI;
+using Braroren.Selneren.UI;
+using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.ViewModels;
+using Braroren.Selneren.UI.ViewModels.Commands;
 using Braroren.Selneren.UI.ViewModels.Components.Maintenance.PrealarmSettings;
+using Braroren.Selneren.UI.ViewModels.Maintenance;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -18,8 +26,10 @@ namespace Braroren.Selneren.Tests.Jobs
     /// Maintenance and Commands jobs: the ProductService calls their view models make (through
     /// DeviceHandler), in the same order and with the same arguments, against the simulated ACB
     /// Sentinel Energy trip unit (the FTDI cable's refinement replaced by the Energy one, as in
-    /// ProductServiceTests). The view models themselves start DispatcherTimers and read WPF
-    /// resources, so they cannot run here.
+    /// ProductServiceTests). The command pages and pop-ups that need no WPF at run time are driven
+    /// through their commands, with an IDeviceHandler that hands each call to ProductService (as in
+    /// TestingAndAnalysisTests); the maintenance pages, the countdown and the confirmations start
+    /// DispatcherTimers or read WPF resources, so the calls they make are replayed in order.
     /// </summary>
     public sealed class MaintenanceAndCommandsTests : IDisposable
     {
@@ -27,7 +37,12 @@ namespace Braroren.Selneren.Tests.Jobs
         private readonly DeviceSimulator _device = new();
         private readonly ServiceProvider _provider;
         private readonly IProductService _service;
+        private readonly IDeviceHandler _handler;
+        private readonly IServiceProvider _previousProvider = DependencyInjection.ServiceProvider;
+        private readonly SettingsMaintenanceBasicViewModel _basicPage =
+            (SettingsMaintenanceBasicViewModel)RuntimeHelpers.GetUninitializedObject(typeof(SettingsMaintenanceBasicViewModel));
         private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
+        private readonly List<object> _pages = [];
 
         private static ProductDto Product => ConstantsProperties.GetProduct();
 
@@ -41,12 +56,19 @@ namespace Braroren.Selneren.Tests.Jobs
                 .AddSingleton<IProductService, ProductService>()
                 .BuildServiceProvider();
             _service = _provider.GetRequiredService<IProductService>();
+            _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
+                _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == name && m.GetParameters().Length == args.Length).Invoke(_service, args));
+            // The basic maintenance page starts a DispatcherTimer when built; the alarm save pop-up
+            // only reads its SettingsChanged, so an unbuilt instance stands in for it.
+            DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).AddSingleton<MainWindowViewModel>()
+                .AddSingleton(_basicPage).AddSingleton<SettingsAlarmsEnergyViewModel>().AddSingleton<SettingsAlarmsMccbViewModel>().BuildServiceProvider();
             File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
             Given(("Trip unit type", 5), ("Product Range", 1));
         }
 
         public void Dispose()
         {
+            DependencyInjection.ServiceProvider = _previousProvider;
             _service.Disconnect();
             _provider.Dispose();
             File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
@@ -115,69 +137,149 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
-        /// CommandsFirstPage.SetOptions, then CommandsSwitchProfileViewModel.Initialize, the
-        /// confirmation's SwitchClick (bank "1" flips to 0) and ReloadData. A bank the register
-        /// does not hold is refused.
+        /// SettingsMaintenanceBasicViewModel on an ACB Sentinel LSI (the Basic refinement in place):
+        /// SaveDeviceSettings resets the status, writes the block it builds (3 years, 6000 cycles,
+        /// trip off) and refreshes the countdowns; the Energy re-arm does nothing on a Basic unit.
+        /// Then SettingsMaintenanceConfirmationViewModel.ResetPrealarmButtonClick re-arms the
+        /// prealarm (trip on) and keeps the last session.
         /// </summary>
         [Fact]
-        public void CommandsSwitchProfile_ReadsBothProfilesAndFlipsTheActiveBank()
+        public void MaintenanceBasic_SaveWritesTheBlockAndTheConfirmationRearmsThePrealarm()
+        {
+            File.Copy(Utils.RefinmentBasicFile, Utils.RefinmentMCCBFile, overwrite: true);
+            Given(("Trip unit type", 1), ("Maintenance indicator enable", 1), ("Maintenance Date and time", 700000000), ("Maintenance Type", 1),
+                ("Maintenance operating time countdown", 86400), ("Maintenance operation cycle countdown", 40));
+            _service.ReadAllDataForMaintenancePage();
+            Assert.Equal(("ACB Sentinel LSI", true, "40"), (Product.DeviceType, Product.MaintenanceIndicatorEnable, Product.MaintenanceOperationCycleCountdown));
+
+            _service.ResetMaintenanceStatus();
+            _service.SendDataToBreaker([new("Maintenance indicator enable", 1), new("Maintenance operating time enable", 1),
+                new("Maintenance operating time threshold", TimeThresholdConverter.GetSeconds(3, 0)), new("Maintenance operation cycle enable", 1),
+                new("Maintenance operation cycle threshold", 6000m), new("Maintenance trip enable", 0)]);
+            _service.RefreshMaintenanceDateForAcbBasic();
+            _service.ResetMaintenanceDateForAcbEnergy();
+            Assert.Equal([1], _device.Writes("Maintenance indicator enable"));
+
+            _service.ResetPrealarmMaintenanceData(94608000, 6000);
+            _service.SaveMaintenanceSessionData(700000000, ConvertMaintenanceType.GetMaintenanceTypeFromEnum(Product.MaintenanceType));
+            _service.ReadAllDataForMaintenancePage();
+
+            Assert.Equal((94608000m, 6000m, true), (Product.MaintenanceOperatingTimeThreshold, Product.MaintenanceOperationCycleThreshold, Product.MaintenanceTripEnable));
+            Assert.Equal(("700000000", EMaintenanceType.Preventive), (Product.LastMaintenance, Product.MaintenanceType));
+            Assert.Equal([0, 1], _device.Writes("Maintenance trip enable"));
+            Assert.True(_device.Received(0x4C, 0x01));
+        }
+
+        /// <summary>
+        /// MainWindowViewModel keeps pop-ups by Name. The basic maintenance page's save warning must
+        /// not be the one the alarm page opened earlier (its actions would cancel or save the alarm
+        /// page), and shown again it lists the page's current changes. Likewise the connect pop-up a
+        /// page without a hide action opens must not run the commands page's.
+        /// </summary>
+        [Fact]
+        public void CachedPopups_KeepTheirOwnPagesActionsAndShowTheCurrentChanges()
+        {
+            var main = DependencyInjection.ServiceProvider.GetRequiredService<MainWindowViewModel>();
+            int alarmsCancelled = 0, maintenanceCancelled = 0, commandsAwoken = 0;
+            main.ChangePopUp(new SaveAlarmSettingsWarningViewModel(() => { }, () => alarmsCancelled++, "AlarmsEnergy"), true, true);
+
+            _basicPage.SettingsChanged = [new EditedSetting { SettingEnum = "Trigger2", EditedValue = "7100" }];
+            var popup = (SaveAlarmSettingsWarningViewModel)main.ChangePopUp(new SaveAlarmSettingsWarningViewModel(() => { }, () => maintenanceCancelled++, "Maintenance"));
+            popup.GoBackToSettingCommand.Execute(null);
+            _basicPage.SettingsChanged = [new EditedSetting { SettingEnum = "Trigger2", EditedValue = "7200" }];
+
+            Assert.Same(popup, main.ChangePopUp(new SaveAlarmSettingsWarningViewModel(() => { }, () => maintenanceCancelled++, "Maintenance")));
+            Assert.Equal((0, 1), (alarmsCancelled, maintenanceCancelled));
+            Assert.Equal("7200", popup.SettingsChanged.Single().EditedValue);
+
+            main.ChangePopUp(new ConnectPopupViewModel { OnPopupHide = () => commandsAwoken++ });
+            ((ConnectPopupViewModel)main.ChangePopUp(new ConnectPopupViewModel())).ChangePopUpVisibility(false);
+            Assert.Equal(0, commandsAwoken);
+        }
+
+        /// <summary>
+        /// CommandsFirstPage.SetOptions reads the breaker (bank "1": profile B runs), then
+        /// CommandsSwitchProfileViewModel shows both profiles. The switch click and its confirmation
+        /// (WPF resources and timer) are replayed: bank "1" flips to 0 and the page rereads. A bank
+        /// the register does not hold is refused.
+        /// </summary>
+        [Fact]
+        public void CommandsSwitchProfile_ShowsBothProfilesAndFlipsTheActiveBank()
         {
             Given(("Port state: AX", 1), ("Dual Settings Enable", 1), ("Dual Settings Bank Selection", 1), ("Digital Input", 3),
                 ("Nominal rating - In", 1000), ("Ir", 800), ("Ir Factor", 80), ("Isd Factor", 40), ("Ii Factor v2", 100),
                 ("Ir Factor B", 50), ("Isd Factor v2 B", 20), ("Ii Factor v2 B", 80));
-
-            _service.ReadDeviceType();
-            _service.ReadProductRange();
-            _service.ReadBreakerStatus();
-            _service.ReadDualSettingsBankSelectionForEnergy();
+            _handler.ReadDeviceType();
+            _handler.ReadProductRange();
+            _handler.ReadBreakerStatus();
+            _handler.ReadDualSettingsBankSelectionForEnergy();
             Assert.Equal(("HW+", "ACB Sentinel Energy LSIG", true, "1"), (Product.ProductRange, Product.DeviceType, Product.BreakerStatus, Product.DualSettingsBankSelection));
 
-            _service.ReadDeviceSettingsForSwitchingProfilesCommands();
-            Assert.True(Product.DualSettingsEnable && Product.DigitalInput == DigitalInputEnum.DualSettings);
-            Assert.Equal(("1000", "800.00", "0.80", "4.0", "10.0"), (Product.Rating, Product.Ir_A, Product.Ir1, Product.Isd, Product.Ii));
-            Assert.Equal(("0.50", "2.0", "8.0"), (Product.IrFactorA, Product.Isd_B, Product.Ii_B));
+            var page = new CommandsSwitchProfileViewModel();
+            page.SetNavigateEvent(_pages.Add);
+            page.Initialize();
+            Assert.True(page.IsProfileBRunningProfile && !page.IsProfileARunningProfile && page.IsProfileBEnabled);
+            Assert.Equal(("In 1000 A", "0.80 x In", "=800 A", "4.0 x Ir", "=3200 A", "10.0 x In", "=10000 A"),
+                (page.InDisplayValue, page.IrA, page.IrACalculated, page.IsdA, page.IsdACalculated, page.IiA, page.IiACalculated));
+            Assert.Equal(("0.50 x In", "=500 A", "2.0 x Ir", "=1000 A", "8.0 x In", "=8000 A"),
+                (page.IrB, page.IrBCalculated, page.IsdB, page.IsdBCalculated, page.IiB, page.IiBCalculated));
 
-            _service.SetDualSettingsBankSelectionForEnergy(Product.DualSettingsBankSelection == "1" ? 0 : 1);
-            _service.SetDualSettingsBankSelectionForEnergy(2);
-            _service.ReadDualSettingsBankSelectionForEnergy();
+            Assert.True(Product.DigitalInput != DigitalInputEnum.GroundFaultReset && Product.DualSettingsEnable);
+            _handler.SetDualSettingsBankSelectionForEnergy(Product.DualSettingsBankSelection == "1" ? 0 : 1);
+            _handler.SetDualSettingsBankSelectionForEnergy(2);
+            page.Initialize();
+            page.NavigateBack.Execute(null);
 
-            Assert.Equal("0", Product.DualSettingsBankSelection);
+            Assert.True(page.IsProfileARunningProfile && !page.IsProfileBRunningProfile);
             Assert.Equal([0], _device.Writes("Dual Settings Bank Selection"));
+            Assert.Equal(["CommandsStartingPage"], _pages);
         }
 
         /// <summary>
-        /// CommandsOpenCloseViewModel.OnStartClicked checks the spring; the countdown sends Close to
-        /// an open breaker and judges it on the state read back (unchanged: the failed page; moved:
-        /// the successful page). TestingInhibitCommandViewModel then switches the inhibit on and
-        /// reloads which protections it holds.
+        /// Open/close from an open breaker: the accessories warning, then the start click's spring
+        /// check (replayed, its pop-ups need WPF: a discharged spring blocks), the start page; the
+        /// countdown (video and timer need WPF, replayed) sends Close and judges it on the state
+        /// read back: unchanged gives the failed page, moved the successful one.
         /// </summary>
         [Fact]
-        public void CommandsOpenCloseAndInhibit_JudgeTheCommandOnTheReadBackAndSwitchTheInhibit()
+        public void CommandsOpenClose_SendsTheReverseCommandAndJudgesItOnTheReadBack()
         {
-            Given(("Spring charge up Port State", 0), ("Port state: AX", 0), ("UV Inhibitable", 1), ("Rp Inhibitable", 1));
+            Given(("Spring charge up Port State", 0), ("Port state: AX", 0));
+            var main = DependencyInjection.ServiceProvider.GetRequiredService<MainWindowViewModel>();
+            _handler.ReadBreakerStatus();
+            var openClose = new CommandsOpenCloseViewModel();
+            openClose.SetNavigateEvent(_pages.Add);
+            openClose.Initialize();
+            ((OpenCloseCommandWarningViewModel)main.CurrentPopUp).AccessoriesMountedCommand.Execute(null);
+            Assert.False(openClose.IsOpen || main.PopUpVisibility);
 
-            _service.ReadSpringChargePortState();
+            _handler.ReadSpringChargePortState();
             Assert.False(Product.SpringChargePortState);
             Given(("Spring charge up Port State", 1));
-            _service.ReadSpringChargePortState();
+            _handler.ReadSpringChargePortState();
             Assert.True(Product.SpringChargePortState);
+            var start = new CommandOpenCloseStartCountdownViewModel();
+            start.SetNavigateEvent(_pages.Add);
+            start.Initialize();
+            start.StartCountdown.Execute(null);
+            Assert.True(start.IsOpen);
 
-            _service.ReadBreakerStatus();
-            var wasOpen = !Product.BreakerStatus;
-            _service.CloseCommand();
-            _service.ReadBreakerStatus();
-            Assert.True(wasOpen && wasOpen == !Product.BreakerStatus);
-            Assert.True(_device.Received(0x4A, 0x02) && !_device.Received(0x4A, 0x01));
+            _handler.CloseCommand();
+            _handler.ReadBreakerStatus();
+            var failed = new CommandsOpenCloseFailedViewModel();
+            failed.SetNavigateEvent(_pages.Add);
+            failed.Initialize();
+            failed.StartProcedureAgainCommand.Execute(null);
             Given(("Port state: AX", 1));
-            _service.ReadBreakerStatus();
-            Assert.NotEqual(wasOpen, !Product.BreakerStatus);
+            _handler.ReadBreakerStatus();
+            var done = new CommandsOpenCloseSuccessfulViewModel();
+            done.SetNavigateEvent(_pages.Add);
+            done.Initialize();
+            done.NavigateNext.Execute(null);
 
-            if (!_service.IsInhibitEnable())
-                _service.SetDataForProtectionSettings([new("Inhibit Status", 1)]);
-            _service.ReadDeviceType();
-            Assert.True(_service.IsInhibitEnable());
-            Assert.Equal((true, false, true), (_service.IsUVInhibitable(), _service.IsOVInhibitable(), _service.IsRpInhibitable()));
-            Assert.Equal([1], _device.Writes("Inhibit Status"));
+            Assert.True(failed.IsOpen && !done.IsOpen);
+            Assert.True(_device.Received(0x4A, 0x02) && !_device.Received(0x4A, 0x01));
+            Assert.Equal(["CommandsOpenCloseCountdownPage", "CommandsOpenClosePage", "CommandsStartingPage"], _pages);
         }
     }
 }

@@ -37,7 +37,11 @@ namespace Braroren.Selneren.UI.ViewModels
             return _mainWindowViewModel.CurrentPopUp.GetType() == typeof(ConnectPopupViewModel);
         }
 
-        public override string Name => "ConnectPopupViewModel";
+        /// <summary>
+        /// The type of the page owning OnPopupHide is appended, so a page's cached pop-up never runs
+        /// another page's hide action (the commands and testing pages set one, the others none).
+        /// </summary>
+        public override string Name => "ConnectPopupViewModel" + OnPopupHide?.Target?.GetType().Name;
         public override string Title => "ConnectPopupViewModel";
 
         public override void Awake()

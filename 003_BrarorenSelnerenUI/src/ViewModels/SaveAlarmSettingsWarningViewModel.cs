@@ -78,11 +78,15 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// The option is appended, so the maintenance and alarm pages each get their own cached
+        /// pop-up whose save and cancel actions are their own.
+        /// </summary>
         public override string Name
         {
             get
             {
-                return nameof(SaveAlarmSettingsWarningViewModel);
+                return nameof(SaveAlarmSettingsWarningViewModel) + _fromWhereTheCallIsMade;
             }
         }
 
@@ -97,8 +101,8 @@ namespace Braroren.Selneren.UI.ViewModels
         #endregion
 
         /// <summary>
-        /// The option is applied before the callbacks are stored, and the list is taken here rather
-        /// than in Initialize, so it reflects the source screen's state at construction.
+        /// The option is applied before the callbacks are stored; Initialize takes the list again
+        /// each time the pop-up is shown.
         /// </summary>
         public SaveAlarmSettingsWarningViewModel(Action saveDeviceSettings, Action cancelAction, string option)
         {
@@ -121,9 +125,13 @@ namespace Braroren.Selneren.UI.ViewModels
             _cancelSettings = cancelAction;
         }
 
+        /// <summary>
+        /// A cached pop-up is initialized again on reuse, so the list is taken afresh from the
+        /// source screen, which replaces its SettingsChanged list on every save.
+        /// </summary>
         public override void Initialize()
         {
-            
+            SetOption(_fromWhereTheCallIsMade);
         }
         
         private void KeepThisClick()
