@@ -168,11 +168,11 @@ namespace Braroren.Selneren.UI.ViewModels.Commands
 
             _deviceHandler.ReadDualSettingsBankSelectionForEnergy();
 
-            // Selection "1" means profile B is active (as on the switch profile page), so it gets
-            // the "Profile B active" label. Any other value, including null, shows profile A.
+            // Selection "1" means profile A is active, so the label offers a switch to B's
+            // counterpart resource. Any other value, including null, selects the second label.
             SwitchProfileCircuitBreakerText = product.DualSettingsBankSelection == "1"
-                ? Application.Current.FindResource("SwitchProfileB").ToString()
-                : Application.Current.FindResource("SwitchProfileA").ToString();
+                ? Application.Current.FindResource("SwitchProfileA").ToString()
+                : Application.Current.FindResource("SwitchProfileB").ToString();
 
             IsInhibitCommandVisible = (product.DeviceType == "ACB Sentinel Energy LSI" ||
                                        product.DeviceType == "ACB Sentinel Energy LSIG");
