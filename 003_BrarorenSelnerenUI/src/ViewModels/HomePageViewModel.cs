@@ -310,16 +310,13 @@ namespace Braroren.Selneren.UI.ViewModels
         {
         }
 
-        /// <summary>
-        /// The MCCB dashboard is not told to exit here, so its event read is not stopped on this
-        /// path.
-        /// </summary>
         public override void OnExit()
         {
             _dispatcherTimer.Stop();
             ConstantsProperties.IsIsConnectedRunning = false;
             BasicViewModel.OnExit();
             EnergyViewModel.OnExit();
+            MccbViewModel.OnExit();
         }
     }
 }

@@ -832,14 +832,14 @@ namespace Braroren.Selneren.Bll.Implementations
                         {
                             // Unlike the settings history, trip entries have no timestamp check,
                             // so a slot with "0" timestamps still becomes an event. The alarm id
-                            // becomes the event name, and the duration fills both LogData and Tag.
+                            // becomes the event name, the duration LogData and the current Tag.
                             eventList.Add(new LibraryEvent
                             {
                                 Name = data["history trip event alarm id"].ToString(),
                                 TimestampMachine = data["history trip event time machine"].ToString(),
                                 TimestampUser = data["history trip event time user"].ToString(),
                                 LogData = data["history trip event duration"].ToString(),
-                                Tag = data["history trip event duration"].ToString(),
+                                Tag = data["history trip event current"].ToString(),
                                 SectionName = "TRIP"
                             });
                         }
