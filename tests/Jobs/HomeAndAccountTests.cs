@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
+using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
@@ -35,6 +36,7 @@ namespace Braroren.Selneren.Tests.Jobs
         private readonly (UserProfile, ApplicationVersion, string) _savedConstants =
             (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage);
         private readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
+        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
 
         private static ProductDto Product => ConstantsProperties.GetProduct();
 
@@ -58,6 +60,7 @@ namespace Braroren.Selneren.Tests.Jobs
             _service.Disconnect();
             _provider.Dispose();
             _device.Dispose();
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
             Environment.SetEnvironmentVariable(PortVariable, null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _savedDataHome);
             Directory.Delete(_dataHome, true);
@@ -104,6 +107,31 @@ namespace Braroren.Selneren.Tests.Jobs
             // The device goes away: the next check reads disconnected, which shows the disconnect pop-up.
             _device.Dispose();
             Assert.False(_service.IsConnected());
+        }
+
+        /// <summary>
+        /// An ACB Sentinel LSI (the Basic refinement stands in for the cable's): HomePageBasicViewModel
+        /// reads the dashboard, the trip counters summed and the LEDs; InformationAboutOcrViewModel
+        /// reads the identity, the identification field's slots without their padding.
+        /// </summary>
+        [Fact]
+        public void HomePage_BasicDashboardSumsTheTripCounters_AndTheInformationPageShowsTheUnpaddedIdentity()
+        {
+            File.Copy(Utils.RefinmentBasicFile, Utils.RefinmentMCCBFile, overwrite: true);
+            foreach (var (name, value) in new[] { ("Trip unit type", 1L), ("Long trip counter", 2L), ("Ground trip counter", 3L), ("Low battery status", 1L), ("ICU", 50L), ("Body Production Year", 24L) })
+                _device.Set(name, value);
+            _device.Set("Led status common LEDs", 1, 0);
+            _device.SetText("Identification Field", "CFG-9", 0);
+            _device.SetText("Identification Field", "SN-2", 2);
+
+            _service.ReadAllDataForHomePage();
+            _service.ReadTripsCounters();
+            _service.ReadLedStatus();
+            Assert.Equal(("ACB Sentinel LSI", "5", "ON", "On"), (Product.DeviceType, Product.TotalTrips, Product.LedStatus, Product.Battery));
+            Assert.False(ProductService.IsProductACBEnergy(Product.DeviceType) || ProductService.IsProductMCCBElectronics(Product.DeviceType));
+
+            _service.ReadAllIdentificationInformations();
+            Assert.Equal(("50", "24", "CFG-9", "SN-2"), (Product.BreakingCapacity, Product.ProductionYear, Product.ProductCodeId, Product.IdentificationFieldSerialNumber));
         }
 
         [Fact]

@@ -277,9 +277,7 @@ public class DiagnoseEnergyActiveAlarmViewModel : DiagnoseBaseViewModel, IDataEr
         //If both filters are used.
         if (DateFromFilter != null && DateToFilter != null)
         {
-            // With both bounds set, only calendar days are compared, so the whole To day is
-            // included. A single bound compares the full timestamp: with To = the 5th at 00:00, an
-            // event at 10:00 on the 5th is excluded.
+            // Only calendar days are compared against To, so the whole To day is included.
             AddFilterAndRefresh("Period", eventItem => eventItem.Timestamp.Date >= DateFromFilter
                                                                     && eventItem.Timestamp.Date <= DateToFilter);
             return;
@@ -295,7 +293,7 @@ public class DiagnoseEnergyActiveAlarmViewModel : DiagnoseBaseViewModel, IDataEr
         //If only to filter is used.
         if (DateFromFilter == null && DateToFilter != null)
         {
-            AddFilterAndRefresh("Period", eventItem => eventItem.Timestamp <= DateToFilter);
+            AddFilterAndRefresh("Period", eventItem => eventItem.Timestamp.Date <= DateToFilter);
             return;
         }
         //No filters are used, if there is no date filter in filters list, it will be removed.

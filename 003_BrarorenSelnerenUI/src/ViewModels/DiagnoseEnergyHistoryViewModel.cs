@@ -113,7 +113,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void EraseHistory()
         {
-            EraseEventsHistoryViewModel erasePopup = (EraseEventsHistoryViewModel)_mainWindowViewModel.ChangePopUp(new EraseEventsHistoryViewModel());
+            EraseEventsHistoryViewModel erasePopup = (EraseEventsHistoryViewModel)_mainWindowViewModel.ChangePopUp(new EraseEventsHistoryViewModel(), true, false);
             erasePopup.SetEraseFinishedAction(RefreshData);
             erasePopup.IsErrorsVisible = false;
             erasePopup.IsTripsVisible = false;
@@ -461,10 +461,8 @@ namespace Braroren.Selneren.UI.ViewModels
 
             if (DateFromFilter == null && DateToFilter != null)
             {
-                // Full timestamp compared against a date picked at midnight, so events later on
-                // the To day are excluded.
                 AddFilterAndRefresh("Period",
-                          (eventItem) => eventItem.UserDate <= DateToFilter);
+                          (eventItem) => eventItem.UserDate.Date <= DateToFilter);
                 return;
             }
 

@@ -269,13 +269,12 @@ namespace Braroren.Selneren.Bll.Implementations
                 // the serial number written to IdentificationFieldSerialNumber.
                 var listParameterIndexes = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("Identification Field Index", 0) };
                 var identificationField = _deviceManager.GetIndexedData(listParameterString, listParameterIndexes);
-                // The product code is trimmed of trailing NUL characters. The index 2 value below
-                // is stored untrimmed.
+                // Both values are trimmed of trailing NUL characters.
                 ProductProperties.GetProduct().ProductCodeId = identificationField.TryGetValue("Identification Field", out var temp) ? temp.ToString().TrimEnd('\0') : ConstantDisplayNotApplicable;
 
                 listParameterIndexes = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("Identification Field Index", 2) };
                 identificationField = _deviceManager.GetIndexedData(listParameterString, listParameterIndexes);
-                ProductProperties.GetProduct().IdentificationFieldSerialNumber = identificationField.TryGetValue("Identification Field", out temp) ? temp.ToString() : ConstantDisplayNotApplicable;
+                ProductProperties.GetProduct().IdentificationFieldSerialNumber = identificationField.TryGetValue("Identification Field", out temp) ? temp.ToString().TrimEnd('\0') : ConstantDisplayNotApplicable;
             }
             catch (Exception e)
             {

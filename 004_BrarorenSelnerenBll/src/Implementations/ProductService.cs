@@ -596,11 +596,10 @@ namespace Braroren.Selneren.Bll.Implementations
                     new KeyValuePair<string, object>("Identification Field Index", 2)
                 };
                 
-                // Unlike ProductCodeId, this value keeps any trailing NUL characters.
                 var identificationSerialNumber = _deviceManager.GetIndexedData(datasToGet, indexes);
                 if (identificationSerialNumber.TryGetValue("Identification Field", out object value) == true)
                 {
-                    ConstantsProperties.GetProduct().IdentificationFieldSerialNumber = value.ToString();
+                    ConstantsProperties.GetProduct().IdentificationFieldSerialNumber = value.ToString().TrimEnd('\0');
                 }
                 else
                 {
@@ -681,7 +680,7 @@ namespace Braroren.Selneren.Bll.Implementations
                 var identificationSerialNumber = _deviceManager.GetIndexedData(datasToGet, indexes);
                 if (identificationSerialNumber.TryGetValue("Identification Field", out object value) == true)
                 {
-                    ConstantsProperties.GetProduct().IdentificationFieldSerialNumber = value.ToString();
+                    ConstantsProperties.GetProduct().IdentificationFieldSerialNumber = value.ToString().TrimEnd('\0');
                 }
                 else
                 {
