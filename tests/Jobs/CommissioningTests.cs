@@ -1,13 +1,20 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
+using Braroren.Selneren.Tests.UI;
+using Braroren.Selneren.UI;
 using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.Helpers;
+using Braroren.Selneren.UI.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -110,7 +117,7 @@ namespace Braroren.Selneren.Tests.Jobs
             Given(("Nominal rating - In", 1000), ("Ir", 800), ("Tr", 100), ("Isd Factor", 40), ("Short Protection", 1));
 
             _service.ReadAllDataForHomePage();
-            _service.ReadAllDeviceSettingsValues();
+            _service.ReadDeviceSettingsValuesForEnergy();
             var rows = new[]
             {
                 new DeviceSettingEnergy { Setting = DeviceSettingEnum.Ir_A, TargetValue = "800", ActualValue = Product.Ir_A },
@@ -142,6 +149,109 @@ namespace Braroren.Selneren.Tests.Jobs
 
             Assert.Equal([1], _device.Writes("LogImpact enable"));
             Assert.True(_device.Received(0x3C, 0x01));
+        }
+            /// <summary>
+        /// The trip result pages as the commissioning main page hosts them: the ACB acknowledge
+        /// and reset pages and the MCCB switch, middle-position and reset pages record the trip
+        /// command's result on the selected device and send page keys that the main page's switch
+        /// must handle (a key with no case leaves the technician on the page).
+        /// </summary>
+        [Fact]
+        public void TripResultPages_RecordTheResultAndSendKeysTheMainPageHandles()
+        {
+            var pages = new List<object>();
+            OnCommissioningPages(() =>
+            {
+                T Page<T>() where T : BaseViewModel, new() { var page = new T(); page.SetNavigateEvent(pages.Add); return page; }
+
+                var acknowledge = Page<TripCloseOcrAcknowledgePopupViewModel>();
+                acknowledge.AcknowledgePopupAlreadyClosed = true;
+                acknowledge.NextClickedEvent.Execute(null);
+                var reset = Page<TripResetOcrCircuitBreakerViewModel>();
+                reset.ResetCircuitAlreadyDone = true;
+                reset.NextClickedEvent.Execute(null);
+                Page<CommissioningTripCmdSuccessViewModel>().NavigateNext.Execute(null);
+                Assert.Equal("Success", ConstantsProperties.DeviceSelected.TripCommandStatus);
+                Assert.Equal(["TripResetOcrCircuitBreakerViewModel", "TripCmdSuccessPage", "CommissioningCompletedPage"], pages);
+
+                var switchOn = Page<TripSwitchBreakerViewModel>();
+                switchOn.NextTripCommand.Execute(null);
+                switchOn.CannotSwitchBreaketOnCommand.Execute(null);
+                var middle = Page<TripMiddlePositionMccbViewModel>();
+                middle.NextTripCommand.Execute(null);
+                middle.CannotBeOnMiddlePositionCommand.Execute(null);
+                Assert.Equal("Failed", ConstantsProperties.DeviceSelected.TripCommandStatus);
+                var resetMccb = Page<TripResetMccbViewModel>();
+                resetMccb.NextTripCommand.Execute(null);
+                resetMccb.NavigateBack.Execute(null);
+                Assert.Equal("Success", ConstantsProperties.DeviceSelected.TripCommandStatus);
+            });
+
+            var mainPage = File.ReadAllText(Path.Combine(RepositoryFolder(), "003_BrarorenSelnerenUI", "src", "ViewModels", "CommissioningMainPageViewModel.cs"));
+            var handled = Regex.Matches(mainPage, @"(?:case|or) (?:""(\w+)""|nameof\((\w+)\))").Select(m => m.Groups[1].Value + m.Groups[2].Value).ToHashSet();
+            Assert.All(pages, key => Assert.Contains(key.ToString(), handled));
+        }
+
+        /// <summary>
+        /// The completed page's OK stamps the device's commissioning result, under the names the
+        /// readers use: the enclosure counts Yes or YesSameSettings as commissioned, the project
+        /// tree Commissioned or PartiallyCommissioned, the report prints Success for Partially or
+        /// NotCommissioned, and the report picker sees commissioning started on anything but
+        /// Pending, which a device fresh from the project file has.
+        /// </summary>
+        [Fact]
+        public void CompletedPage_StampsAResultTheEnclosureProjectAndReportRead()
+        {
+            var device = new ProductInformationItem { TripCommandStatus = "Success" };
+            var picked = new DeviceReportItem { DeviceEnclosureItem = new DeviceEnclosureItem { Device = device } };
+            Assert.False(picked.HasCommissioningStarted);
+            OnCommissioningPages(() =>
+            {
+                ConstantsProperties.DeviceSelected = device;
+                var factory = DispatchProxy.Create<IGeneratePdfReportFactory, UiRuleTests.DeviceHandlerProxy>();
+                typeof(UiRuleTests.DeviceHandlerProxy).GetField("_handle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(factory, (Func<string, object[], object>)((name, args) => null));
+                var completed = new CommissioningCompletedViewModel(factory, null);
+                completed.SetNavigateEvent(page => Assert.Equal("CommissioningEnclosurePage", page));
+
+                completed.OkCommand.Execute(null);
+                Assert.True(picked.HasCommissioningStarted);
+                Assert.Equal([CommissioningStatusEnum.Yes, CommissioningStatusEnum.Commissioned, CommissioningStatusEnum.Partially], Enumerable.Repeat(device.CommissionedStatus.Status, 3));
+                device.TripCommandStatus = "Failed";
+                completed.OkCommand.Execute(null);
+                Assert.DoesNotContain(device.CommissionedStatus.Status, new[] { CommissioningStatusEnum.Yes, CommissioningStatusEnum.YesSameSettings, CommissioningStatusEnum.Partially, CommissioningStatusEnum.NotCommissioned });
+            });
+            Assert.Equal([CommissioningStatusEnum.YesSameSettings, CommissioningStatusEnum.PartiallyCommissioned, CommissioningStatusEnum.NotCommissioned],
+                new[] { CommissioningStatusEnum.Comissioned, CommissioningStatusEnum.Successful, CommissioningStatusEnum.NoConnectionDevicesSettings });
+        }
+
+        /// <summary>
+        /// Runs view-model code in commissioning mode with the services its constructors resolve.
+        /// </summary>
+        private static void OnCommissioningPages(Action act)
+        {
+            var previous = DependencyInjection.ServiceProvider;
+            var (commissioning, selected) = (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected);
+            try
+            {
+                DependencyInjection.ServiceProvider = new ServiceCollection()
+                    .AddSingleton(typeof(MainWindowViewModel), RuntimeHelpers.GetUninitializedObject(typeof(MainWindowViewModel)))
+                    .AddSingleton(UiRuleTests.DeviceHandlerProxy.Create((name, args) => null)).BuildServiceProvider();
+                ConstantsProperties.IsCommissioningSelected = true;
+                ConstantsProperties.DeviceSelected = new ProductInformationItem();
+                act();
+            }
+            finally
+            {
+                DependencyInjection.ServiceProvider = previous;
+                (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected) = (commissioning, selected);
+            }
+        }
+
+        private static string RepositoryFolder()
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "Braroren.Selneren.sln"))) folder = folder.Parent;
+            return folder.FullName;
         }
     }
 }

@@ -378,6 +378,9 @@ namespace Braroren.Selneren.UI.ViewModels
             // The third step may close asynchronously. Continuing to the fourth step then depends
             // on the flag set through the callback, which is read in the CloseRequest handler.
             var thirdStep = (ThirdStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ThirdStepCommissioningVerificationViewModel(SetShouldContinueAfterThirdStepVerification), true, false);
+            // ChangePopUp hands back the popup kept from the first device picked, so the handler
+            // is taken off before it is added: one close runs the fourth step once.
+            thirdStep.CloseRequest -= ThirdStepCommissioningVerificationOnCloseRequest;
             thirdStep.CloseRequest += ThirdStepCommissioningVerificationOnCloseRequest;
 
             if (thirdStep.SecurityCheckPassed())

@@ -10,20 +10,24 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		NOTSTARTED,
 		OKWITHOUTCONNECTION,
 		NOTFINISHED,
-		Partially = 5,
-		NotCommissioned = 6,
-		Yes = 7,
-		YesSameSettings = 8,
-		NotLastCommissioned = 9,
-		LastCommissionedSuccess = 10,
-		Commissioned = 11,
-		PartiallyCommissioned = 12,
-		Successful = 13,
-		NotVerified = 14,
-		Finalised = 15,
-		Comissioned = 16,
-		NoConnectionDevicesSettings = 17,
-		Failed = 18,
-		Pending = 19
+		// The pages name the same five states in their own words: the settings and completed
+		// pages write OK, the pages without a connection OKWITHOUTCONNECTION, the failed test and
+		// trip pages KO, and the project, enclosure and report count OK and OKWITHOUTCONNECTION
+		// as commissioned.
+		Partially = OK,
+		NotCommissioned = OKWITHOUTCONNECTION,
+		Yes = OK,
+		YesSameSettings = OKWITHOUTCONNECTION,
+		NotLastCommissioned = KO,
+		LastCommissionedSuccess = OK,
+		Commissioned = OK,
+		PartiallyCommissioned = OKWITHOUTCONNECTION,
+		Successful = OKWITHOUTCONNECTION,
+		NotVerified = KO,
+		Finalised = OK,
+		Comissioned = OKWITHOUTCONNECTION,
+		NoConnectionDevicesSettings = OKWITHOUTCONNECTION,
+		Failed = KO,
+		Pending = NOTSTARTED
 	}
 }
