@@ -181,9 +181,16 @@ namespace Braroren.Selneren.Tests.Jobs
                 middle.NextTripCommand.Execute(null);
                 middle.CannotBeOnMiddlePositionCommand.Execute(null);
                 Assert.Equal("Failed", ConstantsProperties.DeviceSelected.TripCommandStatus);
+                var switchOff = Page<TripSwitchOffMccbViewModel>();
+                Product.DeviceType = "MCCB Energy";
+                switchOff.NextTripCommand.Execute(null);
                 var resetMccb = Page<TripResetMccbViewModel>();
                 resetMccb.NextTripCommand.Execute(null);
                 resetMccb.NavigateBack.Execute(null);
+                Assert.Equal("Success", ConstantsProperties.DeviceSelected.TripCommandStatus);
+                switchOff.CannotSwitchOffCommand.Execute(null);
+                Product.DeviceType = "MCCB LSI";
+                switchOff.NextTripCommand.Execute(null);
                 Assert.Equal("Success", ConstantsProperties.DeviceSelected.TripCommandStatus);
             });
 

@@ -121,7 +121,17 @@ namespace Braroren.Selneren.UI.ViewModels
             }
             else
             {
-                // This path records no status or tested flag before showing success.
+                // Without the reset step the trip command's success is recorded here, as the
+                // reset page records it for the energy MCCBs.
+                ConstantsProperties.GetProduct().IsTrippingCommandTested = true;
+                if (ConstantsProperties.IsCommissioningSelected)
+                {
+                    ConstantsProperties.DeviceSelected.TripCommandStatus = "Success";
+                }
+                else
+                {
+                    ConstantsProperties.GetProduct().TripCommandStatus = "Success";
+                }
                 NavigateEvent?.Invoke("TripCmdSuccessPage");
             }
         }
