@@ -152,9 +152,10 @@ namespace Braroren.Selneren.Tests.Jobs
         }
             /// <summary>
         /// The trip result pages as the commissioning main page hosts them: the ACB acknowledge
-        /// and reset pages and the MCCB switch, middle-position and reset pages record the trip
-        /// command's result on the selected device and send page keys that the main page's switch
-        /// must handle (a key with no case leaves the technician on the page).
+        /// and reset pages and the MCCB switch, middle-position, switch-off and reset pages record
+        /// the trip command's result on the selected device and send page keys that the main
+        /// page's switch must handle (a key with no case leaves the technician on the page). The
+        /// success page ends the trip, so the device handler polls the connection again.
         /// </summary>
         [Fact]
         public void TripResultPages_RecordTheResultAndSendKeysTheMainPageHandles()
@@ -170,8 +171,9 @@ namespace Braroren.Selneren.Tests.Jobs
                 var reset = Page<TripResetOcrCircuitBreakerViewModel>();
                 reset.ResetCircuitAlreadyDone = true;
                 reset.NextClickedEvent.Execute(null);
+                ConstantsProperties.IsTriping = true;
                 Page<CommissioningTripCmdSuccessViewModel>().NavigateNext.Execute(null);
-                Assert.Equal("Success", ConstantsProperties.DeviceSelected.TripCommandStatus);
+                Assert.Equal(("Success", false), (ConstantsProperties.DeviceSelected.TripCommandStatus, ConstantsProperties.IsTriping));
                 Assert.Equal(["TripResetOcrCircuitBreakerViewModel", "TripCmdSuccessPage", "CommissioningCompletedPage"], pages);
 
                 var switchOn = Page<TripSwitchBreakerViewModel>();

@@ -54,8 +54,8 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// In testing mode the tripping flag is cleared before leaving; in commissioning mode the
-        /// device status is recorded first.
+        /// The tripping flag is cleared on leaving in both modes; in commissioning mode the device
+        /// status is recorded first.
         /// </summary>
         private void OnQuitCommissioning()
         {
@@ -80,6 +80,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 ConstantsProperties.DeviceSelected.CommissionedStatus.LastCommissioningDate = DateTime.Now;
             }
             NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
+            ConstantsProperties.IsTriping = false;
         }
         /// <summary>
         /// Text depends on the mode at read time, so Initialize raises a change notification each

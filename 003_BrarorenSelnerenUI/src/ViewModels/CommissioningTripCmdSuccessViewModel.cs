@@ -45,8 +45,8 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// Testing mode clears the tripping flag set by the countdown before returning to the start
-        /// page.
+        /// Both modes clear the tripping flag set by the countdown, which holds back the device
+        /// handler's connection poll; testing returns to the start page.
         /// </summary>
         private void OnNavigateNext()
         {
@@ -57,6 +57,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 return;
             }
             NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningCompletedPage);
+            ConstantsProperties.IsTriping = false;
         }
 
         /// <summary>
