@@ -24,7 +24,8 @@ namespace Braroren.Selneren.Tests.Jobs
     /// The commissioning job's device calls, made in the order its pages make them (enclosure
     /// checks, settings page, trip countdown) through ProductService wired as App wires it,
     /// against the simulated trip unit. ACBs are played by swapping the Energy refinement in for
-    /// the FTDI cable's MCCB one, as the ProductService tests do.
+    /// the FTDI cable's MCCB one, as the ProductService tests do. The trip result and completed
+    /// pages, which need no WPF at run time, are driven through their commands.
     /// </summary>
     public sealed class CommissioningTests : IDisposable
     {
