@@ -10,6 +10,8 @@ using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
 using Braroren.Selneren.Tests.UI;
+using Braroren.Selneren.UI;
+using Braroren.Selneren.UI.Interfaces.Providers;
 using Braroren.Selneren.UI.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -50,7 +52,8 @@ namespace Braroren.Selneren.Tests.Jobs
             _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
                 _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == (name == "IsMCCBReadyToProtect" ? "IsMCCBReadReadyToProtect" : name)
                     && m.GetParameters().Length == args.Length).Invoke(_service, args));
-            DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).BuildServiceProvider();
+            DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).AddSingleton<MainWindowViewModel>()
+                .AddSingleton<ITextProvider, KeyText>().BuildServiceProvider();
         }
 
         public void Dispose()
@@ -175,6 +178,107 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
+        /// Trip command, MCCB steps (switch on, breaker on, the countdown's trip frame, middle
+        /// position, switch off, reset) and ACB OCR steps: every key they send is a case of
+        /// TestingMainPageViewModel, and each answer leaves the status the report reads. A switch-off
+        /// on an MCCB without the reset step is a success too.
+        /// </summary>
+        [Fact]
+        public void TripCommand_EveryStepReachesAHandledPageAndTheAnswersRecordTheStatus()
+        {
+            Given(("Trip unit type", 7));
+            _handler.ReadDeviceType();
+            var switchOn = Page(new TripSwitchBreakerViewModel());
+            var middle = Page(new TripMiddlePositionMccbViewModel());
+            var switchOff = Page(new TripSwitchOffMccbViewModel());
+            var reset = Page(new TripResetMccbViewModel());
+            var acknowledge = Page(new TripCloseOcrAcknowledgePopupViewModel());
+            var resetOcr = Page(new TripResetOcrCircuitBreakerViewModel());
+            var success = Page(new CommissioningTripCmdSuccessViewModel());
+
+            switchOn.CannotSwitchBreaketOnCommand.Execute(null);
+            switchOn.NextTripCommand.Execute(null);
+            Assert.True(_handler.IsConnected());
+            _handler.SendTripCommand();
+            Assert.True(_device.Received(0x3C, 0x01));
+            middle.NextTripCommand.Execute(null);
+            switchOff.NextTripCommand.Execute(null);
+            Assert.Equal((true, "Success"), (Product.IsTrippingCommandTested, Product.TripCommandStatus));
+            success.NavigateBack.Execute(null);
+            success.NavigateNext.Execute(null);
+
+            Product.DeviceType = "MCCB Energy";
+            switchOff.NextTripCommand.Execute(null);
+            reset.TestPopNotApperCommand.Execute(null);
+            Assert.Equal("Failed", Product.TripCommandStatus);
+
+            Product.DeviceType = "ACB Sentinel LSIG";
+            acknowledge.AcknowledgePopupAlreadyClosed = true;
+            acknowledge.NextClickedEvent.Execute(null);
+            resetOcr.ResetCircuitAlreadyDone = true;
+            resetOcr.NextClickedEvent.Execute(null);
+            Assert.Equal((true, "Success"), (Product.IsTrippingCommandTested, Product.TripCommandStatus));
+            resetOcr.NavigateBack.Execute(null);
+
+            Assert.Equal(["TestingTripCmdAbortedPage", "TestingTripCircuitBreakerOnPage", "TripSwitchOffMccbViewModel", "TripCmdSuccessPage",
+                "TripSwitchOffMccbViewModel", "TestingStartingPage", "TripResetMccbViewModel", "TripCmdFailedPage",
+                "TripResetOcrCircuitBreakerViewModel", "TripCmdSuccessPage", "TripCloseOcrAcknowledgePopupViewModel"], _pages);
+            var main = File.ReadAllText(Path.Combine(FindUp("003_BrarorenSelnerenUI"), "src", "ViewModels", "TestingMainPageViewModel.cs"));
+            var handled = Regex.Matches(main, @"(?:case|or) ""([^""]+)""").Select(m => m.Groups[1].Value).ToHashSet();
+            Assert.All(_pages, key => Assert.Contains(key, handled));
+        }
+
+        /// <summary>
+        /// OacTestViewModel: an ACB drives each output contact by its zero-based index, an MCCB
+        /// Smart its single port; any click marks the test done and Finish releases the ports.
+        /// </summary>
+        [Fact]
+        public void OacTest_DrivesTheContactsByIndexOrTheSmartPortAndFinishReleasesThePorts()
+        {
+            Given(("Trip unit type", 9));
+            _handler.ReadDeviceType();
+            var page = Page(new OacTestViewModel());
+            Assert.False(Product.IsOacTested);
+
+            page.CloseAllCommand.Execute(null);
+            page.FinishClickedEvent.Execute(null);
+            Assert.Equal([1], _device.Writes("Oap Port State"));
+            Assert.True(page.IsOac1Closed && Product.IsOacTested && _device.Received(0x3D, 0x01));
+            Assert.Equal(["TestingStartingPage"], _pages);
+
+            _service.Disconnect();
+            UseAcbEnergy();
+            _handler.ReadDeviceType();
+            page.Oac3OpenClickedEvent.Execute(null);
+            Assert.Equal([0], _device.Writes("Output contact state"));
+            Assert.Equal([2], _device.Writes("Output contact index"));
+            Assert.Equal(("Done", true), (Product.OacStatus, page.IsOac3Open));
+        }
+
+        /// <summary>
+        /// The testing report button's popup (SelectTestForReportViewModel): it offers only the
+        /// tests run, the first box stands for the integrity test on an MCCB, and View report hands
+        /// the choice on to the report action.
+        /// </summary>
+        [Fact]
+        public void TestingReport_OffersTheTestsRunAndHandsTheChoiceOn()
+        {
+            Given(("Trip unit type", 7));
+            Product.IsIntegrityTested = true;
+            var reported = false;
+            var popup = new SelectTestForReportViewModel();
+            popup.SetGenerateReportAction(() => reported = true);
+
+            Assert.Equal((true, false, false), (popup.IsTripCurveEnabled, popup.IsTripCommandEnabled, popup.IsZsiVisible));
+            Assert.Equal("TestDeviceIntegrity", popup.TestTrippingCurveLabel);
+            popup.TripCurveSelected = true;
+            popup.ViewReportCommand.Execute(null);
+
+            Assert.True(reported && Product.IsReportFromTestingPage && Product.IsIntegrityTestedSelected);
+            Assert.False(Product.IsTrippingCurveTestedSelected || Product.IsTrippingCommandTestedSelected);
+        }
+
+        /// <summary>
         /// DiagnoseEnergyActiveAlarmViewModel reads the bit fields; EventConvertor then looks up
         /// "ActiveAlarm" + the alarm's name as a resource, for every alarm the read can raise.
         /// </summary>
@@ -211,6 +315,17 @@ namespace Braroren.Selneren.Tests.Jobs
 
             Assert.Equal(("ACB Sentinel Energy LSIG", "7200", 3, 2, 9), (Product.DeviceType, Product.OperationgTime, Product.LtdTripCounter, Product.OVtripCounter, Product.TotalTripCounter));
             Assert.Equal(14, Product.DO3Counter);
+        }
+
+        private T Page<T>(T page) where T : BaseViewModel
+        {
+            page.SetNavigateEvent(_pages.Add);
+            return page;
+        }
+
+        private sealed class KeyText : ITextProvider
+        {
+            public string GetText(string key) => key;
         }
 
         private static string FindUp(string name)

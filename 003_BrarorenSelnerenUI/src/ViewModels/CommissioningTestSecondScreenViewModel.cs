@@ -221,7 +221,8 @@ namespace Braroren.Selneren.UI.ViewModels
                     TripCurveTestStatus = _productDeviceSelected.TripCurveTestStatus,
                     TripCommandStatus = _productDeviceSelected.TripCommandStatus,
                     ProductType = _productDeviceSelected.DeviceType,
-                    CommissionedDeviceSettings = new DictionaryOfSettingsWithValuesItem()
+                    CommissionedDeviceSettings = new DictionaryOfSettingsWithValuesItem(),
+                    IsTrippingCurveTested = _productDeviceSelected.IsTrippingCurveTested
                 };
 
                 if (ProductService.IsProductACBEnergy(_productDeviceSelected.DeviceType))

@@ -150,7 +150,12 @@ namespace Braroren.Selneren.UI.ViewModels
                 OnExit();
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
+                    if (IsCommissioningSelected)
+                    {
+                        NavigateEvent.Invoke(CommissioningNavigationPage.CommissioningEnclosurePage);
+                        return;
+                    }
+                    NavigateEvent.Invoke(TestingNavigationPage.TestingStartingPage);
                 });
                 return;
             }

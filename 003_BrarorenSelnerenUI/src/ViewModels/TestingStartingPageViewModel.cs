@@ -482,7 +482,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 IsTrippingCurveTested = dataReadFromDevice.IsTrippingCurveTested,
                 IsOacTested = dataReadFromDevice.IsOacTested,
                 IsZsiTested = dataReadFromDevice.IsZsiTested,
-                IsPtaTested = dataReadFromDevice.IsPtaTested
+                IsPtaTested = dataReadFromDevice.IsPtaTested,
+                IsIntegrityTested = dataReadFromDevice.IsIntegrityTested
             };
 
             if (ProductService.IsProductACBEnergy())

@@ -68,19 +68,19 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// Next is shown on entry and hidden 3 seconds later, so each visit gets a fresh 3-second
-        /// window.
+        /// Next is hidden on entry and shown 3 seconds later, so each visit gets a fresh 3-second
+        /// wait.
         /// </summary>
         public override void Initialize()
         {
-            NextButtonVisible = true;
+            NextButtonVisible = false;
             // A new timer is made on each Initialize; it stops itself after its first tick, so it
             // fires once.
             var timerVisibilityNextButton = new DispatcherTimer();
             timerVisibilityNextButton.Tick += (sender, e) =>
             {
                 timerVisibilityNextButton.Stop();
-                NextButtonVisible = false;
+                NextButtonVisible = true;
             };
             timerVisibilityNextButton.Interval = new TimeSpan(hours:0, minutes:0,seconds:3);
             timerVisibilityNextButton.Start();
@@ -121,7 +121,16 @@ namespace Braroren.Selneren.UI.ViewModels
             }
             else
             {
-                // This path records no status or tested flag before showing success.
+                // Records the success as the reset step does for the Energy types.
+                ConstantsProperties.GetProduct().IsTrippingCommandTested = true;
+                if (ConstantsProperties.IsCommissioningSelected)
+                {
+                    ConstantsProperties.DeviceSelected.TripCommandStatus = "Success";
+                }
+                else
+                {
+                    ConstantsProperties.GetProduct().TripCommandStatus = "Success";
+                }
                 NavigateEvent?.Invoke("TripCmdSuccessPage");
             }
         }
