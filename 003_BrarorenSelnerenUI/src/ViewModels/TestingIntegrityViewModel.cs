@@ -356,14 +356,15 @@ namespace Braroren.Selneren.UI.ViewModels
 
 
         /// <summary>
-        /// Sets the cancel flag that is checked before each step, and stops the device cron jobs
-        /// started in Initialize.
+        /// Sets the cancel flag that is checked before each step, and keeps the device cron jobs
+        /// running, as the curve test's OnExit does, so the connection poll goes on once the page
+        /// is left.
         /// </summary>
         public override void OnExit()
         {
             _isCancelRequested = true;
             worker.CancelAsync();
-            _deviceHandler.StopCronJobsForTesting();
+            _deviceHandler.StartCronJobsForTesting();
         }
 
         public void SetupCommissioningTest()
@@ -430,7 +431,7 @@ namespace Braroren.Selneren.UI.ViewModels
             {
                 return;
             }
-            // On a lost link this stops the cron jobs and the worker, leaves the page, and shows
+            // On a lost link this stops the worker, leaves the page, and shows
             // the "LostConnection" warning popup. Navigation goes through the dispatcher because
             // this callback does not run on the UI thread.
             OnExit();
@@ -689,7 +690,7 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             LogManager.GetCurrentClassLogger().Trace(e);
 
-            // Stops the worker and cron jobs before deciding how to report the failure, so no
+            // Stops the worker before deciding how to report the failure, so no
             // further step starts.
             OnExit();
             if (e is TaskCanceledException)
