@@ -178,6 +178,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     TripCurveTestStatus = productDto.TripCurveTestStatus,
                     TripCommandStatus = productDto.TripCommandStatus,
                     ProductType = productDto.DeviceType,
+                    IsTrippingCommandTested = productDto.IsTrippingCommandTested,
                 };
                 productInformationItem.CommissionedDeviceSettings = new DictionaryOfSettingsWithValuesItem();
                 // Only these two device types get per-protection ON/OFF handling; every other type
