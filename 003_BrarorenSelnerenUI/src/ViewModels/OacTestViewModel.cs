@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using Braroren.Selneren.Common;
@@ -219,19 +220,19 @@ namespace Braroren.Selneren.UI.ViewModels
 
             var oacSettings = ConstantsProperties.GetProduct().OacSettings;
             var oac1Configuration = oacSettings.First(setting => setting.OacType == OacEnum.Oac1);
-            Oac1Subtitle = Application.Current.FindResource(oac1Configuration.SignalSource.ToString()).ToString();
+            Oac1Subtitle = Application.Current.FindResource(SignalSourceKey(oac1Configuration.SignalSource)).ToString();
 
             var oac2Configuration = oacSettings.First(setting => setting.OacType == OacEnum.Oac2);
-            Oac2Subtitle = Application.Current.FindResource(oac2Configuration.SignalSource.ToString()).ToString();
+            Oac2Subtitle = Application.Current.FindResource(SignalSourceKey(oac2Configuration.SignalSource)).ToString();
 
             var oac3Configuration = oacSettings.First(setting => setting.OacType == OacEnum.Oac3);
-            Oac3Subtitle = Application.Current.FindResource(oac3Configuration.SignalSource.ToString()).ToString();
+            Oac3Subtitle = Application.Current.FindResource(SignalSourceKey(oac3Configuration.SignalSource)).ToString();
 
             var oac4Configuration = oacSettings.First(setting => setting.OacType == OacEnum.Oac4);
-            Oac4Subtitle = Application.Current.FindResource(oac4Configuration.SignalSource.ToString()).ToString();
+            Oac4Subtitle = Application.Current.FindResource(SignalSourceKey(oac4Configuration.SignalSource)).ToString();
 
             var oac5Configuration = oacSettings.First(setting => setting.OacType == OacEnum.Oac5);
-            Oac5Subtitle = Application.Current.FindResource(oac5Configuration.SignalSource.ToString()).ToString();
+            Oac5Subtitle = Application.Current.FindResource(SignalSourceKey(oac5Configuration.SignalSource)).ToString();
 
             // Each entry to the page clears all open and closed marks, whatever state the device
             // is in.
@@ -248,6 +249,14 @@ namespace Braroren.Selneren.UI.ViewModels
             // Exactly one of the hyperlinks and the plain text blocks is shown.
             IsOpenCloseTextBlocksVisible = !IsOpenCloseHyperlinksVisible;
         }
+
+        /// <summary>
+        /// GroupAlarmSettingEnum gives most values several names and ToString may return any of
+        /// them (5 reads as MaxValueFrequencyPosition). The signal source names are declared
+        /// first, so the first name declared with the value is the resource key.
+        /// </summary>
+        private static string SignalSourceKey(GroupAlarmSettingEnum source) =>
+            typeof(GroupAlarmSettingEnum).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (GroupAlarmSettingEnum)f.GetValue(null) == source).Name;
 
         private void ResetCheckboxes()
         {
