@@ -23,8 +23,9 @@ namespace Braroren.Selneren.Tests.Jobs
     /// DispatcherTimers, so the view models get an IDeviceHandler that hands each call, under the
     /// same name, to the ProductService built as App builds it (the one rename DeviceHandler makes,
     /// IsMCCBReadyToProtect, included). The view models that need no WPF at run time (ZSI, PTA,
-    /// inhibit test) are driven through their commands; for the others the calls their commands
-    /// make are replayed in order.
+    /// OAC, inhibit test, the trip steps, the report popup) are driven through their commands, with
+    /// a MainWindowViewModel and a text provider that returns the key; for the others the calls
+    /// their commands make are replayed in order.
     /// </summary>
     public sealed class TestingAndAnalysisTests : IDisposable
     {
