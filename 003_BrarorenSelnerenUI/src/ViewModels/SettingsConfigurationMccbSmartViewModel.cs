@@ -909,12 +909,12 @@ namespace Braroren.Selneren.UI.ViewModels
 
                 if (i.Setting.Value == ConfigurationDeviceSettingEnum.PhaseSequence)
                 {
-                    dataToSetMeasurement.Add(new KeyValuePair<string, object>("Phase sequence", i.ActualValue));
+                    dataToSetMeasurement.Add(new KeyValuePair<string, object>("PHASE SEQ", i.ActualValue));
                 }
 
                 if (i.Setting.Value == ConfigurationDeviceSettingEnum.CalculationConvention)
                 {
-                    dataToSetMeasurement.Add(new KeyValuePair<string, object>("Calculation convention", i.ActualValue));
+                    dataToSetMeasurement.Add(new KeyValuePair<string, object>("CALC CONVENTION", i.ActualValue));
                 }
 
                 // The device receives the on-demand duration and mode as a pair. If only one of

@@ -92,6 +92,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     SelectedViewModel = MccbSmartViewModel;
                 }
                 else if (product.DeviceType == "MCCB LSIG"
+                    || product.DeviceType == "MCCB LSnI"
                     || product.DeviceType == "MCCB LSI"
                     || product.DeviceType == "MCCB LSI Neutral"
                     || product.DeviceType == "MCCB LSI Plus"

@@ -53,6 +53,16 @@ namespace Braroren.Selneren.UI.Views
             System.Windows.Input.Keyboard.ClearFocus();
         }
 
+        /// <summary>
+        /// A row's on/off (or curve) choice hands the row to MakeSettingsEnableCommand, which
+        /// enables or disables the rows of its protection group. The event is kept from the grid.
+        /// </summary>
+        private void SettingOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            e.Handled = true;
+            (DataContext as SettingsProtectionEnergyViewModel)?.MakeSettingsEnableCommand.Execute(((ComboBox)sender).DataContext);
+        }
+
         private DataGrid _previousItem;
     }
 }

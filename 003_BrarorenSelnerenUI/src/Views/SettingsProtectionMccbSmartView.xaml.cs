@@ -11,6 +11,16 @@ namespace Braroren.Selneren.UI.Views
     {
         private DataGrid _previousItem;
 
+        /// <summary>
+        /// A row's on/off choice hands the row to MakeSettingsEnableCommand, which enables or
+        /// disables the other rows of its protection. The event is kept from the grid.
+        /// </summary>
+        private void SettingOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            e.Handled = true;
+            (DataContext as SettingsProtectionMccbSmartViewModel)?.MakeSettingsEnableCommand.Execute(((ComboBox)sender).DataContext);
+        }
+
         public SettingsProtectionMccbSmartView()
         {
             InitializeComponent();

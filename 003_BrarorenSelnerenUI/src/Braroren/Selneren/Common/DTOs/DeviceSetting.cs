@@ -202,11 +202,11 @@ namespace Braroren.Selneren.Common.DTOs
         {
             get
             {
-                // Ground fault settings read "OFF" when nothing is stored; other settings return
-                // the stored value, which may be null.
+                // The zone selectivity (ZSI) settings read "OFF" when nothing is stored; other
+                // settings return the stored value, which may be null.
                 if (_selectedOnOffValue == null)
                 {
-                    if (this.Setting == DeviceSettingEnum.IsGroundFaultDelay || this.Setting == DeviceSettingEnum.IsGroundFaultCurrent)
+                    if (this.Setting == DeviceSettingEnum.ZsiStd || this.Setting == DeviceSettingEnum.ZsiG)
                     {
                         return "OFF";
                     }
@@ -218,9 +218,9 @@ namespace Braroren.Selneren.Common.DTOs
             {
                 _selectedOnOffValue = value;
                 OnPropertyChanged(nameof(SelectedOnOffValue));
-                // Ground fault settings hold only ON/OFF, so the choice itself becomes ActualValue
-                // and the callback fires only when that value changes.
-                if (this.Setting == DeviceSettingEnum.IsGroundFaultDelay || this.Setting == DeviceSettingEnum.IsGroundFaultCurrent)
+                // The ZSI settings hold only ON/OFF, so the choice itself becomes ActualValue and
+                // the callback (the confirmation pop-up) fires only when that value changes.
+                if (this.Setting == DeviceSettingEnum.ZsiStd || this.Setting == DeviceSettingEnum.ZsiG)
                 {
                     if (ActualValue != SelectedOnOffValue)
                     {
