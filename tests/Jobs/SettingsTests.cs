@@ -107,5 +107,72 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.Equal("OFF", ReadBack(nameof(AlarmSettingTypeEnum.GeneralHighAlarmSettings), GroupAlarmSettingEnum.Autotestalarm));
             Assert.Equal(20m, decimal.Parse(ReadBack(nameof(AlarmSettingTypeEnum.Alert), AlarmSettingValueEnum.PreTrip2PickupTrThreshold)));
         }
+
+        /// <summary>
+        /// SettingsProtectionEnergyViewModel.SaveDeviceSettings after the user created profile B,
+        /// chose the I4t curve, switched short-time i²t on and set neutral to 150 %: dual settings
+        /// on, the profile A batch (the curve as the page's code, neutral as a fraction), the
+        /// profile B batch, then Init rereads both profiles. The curve codes follow the device's
+        /// LtdCurve enum (0 to 4); a code beyond it is refused and the curve stays as it was.
+        /// </summary>
+        [Fact]
+        public void ProtectionEnergy_SavedProfilesAndCurveCodesAreReadBack()
+        {
+            _service.SetDualSettingsEnable(true);
+            _service.SetDataForProtectionSettings([new("Ir Factor", "0.8"), new("LTD curve setting", 4), new("I2T Short", 1), new("Neutral coefficient v2", 150m / 100)]);
+            _service.SetDataForProtectionSettings([new("Tr B", "5"), new("LTD curve setting B", 3)]);
+            _service.ReadAllDataForHomePage();
+            _service.ReadDeviceSettingsValuesForEnergy();
+            _service.ReadValueForCreatingProfileBForEnergy();
+            _service.ReadDeviceSettingsValuesForProfileBForEnergy();
+
+            Assert.True(Product.DualSettingsEnable);
+            Assert.Equal(("0.80", "I4t", true, "150"), (Product.Ir1, Product.LCurveType, Product.I2tShort, Product.In_proc));
+            Assert.Equal(("5.0", "I2t"), (Product.Tr_B, Product.LCurveTypeB));
+            _service.SetDataForProtectionSettings([new("LTD curve setting", 5)]);
+            _service.ReadDeviceSettingsValuesForEnergy();
+            Assert.Equal("I4t", Product.LCurveType);
+        }
+
+        /// <summary>
+        /// SettingsProtectionBasicView's ZSI dropdown sets the row's SelectedOnOffValue; only a
+        /// changed choice on a ZSI row calls the page back (ZsiSettingChanged, which opens
+        /// ZsiSettingConfirmationViewModel); the page's own refresh (SetSelectedOnOffValue) and
+        /// the i²t choice of a delay row do not. Confirming writes the row's value.
+        /// </summary>
+        [Fact]
+        public void ProtectionBasic_ZsiChoiceOpensTheConfirmationWhichWritesTheSelectivity()
+        {
+            var opened = new List<object>();
+            var zsi = new DeviceSetting(opened.Add) { ActualValue = "OFF", Setting = DeviceSettingEnum.ZsiStd, SettingType = DeviceSettingTypeEnum.ShortDelay };
+            var tsd = new DeviceSetting(opened.Add) { Setting = DeviceSettingEnum.Tsd, EditableDeviceSettingValue = "200" };
+            zsi.SetSelectedOnOffValue("OFF");
+            tsd.SelectedOnOffValue = "ON";
+            zsi.SelectedOnOffValue = "OFF";
+            Assert.Empty(opened);
+
+            zsi.SelectedOnOffValue = "ON";
+            Assert.Equal([zsi], opened);
+            Assert.Equal(("ON", "200, i²t ON"), (zsi.ActualValue, tsd.ActualValue));
+            _service.SetLogicalSelectivityShort(((DeviceSetting)opened[0]).ActualValue);
+            Assert.Equal(1, _device.Get("Logical Selectivity Short"));
+        }
+
+        /// <summary>
+        /// SettingsConfigurationMccbSmartViewModel.Save after the user changed phase sequence,
+        /// calculation convention, demand mode and sign convention: the measurement batch under
+        /// the keys the page writes, then Init rereads them with
+        /// ReadAllDataForSettingsConfigurationMeasurementForMCCB, so the verification sees them.
+        /// </summary>
+        [Fact]
+        public void ConfigurationMccbSmart_MeasurementEditsAreReadBackWhereTheyWereWritten()
+        {
+            _service.SetDataForProtectionSettings([new("PHASE SEQ", "1,3,2"), new("CALC CONVENTION", "Vector"),
+                new("OnDemand duration", "30"), new("OnDemand mode", "Sliding window"), new("SIGN CONVENTION", "IEC")]);
+            _service.ReadAllDataForSettingsConfigurationMeasurementForMCCB();
+
+            Assert.Equal((PhaseSequenceEnum.L1L3L2, CalculationConventionEnum.Vector, 30m, DemandIntervalModeEnum.SlidingWindow, PowerFactorSignEnum.IEC),
+                (Product.PhaseSequence, Product.CalculationConvention, Product.DemandIntervalDuration, Product.DemandIntervalMode, Product.PowerFactorSign));
+        }
     }
 }

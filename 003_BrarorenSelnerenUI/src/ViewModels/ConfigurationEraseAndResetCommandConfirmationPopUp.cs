@@ -80,9 +80,10 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// Gets the Name.
+        /// Gets the Name. The finishing page's type is appended: pop-ups are cached by Name, so
+        /// each configuration page gets its own pop-up that reloads that page.
         /// </summary>
-        public override string Name => "ConfigurationEraseAndResetCommandConfirmationPopUp";
+        public override string Name => "ConfigurationEraseAndResetCommandConfirmationPopUp" + _finishAction?.Target?.GetType().Name;
 
         /// <summary>
         /// Gets the Title.

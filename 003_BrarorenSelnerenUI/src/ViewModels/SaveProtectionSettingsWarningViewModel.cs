@@ -67,11 +67,15 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// The saving page's type is appended: pop-ups are cached by Name, so each protection page
+        /// (energy, MCCB smart) gets its own pop-up bound to its own save.
+        /// </summary>
         public override string Name
         {
             get
             {
-                return nameof(SaveProtectionSettingsWarningViewModel);
+                return nameof(SaveProtectionSettingsWarningViewModel) + _saveDeviceSettings?.Target?.GetType().Name;
             }
         }
 

@@ -1,4 +1,6 @@
+using Braroren.Selneren.UI.ViewModels;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Braroren.Selneren.UI.Views.Popups
 {
@@ -8,11 +10,17 @@ namespace Braroren.Selneren.UI.Views.Popups
 public partial class GenerateMasterPasswordPopUpView : UserControl
 {
         /// <summary>
-        /// Code-behind holds only initialisation; behaviour comes from the XAML bindings.
+        /// The serial number box hands its typed keys to the view model's validation commands.
         /// </summary>
         public GenerateMasterPasswordPopUpView()
         {
             this.InitializeComponent();
         }
+
+        private void SerialNumber_PreviewTextInput(object sender, TextCompositionEventArgs e) =>
+            (DataContext as GenerateMasterPasswordPopUpViewModel)?.ValidateInputAlphaNumericKeyCommand.Execute(e);
+
+        private void SerialNumber_KeyUp(object sender, KeyEventArgs e) =>
+            (DataContext as GenerateMasterPasswordPopUpViewModel)?.ValidateInputFunctionKeyCommand.Execute(null);
 }
 }
