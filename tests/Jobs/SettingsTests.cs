@@ -113,11 +113,13 @@ namespace Braroren.Selneren.Tests.Jobs
         /// chose the I4t curve, switched short-time i²t on and set neutral to 150 %: dual settings
         /// on, the profile A batch (the curve as the page's code, neutral as a fraction), the
         /// profile B batch, then Init rereads both profiles. The curve codes follow the device's
-        /// LtdCurve enum (0 to 4); a code beyond it is refused and the curve stays as it was.
+        /// LtdCurve enum (0 to 4); a code beyond it is refused and the curve stays as it was. The
+        /// digital input the delete-profile-B check compares is read as DualSettings.
         /// </summary>
         [Fact]
         public void ProtectionEnergy_SavedProfilesAndCurveCodesAreReadBack()
         {
+            Given(("Digital Input", 3), ("Dual Settings Bank Selection", 1));
             _service.SetDualSettingsEnable(true);
             _service.SetDataForProtectionSettings([new("Ir Factor", "0.8"), new("LTD curve setting", 4), new("I2T Short", 1), new("Neutral coefficient v2", 150m / 100)]);
             _service.SetDataForProtectionSettings([new("Tr B", "5"), new("LTD curve setting B", 3)]);
@@ -126,7 +128,7 @@ namespace Braroren.Selneren.Tests.Jobs
             _service.ReadValueForCreatingProfileBForEnergy();
             _service.ReadDeviceSettingsValuesForProfileBForEnergy();
 
-            Assert.True(Product.DualSettingsEnable);
+            Assert.Equal((true, "1", DigitalInputEnum.DualSettings), (Product.DualSettingsEnable, Product.DualSettingsBankSelection, Product.DigitalInput));
             Assert.Equal(("0.80", "I4t", true, "150"), (Product.Ir1, Product.LCurveType, Product.I2tShort, Product.In_proc));
             Assert.Equal(("5.0", "I2t"), (Product.Tr_B, Product.LCurveTypeB));
             _service.SetDataForProtectionSettings([new("LTD curve setting", 5)]);

@@ -1677,9 +1677,9 @@ namespace Braroren.Selneren.UI.ViewModels
                 if (connectedDevice != null)
                 {
                     // Deletion is blocked by a popup when the device has bank 1 selected, or when
-                    // it uses this digital input. Otherwise it is only hidden until the user
-                    // saves.
-                    if (connectedDevice.DualSettingsBankSelection == "1" && (connectedDevice.DigitalInput != DigitalInputEnum.I4_I10_IP67))
+                    // its digital input switches the settings banks (Dual settings). Otherwise it
+                    // is only hidden until the user saves.
+                    if (connectedDevice.DualSettingsBankSelection == "1" && (connectedDevice.DigitalInput != DigitalInputEnum.DualSettings))
                     {
                         DeleteProfileBPopupViewModel deleteProfileBPopupViewModel = (DeleteProfileBPopupViewModel)_mainWindowViewModel.ChangePopUp(new DeleteProfileBPopupViewModel(CloseAction));
                         deleteProfileBPopupViewModel.SetTextVisibility(true, false);
@@ -1688,7 +1688,7 @@ namespace Braroren.Selneren.UI.ViewModels
                             _mainWindowViewModel.ChangePopUpVisibility();
                         }
                     }
-                    else if (connectedDevice.DigitalInput == DigitalInputEnum.I4_I10_IP67)
+                    else if (connectedDevice.DigitalInput == DigitalInputEnum.DualSettings)
                     {
                         DeleteProfileBPopupViewModel deleteProfileBPopupViewModel = (DeleteProfileBPopupViewModel)_mainWindowViewModel.ChangePopUp(new DeleteProfileBPopupViewModel(CloseAction));
                         deleteProfileBPopupViewModel.SetTextVisibility(false, true);
