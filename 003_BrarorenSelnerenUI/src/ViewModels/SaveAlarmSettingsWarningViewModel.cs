@@ -78,11 +78,15 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
+        /// <summary>
+        /// The calling screen is appended: pop-ups are cached by Name, so each screen gets its own
+        /// pop-up bound to its own save.
+        /// </summary>
         public override string Name
         {
             get
             {
-                return nameof(SaveAlarmSettingsWarningViewModel);
+                return nameof(SaveAlarmSettingsWarningViewModel) + _fromWhereTheCallIsMade;
             }
         }
 
@@ -97,8 +101,8 @@ namespace Braroren.Selneren.UI.ViewModels
         #endregion
 
         /// <summary>
-        /// The option is applied before the callbacks are stored, and the list is taken here rather
-        /// than in Initialize, so it reflects the source screen's state at construction.
+        /// The option is applied before the callbacks are stored; the list is taken here and again
+        /// in Initialize, so a reused pop-up shows the source screen's current changes.
         /// </summary>
         public SaveAlarmSettingsWarningViewModel(Action saveDeviceSettings, Action cancelAction, string option)
         {
@@ -123,7 +127,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public override void Initialize()
         {
-            
+            SetOption(_fromWhereTheCallIsMade);
         }
         
         private void KeepThisClick()
