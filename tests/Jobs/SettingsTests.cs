@@ -7,6 +7,7 @@ using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Alarms;
+using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
@@ -175,6 +176,29 @@ namespace Braroren.Selneren.Tests.Jobs
 
             Assert.Equal((PhaseSequenceEnum.L1L3L2, CalculationConventionEnum.Vector, 30m, DemandIntervalModeEnum.SlidingWindow, PowerFactorSignEnum.IEC),
                 (Product.PhaseSequence, Product.CalculationConvention, Product.DemandIntervalDuration, Product.DemandIntervalMode, Product.PowerFactorSign));
+        }
+
+        /// <summary>
+        /// SettingsConfigurationEnergyViewModel.SaveDeviceSettings after the user changed phase
+        /// sequence, demand duration, calculation convention and grid frequency: the measurement
+        /// and network batches as their controls' Save builds them (enum values through the
+        /// Common converters, DeviceHandler.SendDataToBreaker), then Init rereads them. (The
+        /// controls themselves hold WPF brushes and cannot load here.)
+        /// </summary>
+        [Fact]
+        public void ConfigurationEnergy_SectionEditsAreSavedAndReadBack()
+        {
+            Given(("Grid nominal phase to phase voltage", 400), ("Grid nominal frequency", 50));
+            _service.ReadAllDataForSettingsConfiguration();
+            _service.SendDataToBreaker([new("Phase sequence", PhaseSequenceConverter.ConvertToString(PhaseSequenceEnum.L1L3L2)),
+                new("OnDemand mode", DemandIntervalModeConverter.ConvertToString(Product.DemandIntervalMode)), new("OnDemand duration", 30m),
+                new("Calculation convention", CalculationConventionConverter.ConvertToString(CalculationConventionEnum.Vector))]);
+            _service.SendDataToBreaker([new("Grid nominal frequency", NetworkNominalFrequencyConverter.ConvertToString(NetworkNominalFrequencyEnum.Frec_60))]);
+            _service.ReadAllDataForSettingsConfiguration();
+            _service.ReadAllDataForSettingsConfigurationNetwork();
+
+            Assert.Equal((PhaseSequenceEnum.L1L3L2, 30m, CalculationConventionEnum.Vector, NetworkNominalFrequencyEnum.Frec_60, NetworkNominalVoltageEnum.Voltage400),
+                (Product.PhaseSequence, Product.DemandIntervalDuration, Product.CalculationConvention, Product.NetworkNominalFrequency, Product.NetworkNominalVoltage));
         }
     }
 }
