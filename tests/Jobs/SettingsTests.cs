@@ -166,6 +166,7 @@ namespace Braroren.Selneren.Tests.Jobs
         /// calculation convention, demand mode and sign convention: the measurement batch under
         /// the keys the page writes, then Init rereads them with
         /// ReadAllDataForSettingsConfigurationMeasurementForMCCB, so the verification sees them.
+        /// The energy page's "Phase sequence" is another register, which this reread ignores.
         /// </summary>
         [Fact]
         public void ConfigurationMccbSmart_MeasurementEditsAreReadBackWhereTheyWereWritten()
@@ -176,6 +177,9 @@ namespace Braroren.Selneren.Tests.Jobs
 
             Assert.Equal((PhaseSequenceEnum.L1L3L2, CalculationConventionEnum.Vector, 30m, DemandIntervalModeEnum.SlidingWindow, PowerFactorSignEnum.IEC),
                 (Product.PhaseSequence, Product.CalculationConvention, Product.DemandIntervalDuration, Product.DemandIntervalMode, Product.PowerFactorSign));
+            _service.SetDataForProtectionSettings([new("Phase sequence", "1,2,3")]);
+            _service.ReadAllDataForSettingsConfigurationMeasurementForMCCB();
+            Assert.Equal(PhaseSequenceEnum.L1L3L2, Product.PhaseSequence);
         }
 
         /// <summary>
