@@ -7,6 +7,7 @@ using Braroren.Selneren.Common;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Common.DTOs.Alarms;
+using Braroren.Selneren.Common.DTOs.Converters;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
@@ -106,6 +107,102 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.Equal("ON", ReadBack(nameof(AlarmSettingTypeEnum.GeneralHighAlarmSettings), testTrip.Alarm));
             Assert.Equal("OFF", ReadBack(nameof(AlarmSettingTypeEnum.GeneralHighAlarmSettings), GroupAlarmSettingEnum.Autotestalarm));
             Assert.Equal(20m, decimal.Parse(ReadBack(nameof(AlarmSettingTypeEnum.Alert), AlarmSettingValueEnum.PreTrip2PickupTrThreshold)));
+        }
+
+        /// <summary>
+        /// SettingsProtectionEnergyViewModel.SaveDeviceSettings after the user created profile B,
+        /// chose the I4t curve, switched short-time i²t on and set neutral to 150 %: dual settings
+        /// on, the profile A batch (the curve as the page's code, neutral as a fraction), the
+        /// profile B batch, then Init rereads both profiles. The curve codes follow the device's
+        /// LtdCurve enum (0 to 4); a code beyond it is refused and the curve stays as it was. The
+        /// digital input the delete-profile-B check compares is read as DualSettings.
+        /// </summary>
+        [Fact]
+        public void ProtectionEnergy_SavedProfilesAndCurveCodesAreReadBack()
+        {
+            Given(("Digital Input", 3), ("Dual Settings Bank Selection", 1));
+            _service.SetDualSettingsEnable(true);
+            _service.SetDataForProtectionSettings([new("Ir Factor", "0.8"), new("LTD curve setting", 4), new("I2T Short", 1), new("Neutral coefficient v2", 150m / 100)]);
+            _service.SetDataForProtectionSettings([new("Tr B", "5"), new("LTD curve setting B", 3)]);
+            _service.ReadAllDataForHomePage();
+            _service.ReadDeviceSettingsValuesForEnergy();
+            _service.ReadValueForCreatingProfileBForEnergy();
+            _service.ReadDeviceSettingsValuesForProfileBForEnergy();
+
+            Assert.Equal((true, "1", DigitalInputEnum.DualSettings), (Product.DualSettingsEnable, Product.DualSettingsBankSelection, Product.DigitalInput));
+            Assert.Equal(("0.80", "I4t", true, "150"), (Product.Ir1, Product.LCurveType, Product.I2tShort, Product.In_proc));
+            Assert.Equal(("5.0", "I2t"), (Product.Tr_B, Product.LCurveTypeB));
+            _service.SetDataForProtectionSettings([new("LTD curve setting", 5)]);
+            _service.ReadDeviceSettingsValuesForEnergy();
+            Assert.Equal("I4t", Product.LCurveType);
+        }
+
+        /// <summary>
+        /// SettingsProtectionBasicView's ZSI dropdown sets the row's SelectedOnOffValue; only a
+        /// changed choice on a ZSI row calls the page back (ZsiSettingChanged, which opens
+        /// ZsiSettingConfirmationViewModel); the page's own refresh (SetSelectedOnOffValue) and
+        /// the i²t choice of a delay row do not. Confirming writes the row's value.
+        /// </summary>
+        [Fact]
+        public void ProtectionBasic_ZsiChoiceOpensTheConfirmationWhichWritesTheSelectivity()
+        {
+            var opened = new List<object>();
+            var zsi = new DeviceSetting(opened.Add) { ActualValue = "OFF", Setting = DeviceSettingEnum.ZsiStd, SettingType = DeviceSettingTypeEnum.ShortDelay };
+            var tsd = new DeviceSetting(opened.Add) { Setting = DeviceSettingEnum.Tsd, EditableDeviceSettingValue = "200" };
+            zsi.SetSelectedOnOffValue("OFF");
+            tsd.SelectedOnOffValue = "ON";
+            zsi.SelectedOnOffValue = "OFF";
+            Assert.Empty(opened);
+
+            zsi.SelectedOnOffValue = "ON";
+            Assert.Equal([zsi], opened);
+            Assert.Equal(("ON", "200, i²t ON"), (zsi.ActualValue, tsd.ActualValue));
+            _service.SetLogicalSelectivityShort(((DeviceSetting)opened[0]).ActualValue);
+            Assert.Equal(1, _device.Get("Logical Selectivity Short"));
+        }
+
+        /// <summary>
+        /// SettingsConfigurationMccbSmartViewModel.Save after the user changed phase sequence,
+        /// calculation convention, demand mode and sign convention: the measurement batch under
+        /// the keys the page writes, then Init rereads them with
+        /// ReadAllDataForSettingsConfigurationMeasurementForMCCB, so the verification sees them.
+        /// The energy page's "Phase sequence" is another register, which this reread ignores.
+        /// </summary>
+        [Fact]
+        public void ConfigurationMccbSmart_MeasurementEditsAreReadBackWhereTheyWereWritten()
+        {
+            _service.SetDataForProtectionSettings([new("PHASE SEQ", "1,3,2"), new("CALC CONVENTION", "Vector"),
+                new("OnDemand duration", "30"), new("OnDemand mode", "Sliding window"), new("SIGN CONVENTION", "IEC")]);
+            _service.ReadAllDataForSettingsConfigurationMeasurementForMCCB();
+
+            Assert.Equal((PhaseSequenceEnum.L1L3L2, CalculationConventionEnum.Vector, 30m, DemandIntervalModeEnum.SlidingWindow, PowerFactorSignEnum.IEC),
+                (Product.PhaseSequence, Product.CalculationConvention, Product.DemandIntervalDuration, Product.DemandIntervalMode, Product.PowerFactorSign));
+            _service.SetDataForProtectionSettings([new("Phase sequence", "1,2,3")]);
+            _service.ReadAllDataForSettingsConfigurationMeasurementForMCCB();
+            Assert.Equal(PhaseSequenceEnum.L1L3L2, Product.PhaseSequence);
+        }
+
+        /// <summary>
+        /// SettingsConfigurationEnergyViewModel.SaveDeviceSettings after the user changed phase
+        /// sequence, demand duration, calculation convention and grid frequency: the measurement
+        /// and network batches as their controls' Save builds them (enum values through the
+        /// Common converters, DeviceHandler.SendDataToBreaker), then Init rereads them. (The
+        /// controls themselves hold WPF brushes and cannot load here.)
+        /// </summary>
+        [Fact]
+        public void ConfigurationEnergy_SectionEditsAreSavedAndReadBack()
+        {
+            Given(("Grid nominal phase to phase voltage", 400), ("Grid nominal frequency", 50));
+            _service.ReadAllDataForSettingsConfiguration();
+            _service.SendDataToBreaker([new("Phase sequence", PhaseSequenceConverter.ConvertToString(PhaseSequenceEnum.L1L3L2)),
+                new("OnDemand mode", DemandIntervalModeConverter.ConvertToString(Product.DemandIntervalMode)), new("OnDemand duration", 30m),
+                new("Calculation convention", CalculationConventionConverter.ConvertToString(CalculationConventionEnum.Vector))]);
+            _service.SendDataToBreaker([new("Grid nominal frequency", NetworkNominalFrequencyConverter.ConvertToString(NetworkNominalFrequencyEnum.Frec_60))]);
+            _service.ReadAllDataForSettingsConfiguration();
+            _service.ReadAllDataForSettingsConfigurationNetwork();
+
+            Assert.Equal((PhaseSequenceEnum.L1L3L2, 30m, CalculationConventionEnum.Vector, NetworkNominalFrequencyEnum.Frec_60, NetworkNominalVoltageEnum.Voltage400),
+                (Product.PhaseSequence, Product.DemandIntervalDuration, Product.CalculationConvention, Product.NetworkNominalFrequency, Product.NetworkNominalVoltage));
         }
     }
 }
