@@ -235,17 +235,81 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
-        /// Runs view-model code in commissioning mode with the services its constructors resolve.
+        /// MainWindowViewModel keeps pop-ups by Name. The first verification step that Testing
+        /// opened (with no next-page action) must not be the one commissioning reuses, whose
+        /// continue-without-connection link goes on to the no-connection page; and the energy
+        /// settings page must not reuse the mismatch pop-up the basic page opened, whose save and
+        /// next-page actions are the basic page's.
         /// </summary>
-        private static void OnCommissioningPages(Action act)
+        [Fact]
+        public void CachedPopups_CommissioningAndEachSettingsPageKeepTheirOwnActions()
+        {
+            var (basic, energy) = (Unbuilt<CommissioningDeviceSettingsViewModel>(), Unbuilt<CommissioningDeviceSettingsEnergyViewModel>());
+            OnCommissioningPages(() =>
+            {
+                var main = DependencyInjection.ServiceProvider.GetRequiredService<MainWindowViewModel>();
+                var pages = new List<object>();
+                main.ChangePopUp(new FirstStepCommissioningVerificationViewModel());
+                ((FirstStepCommissioningVerificationViewModel)main.ChangePopUp(new FirstStepCommissioningVerificationViewModel(pages.Add))).ContinueWithoutConnection.Execute(null);
+                Assert.Equal(["CommissioningNoConnectionDeviceSettingsPage"], pages);
+
+                ConstantsProperties.SelectedBrarorenCadProject = new BrarorenCadProject();
+                var basicWarning = main.ChangePopUp(new MismatchWarningViewModel(basic.GoToTheNextPage, () => { }, () => { }), true, false);
+                var energyWarning = main.ChangePopUp(new MismatchWarningViewModel(energy.GoToTheNextPage, () => { }, () => { }), true, false);
+                Assert.NotSame(basicWarning, energyWarning);
+                Assert.Same(energyWarning, main.ChangePopUp(new MismatchWarningViewModel(energy.GoToTheNextPage, () => { }, () => { })));
+            }, basic, energy);
+        }
+
+        /// <summary>
+        /// The energy settings page reads tsd and tg in milliseconds; they are compared with the
+        /// project's targets in seconds with their i²t state, as the basic page shows them, and the
+        /// mismatch pop-up lists them so. The no-connection energy page's Ir1 row is the one its
+        /// Lr1Setting shows.
+        /// </summary>
+        [Fact]
+        public void EnergySettingsPages_CompareDelaysInTheTargetsSecondsAndFindTheirIr1Row()
+        {
+            var energy = Unbuilt<CommissioningDeviceSettingsEnergyViewModel>();
+            (Product.DeviceType, Product.Tsd, Product.I2tShort, Product.Tg, Product.I2tGround) = ("ACB Sentinel Energy LSIG", "200", true, "400", false);
+            OnCommissioningPages(() =>
+            {
+                ConstantsProperties.DeviceSelected.DictionaryOfSettingsWithValues = new DictionaryOfSettingsWithValuesItem { Tsd = "0.20, i²t ON", Tg = "0.40, i²t ON" };
+                var rows = (List<DeviceSettingEnergy>)typeof(CommissioningDeviceSettingsEnergyViewModel).GetMethod("BuildSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(energy, null);
+                Assert.Equal(new bool?[] { true, false }, rows.Where(r => r.Setting is DeviceSettingEnum.Tsd or DeviceSettingEnum.Tg).Select(r => r.IsMatch));
+
+                energy.SettingsIncorrectlyConfigured = rows.Where(r => r.IsMatch == false);
+                var warning = new MismatchWarningViewModel(energy.GoToTheNextPage, () => { }, () => { });
+                warning.SetIncorrectlyConfiguredSettingsForEnergy();
+                Assert.Equal(("0.40, i²t OFF", "0.40, i²t ON"), warning.SettingsIncorrectlyConfigured.Select(r => (r.ActualValue, r.TargetValue)).Single());
+
+                ConstantsProperties.DeviceSelected.ProductType = "ACB Sentinel Energy LSI";
+                ConstantsProperties.DeviceSelected.CommissionedDeviceSettings = new DictionaryOfSettingsWithValuesItem { Ir1 = "0.8" };
+                ConstantsProperties.SelectedBrarorenCadProject = new BrarorenCadProject { ProductInformations = [] };
+                var noConnection = Unbuilt<CommissioningNoConnectionEnergyDeviceSettingsViewModel>();
+                noConnection.DeviceSettingsList = (System.Collections.ObjectModel.ObservableCollection<DeviceSettingEnergy>)typeof(CommissioningNoConnectionEnergyDeviceSettingsViewModel)
+                    .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(noConnection, null);
+                Assert.Equal("0.8", noConnection.Lr1Setting?.EditableDeviceSettingValue);
+            }, energy, Unbuilt<CommissioningDeviceSettingsViewModel>());
+        }
+
+        private static T Unbuilt<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+
+        /// <summary>
+        /// Runs view-model code in commissioning mode with the services its constructors resolve
+        /// (the given pages stand in unbuilt, as their constructors start WPF timers).
+        /// </summary>
+        private static void OnCommissioningPages(Action act, params object[] pages)
         {
             var previous = DependencyInjection.ServiceProvider;
-            var (commissioning, selected) = (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected);
+            var (commissioning, selected, project) = (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected, ConstantsProperties.SelectedBrarorenCadProject);
             try
             {
-                DependencyInjection.ServiceProvider = new ServiceCollection()
+                var services = new ServiceCollection()
                     .AddSingleton(typeof(MainWindowViewModel), RuntimeHelpers.GetUninitializedObject(typeof(MainWindowViewModel)))
-                    .AddSingleton(UiRuleTests.DeviceHandlerProxy.Create((name, args) => null)).BuildServiceProvider();
+                    .AddSingleton(UiRuleTests.DeviceHandlerProxy.Create((name, args) => null));
+                foreach (var page in pages) services.AddSingleton(page.GetType(), page);
+                DependencyInjection.ServiceProvider = services.BuildServiceProvider();
                 ConstantsProperties.IsCommissioningSelected = true;
                 ConstantsProperties.DeviceSelected = new ProductInformationItem();
                 act();
@@ -253,7 +317,7 @@ namespace Braroren.Selneren.Tests.Jobs
             finally
             {
                 DependencyInjection.ServiceProvider = previous;
-                (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected) = (commissioning, selected);
+                (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected, ConstantsProperties.SelectedBrarorenCadProject) = (commissioning, selected, project);
             }
         }
 

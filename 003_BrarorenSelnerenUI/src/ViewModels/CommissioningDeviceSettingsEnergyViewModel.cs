@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
@@ -21,8 +22,8 @@ namespace Braroren.Selneren.UI.ViewModels
     /// <summary>
     /// Commissioning settings screen for energy trip units (ACB Sentinel Energy) and smart MCCBs:
     /// the device's protection settings beside the planned target values, refreshed every three
-    /// seconds while shown. The short-time and ground delays carry their i²t state, saved as
-    /// "value, i²t ON|OFF" like the no-connection energy screen.
+    /// seconds while shown. The short-time and ground delays are shown in the targets' seconds
+    /// with their i²t state, "value, i²t ON|OFF", and saved so like the no-connection energy screen.
     /// </summary>
     public class CommissioningDeviceSettingsEnergyViewModel : BaseViewModel, IDisposable
     {
@@ -192,18 +193,23 @@ namespace Braroren.Selneren.UI.ViewModels
                 case DeviceSettingEnum.Ir1: setting.ActualValue = product.Ir1; break;
                 case DeviceSettingEnum.Tr: setting.ActualValue = product.Tr; break;
                 case DeviceSettingEnum.Isd: setting.ActualValue = product.Isd; break;
-                case DeviceSettingEnum.Tsd:
-                    setting.ActualValue = product.Tsd;
-                    setting.SelectedI2TValue = product.I2tShort ? "ON" : "OFF";
-                    break;
+                case DeviceSettingEnum.Tsd: setting.ActualValue = InSecondsWithI2t(product.Tsd, product.I2tShort); break;
                 case DeviceSettingEnum.Ii: setting.ActualValue = product.Ii; break;
                 case DeviceSettingEnum.Ig: setting.ActualValue = product.Ig; break;
-                case DeviceSettingEnum.Tg:
-                    setting.ActualValue = product.Tg;
-                    setting.SelectedI2TValue = product.I2tGround ? "ON" : "OFF";
-                    break;
+                case DeviceSettingEnum.Tg: setting.ActualValue = InSecondsWithI2t(product.Tg, product.I2tGround); break;
                 case DeviceSettingEnum.In_proc: setting.ActualValue = product.In_proc; break;
             }
+        }
+
+        /// <summary>
+        /// As on the basic screen: the device's milliseconds in the targets' seconds, with the i²t
+        /// state the mismatch pop-up then lists, 200 giving "0.20, i²t ON". An unparsable value
+        /// is kept as read.
+        /// </summary>
+        private static string InSecondsWithI2t(string milliseconds, bool i2t)
+        {
+            if (!double.TryParse(milliseconds, NumberStyles.Any, CultureInfo.InvariantCulture, out var value)) return milliseconds;
+            return string.Format(CultureInfo.InvariantCulture, "{0:0.00}", TimeSpan.FromMilliseconds(value).TotalSeconds) + I2tSeparator + (i2t ? "ON" : "OFF");
         }
 
         /// <summary>
@@ -216,9 +222,9 @@ namespace Braroren.Selneren.UI.ViewModels
             DeviceSettingEnergy changedSetting = null;
             foreach (var setting in DeviceSettingsList)
             {
-                var previous = setting.ActualValue + setting.SelectedI2TValue;
+                var previous = setting.ActualValue;
                 SetActualValue(setting);
-                if (previous != setting.ActualValue + setting.SelectedI2TValue)
+                if (previous != setting.ActualValue)
                     changedSetting = setting;
             }
 
@@ -296,10 +302,10 @@ namespace Braroren.Selneren.UI.ViewModels
                     case DeviceSettingEnum.Ir1: saved.Ir1 = value; break;
                     case DeviceSettingEnum.Tr: saved.Tr = value; break;
                     case DeviceSettingEnum.Isd: saved.Isd = value; break;
-                    case DeviceSettingEnum.Tsd: saved.Tsd = value + I2tSeparator + setting.SelectedI2TValue; break;
+                    case DeviceSettingEnum.Tsd: saved.Tsd = value; break;
                     case DeviceSettingEnum.Ii: saved.Ii = value; break;
                     case DeviceSettingEnum.Ig: saved.Ig = value; break;
-                    case DeviceSettingEnum.Tg: saved.Tg = value + I2tSeparator + setting.SelectedI2TValue; break;
+                    case DeviceSettingEnum.Tg: saved.Tg = value; break;
                     case DeviceSettingEnum.In_proc: saved.In_proc = value; break;
                 }
             }

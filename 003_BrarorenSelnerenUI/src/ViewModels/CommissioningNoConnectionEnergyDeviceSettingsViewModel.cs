@@ -466,7 +466,7 @@ namespace Braroren.Selneren.UI.ViewModels
         public bool DoesInstSettingExist => DeviceSettingsList.Any(s => s.SettingType == DeviceSettingTypeEnum.Instantaneous);
         public bool DoesStdSettingExist => DeviceSettingsList.Any(s => s.SettingType == DeviceSettingTypeEnum.ShortTimeDelay);
         public DeviceSettingEnergy LrSetting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Ir_A);
-        public DeviceSettingEnergy Lr1Setting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Ir_1);
+        public DeviceSettingEnergy Lr1Setting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Ir1);
         public DeviceSettingEnergy TrSetting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Tr);
         public DeviceSettingEnergy LsdSetting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Isd);
         public DeviceSettingEnergy TsdSetting => DeviceSettingsList?.FirstOrDefault(s => s.Setting == DeviceSettingEnum.Tsd);

@@ -87,7 +87,11 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             _mainWindowViewModel.ChangePopUpVisibility();
         }
-        public override string Name => "FirstStepCommissioningVerificationViewModel";
+        /// <summary>
+        /// The owner of the next-page action is appended, so commissioning never reuses the cached
+        /// pop-up that testing opened without one (its continue link would then fail).
+        /// </summary>
+        public override string Name => "FirstStepCommissioningVerificationViewModel" + _nextEvent?.Target?.GetType().Name;
 
         public override string Title => "FirstStepCommissioningVerificationViewModel";
 

@@ -86,7 +86,11 @@ namespace Braroren.Selneren.UI.ViewModels
         private readonly Action _deletePreviousCommissioningdDeviceSettings;
         private readonly bool _shouldClosePopup;
 
-        public override string Name { get => "MismatchWarningViewModel"; }
+        /// <summary>
+        /// The settings page owning the next-page action is appended, so the basic and energy pages
+        /// each get their own cached pop-up that saves their own settings.
+        /// </summary>
+        public override string Name { get => "MismatchWarningViewModel" + _goToNextPage?.Target?.GetType().Name; }
         public override string Title { get => "MismatchWarningViewModel"; }
 
         #region Constructor
