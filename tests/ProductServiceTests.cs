@@ -160,7 +160,7 @@ namespace Braroren.Selneren.Tests
             _service.ReadAllDataForSettingsConfigurationOACModuleForMCCB();
 
             Assert.Equal(15m, Product.DemandIntervalDuration);
-            Assert.Equal(("3", "1"), (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode));
+            Assert.Equal(("Auto test failure", "Latching"), (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode));
         }
 
         [Fact]

@@ -204,5 +204,45 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.Equal((PhaseSequenceEnum.L1L3L2, 30m, CalculationConventionEnum.Vector, NetworkNominalFrequencyEnum.Frec_60, NetworkNominalVoltageEnum.Voltage400),
                 (Product.PhaseSequence, Product.DemandIntervalDuration, Product.CalculationConvention, Product.NetworkNominalFrequency, Product.NetworkNominalVoltage));
         }
+
+        /// <summary>
+        /// What the settings pages send comes back as they show it: the MCCB smart OAC rows'
+        /// source and behaviour names, advanced protection's monitored voltage name, the network
+        /// section's Pn (kW x 1000, read back as watts also by the advanced protection read); each
+        /// digital input option (the enum's values less None) once, saved and read back as itself;
+        /// then, on the MCCB refinement, the MCCB page's neutral percentage.
+        /// </summary>
+        [Fact]
+        public void SavedOptionNamesUnitsAndDigitalInputsAreReadBackAsThePagesShowThem()
+        {
+            _service.SetDataForProtectionSettings([new("Optional Alarm Assignment", "Over temperature"), new("Optional Alarm Mode", "Latching")]);
+            _service.SetDataForProtectionSettings([new("UOV Monitored Voltage setting", "Line to neutral")]);
+            _service.SendDataToBreaker([new("Pn setting", 2500 * 1000)]);
+            _service.ReadAllDataForSettingsConfigurationOACModuleForMCCB();
+            _service.ReadAllDataForSettingsConfigurationNetwork();
+            Product.PnSetting = null;
+            _service.ReadAdvancedSettingsValuesForEnergy();
+            Assert.Equal(("Over temperature", "Latching", "Line to neutral", "2500000"),
+                (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode, Product.UOVMonitoredVoltageSetting, Product.PnSetting));
+
+            var options = Enum.GetValues<DigitalInputEnum>().Where(v => v != DigitalInputEnum.None).ToList();
+            var readBack = options.Select(option =>
+            {
+                _service.SetDataForConfigurationSettingsDigitalInput(option);
+                _service.ReadAllDataForSettingsConfigurationDigitalInput();
+                return Product.DigitalInput;
+            }).ToList();
+            Assert.Equal([DigitalInputEnum.RemoteReset, DigitalInputEnum.Tariff, DigitalInputEnum.Inhibit, DigitalInputEnum.DualSettings], readBack);
+            Assert.Equal(readBack, options);
+
+            _service.Disconnect();
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Given(("Trip unit type", 9), ("Number of poles", 4), ("Neutral Protection", 1), ("Neutral coefficient", 50));
+            _service.ReadDeviceSettingsValuesForMccbSmart();
+            var read = Product.In_proc;
+            _service.SetDataForProtectionSettings([new("Neutral coefficient", "100")]);
+            _service.ReadDeviceSettingsValuesForMccbSmart();
+            Assert.Equal(("50", "100"), (read, Product.In_proc));
+        }
     }
 }

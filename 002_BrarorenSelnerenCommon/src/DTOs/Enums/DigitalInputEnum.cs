@@ -11,10 +11,11 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		Inhibit,
 		DualSettings,
 		NoDigitalInput = Invalid,
-		I4_I10_IP67 = 4,
 		None = Invalid,
-		DualSetting = DualSettings,
-		Inhibition = Inhibit,
-		GroundFaultReset = 5
+		/// <summary>
+		/// Not an assignment this device offers (the converters have no text for it), so it shares
+		/// Invalid and, like None, is never offered as an option.
+		/// </summary>
+		GroundFaultReset = Invalid
 	}
 }

@@ -31,7 +31,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.DigitalInput
         public override void Initialize()
         {
             var product = ConstantsProperties.GetProduct();
-            // None is never offered. Tariff, DualSetting and Inhibition are hidden when their
+            // None is never offered. Tariff, DualSettings and Inhibit are hidden when their
             // feature is off, unless the device is already assigned to that option, so the current
             // value always stays selectable.
             var hiddenOptions = new HashSet<DigitalInputEnum> {DigitalInputEnum.None};
@@ -40,15 +40,15 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.DigitalInput
                 hiddenOptions.Add(DigitalInputEnum.Tariff);
             }
 
-            if (!product.DualSettingsEnable && product.DigitalInput != DigitalInputEnum.DualSetting)
+            if (!product.DualSettingsEnable && product.DigitalInput != DigitalInputEnum.DualSettings)
             {
-                hiddenOptions.Add(DigitalInputEnum.DualSetting);
+                hiddenOptions.Add(DigitalInputEnum.DualSettings);
             }
 
 
-            if (!product.InhibitStatus && product.DigitalInput != DigitalInputEnum.Inhibition)
+            if (!product.InhibitStatus && product.DigitalInput != DigitalInputEnum.Inhibit)
             {
-                hiddenOptions.Add(DigitalInputEnum.Inhibition);
+                hiddenOptions.Add(DigitalInputEnum.Inhibit);
             }
 
             // The options are refreshed before InitialValue is set, so the loaded value is checked

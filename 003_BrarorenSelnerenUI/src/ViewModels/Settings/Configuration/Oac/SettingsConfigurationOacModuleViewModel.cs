@@ -14,6 +14,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Application = System.Windows.Application;
@@ -134,7 +135,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             {
                 // Options are shown by the resource keyed with the alarm name; a missing resource
                 // makes FindResource throw.
-                return Application.Current.FindResource(s.Alarm.ToString()).ToString();
+                return Application.Current.FindResource(SignalSourceKey(s.Alarm)).ToString();
             }).ToList();
 
             _deviceHandler.ReadOacConfigurations();
@@ -179,7 +180,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             // The source is held as localized display text, not as the enum, so the combo box can
             // bind to the strings in SignalSourceOptions; Save and the change handler map text
             // back to the alarm.
-            var defaultSignalValue = Application.Current.FindResource(oac1Setting.SignalSource.ToString()).ToString();
+            var defaultSignalValue = Application.Current.FindResource(SignalSourceKey(oac1Setting.SignalSource)).ToString();
 
             var config = new ConfigurationDeviceSetting
             {
@@ -238,7 +239,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
                 oac2OptionList.Remove(Latching);
             }
 
-            defaultSignalValue = Application.Current.FindResource(oac2Setting.SignalSource.ToString()).ToString();
+            defaultSignalValue = Application.Current.FindResource(SignalSourceKey(oac2Setting.SignalSource)).ToString();
 
             var oac2Configuration = new OacConfiguration
             {
@@ -299,7 +300,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             {
                 oac3OptionList.Remove(Latching);
             }
-            defaultSignalValue = Application.Current.FindResource(oac3Setting.SignalSource.ToString()).ToString();
+            defaultSignalValue = Application.Current.FindResource(SignalSourceKey(oac3Setting.SignalSource)).ToString();
 
             var oac3Configuration = new OacConfiguration
             {
@@ -360,7 +361,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             {
                 oac4OptionList.Remove(Latching);
             }
-            defaultSignalValue = Application.Current.FindResource(oac4Setting.SignalSource.ToString()).ToString();
+            defaultSignalValue = Application.Current.FindResource(SignalSourceKey(oac4Setting.SignalSource)).ToString();
 
             var oac4Configuration = new OacConfiguration
             {
@@ -421,7 +422,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             {
                 oac5OptionList.Remove(Latching);
             }
-            defaultSignalValue = Application.Current.FindResource(oac5Setting.SignalSource.ToString()).ToString();
+            defaultSignalValue = Application.Current.FindResource(SignalSourceKey(oac5Setting.SignalSource)).ToString();
 
             var oac5Configuration = new OacConfiguration
             {
@@ -590,7 +591,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
                     // The selected source is found by matching its localized display text, so two
                     // alarms whose resources render to the same text cannot be told apart, and a
                     // text matching no available source makes First throw.
-                    var selectedSourewLatch = OacSignalSources.First(o => Application.Current.FindResource(o.Alarm.ToString()).ToString()
+                    var selectedSourewLatch = OacSignalSources.First(o => Application.Current.FindResource(SignalSourceKey(o.Alarm)).ToString()
                     == oacConfiguration.SignalSource.ActualValue);
 
                     // Sources that cannot latch drop the Latching option; sources that can get it
@@ -622,6 +623,14 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             _onConfigurationSettingChange.Invoke();
         }
 
+        /// <summary>
+        /// GroupAlarmSettingEnum gives most values several names and ToString may return any of
+        /// them (5 reads as MaxValueFrequencyPosition). The signal source names are declared
+        /// first, so the first name declared with the value is the resource key.
+        /// </summary>
+        private static string SignalSourceKey(GroupAlarmSettingEnum source) =>
+            typeof(GroupAlarmSettingEnum).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (GroupAlarmSettingEnum)f.GetValue(null) == source).Name;
+
         #endregion methods
 
         #region event handling
@@ -644,7 +653,7 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
             var options = OacSignalSources.Select(s =>
             {
                 return new KeyValuePair<GroupAlarmSettingEnum, string>(
-                    s.Alarm,Application.Current.FindResource(s.Alarm.ToString()).ToString()
+                    s.Alarm,Application.Current.FindResource(SignalSourceKey(s.Alarm)).ToString()
                  );
             }).ToList();
 
