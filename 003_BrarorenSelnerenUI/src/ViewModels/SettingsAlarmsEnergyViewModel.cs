@@ -18,6 +18,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Numerics;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -89,9 +90,9 @@ namespace Braroren.Selneren.UI.ViewModels
             {
                 this._selectedGroupAlarms = value;
                 this.OnPropertyChanged(nameof(GroupAlarms));
-                // Each selected alarm's enum name is used as a resource key, so a missing resource
-                // throws here.
-                this.SelectedGroupAlarmsNames = GroupAlarms.Where(a => a.IsSelected).Select(s => Application.Current.FindResource(s.Alarm.ToString()).ToString()).ToList();
+                // Each selected alarm's first-declared enum name is used as a resource key, so a
+                // missing resource throws here.
+                this.SelectedGroupAlarmsNames = GroupAlarms.Where(a => a.IsSelected).Select(s => Application.Current.FindResource(GroupAlarmKey(s.Alarm)).ToString()).ToList();
                 ShowPopupIfChangesWereMade();
             }
         }
@@ -131,6 +132,14 @@ namespace Braroren.Selneren.UI.ViewModels
                 this.OnPropertyChanged(nameof(HardwareAlarmOptions));
             }
         }
+        /// <summary>
+        /// GroupAlarmSettingEnum gives most values several names and ToString may return any of
+        /// them. The group alarm names are declared first, so the first name declared with the
+        /// value is the resource key.
+        /// </summary>
+        private static string GroupAlarmKey(GroupAlarmSettingEnum alarm) =>
+            typeof(GroupAlarmSettingEnum).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (GroupAlarmSettingEnum)f.GetValue(null) == alarm).Name;
+
         public List<string>? SelectedGroupAlarmsNames
         {
             get
