@@ -215,15 +215,17 @@ namespace Braroren.Selneren.Tests.Jobs
         [Fact]
         public void SavedOptionNamesUnitsAndDigitalInputsAreReadBackAsThePagesShowThem()
         {
+            Given(("Grid nominal phase to phase voltage", 400), ("Grid nominal frequency", 50));
             _service.SetDataForProtectionSettings([new("Optional Alarm Assignment", "Over temperature"), new("Optional Alarm Mode", "Latching")]);
             _service.SetDataForProtectionSettings([new("UOV Monitored Voltage setting", "Line to neutral")]);
             _service.SendDataToBreaker([new("Pn setting", 2500 * 1000)]);
             _service.ReadAllDataForSettingsConfigurationOACModuleForMCCB();
             _service.ReadAllDataForSettingsConfigurationNetwork();
+            var networkPn = Product.PnSetting;
             Product.PnSetting = null;
             _service.ReadAdvancedSettingsValuesForEnergy();
-            Assert.Equal(("Over temperature", "Latching", "Line to neutral", "2500000"),
-                (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode, Product.UOVMonitoredVoltageSetting, Product.PnSetting));
+            Assert.Equal(("Over temperature", "Latching", "Line to neutral", "2500000", "2500000"),
+                (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode, Product.UOVMonitoredVoltageSetting, networkPn, Product.PnSetting));
 
             var options = Enum.GetValues<DigitalInputEnum>().Where(v => v != DigitalInputEnum.None).ToList();
             var readBack = options.Select(option =>
