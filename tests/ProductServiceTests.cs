@@ -19,56 +19,12 @@ namespace Braroren.Selneren.Tests
     /// behind the FTDI stand-in, which loads the shipped dictionary and MCCB refinement. Results
     /// land in the shared ProductDto, which each test starts afresh.
     /// </summary>
-    public sealed class ProductServiceTests : IDisposable
+    public sealed class ProductServiceTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
-
-        public ProductServiceTests()
+        public override void Dispose()
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-        }
-
-        public void Dispose()
-        {
-            _service.Disconnect();
-            _provider.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
             ConstantsProperties.IsCommissioningSelected = false;
-            Environment.SetEnvironmentVariable(PortVariable, null);
-            _device.Dispose();
-        }
-
-        /// <summary>
-        /// Sets device values by register name.
-        /// </summary>
-        private void Given(params (string Name, long Value)[] values)
-        {
-            foreach (var (name, value) in values)
-                _device.Set(name, value);
-        }
-
-        /// <summary>
-        /// Plays an ACB Sentinel Energy trip unit: the host only reaches ACBs through the CP2110
-        /// HID adapter, which cannot be simulated here, so the FTDI cable's refinement file is
-        /// replaced by the shipped Energy refinement until the test ends.
-        /// </summary>
-        private void UseAcbEnergy()
-        {
-            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
-            Given(("Trip unit type", 5));
+            base.Dispose();
         }
 
         [Fact]

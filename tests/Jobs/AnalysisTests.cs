@@ -21,41 +21,21 @@ namespace Braroren.Selneren.Tests.Jobs
     /// are replayed in order through an IDeviceHandler that hands each call to ProductService;
     /// what the pages then look up in the language dictionaries is checked against the files.
     /// </summary>
-    public sealed class AnalysisTests : IDisposable
+    public sealed class AnalysisTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
         private readonly IDeviceHandler _handler;
-        private readonly IServiceProvider _previousProvider = DependencyInjection.ServiceProvider;
         private readonly Dictionary<string, string> _previousTableA = ConstantsProperties.ActiveAlarmTableAMccb;
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
 
         public AnalysisTests()
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-            _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
-                _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == name && m.GetParameters().Length == args.Length).Invoke(_service, args));
+            _handler = HandlerProxy();
             DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).BuildServiceProvider();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            DependencyInjection.ServiceProvider = _previousProvider;
             ConstantsProperties.ActiveAlarmTableAMccb = _previousTableA;
-            _service.Disconnect();
-            _provider.Dispose();
-            Environment.SetEnvironmentVariable(PortVariable, null);
-            _device.Dispose();
+            base.Dispose();
         }
 
         private static HashSet<string>[] LanguageKeys()

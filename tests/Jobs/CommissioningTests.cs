@@ -27,48 +27,8 @@ namespace Braroren.Selneren.Tests.Jobs
     /// the FTDI cable's MCCB one, as the ProductService tests do. The trip result and completed
     /// pages, which need no WPF at run time, are driven through their commands.
     /// </summary>
-    public sealed class CommissioningTests : IDisposable
+    public sealed class CommissioningTests : DeviceTestBase
     {
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
-
-        public CommissioningTests()
-        {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable("FTD2XX_TCP_PORT", _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-        }
-
-        public void Dispose()
-        {
-            _service.Disconnect();
-            _provider.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
-            Environment.SetEnvironmentVariable("FTD2XX_TCP_PORT", null);
-            _device.Dispose();
-        }
-
-        private void Given(params (string Name, long Value)[] values)
-        {
-            foreach (var (name, value) in values)
-                _device.Set(name, value);
-        }
-
-        private void UseAcbEnergy()
-        {
-            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
-            Given(("Trip unit type", 5));
-        }
-
         /// <summary>
         /// Steps four to seven of the enclosure's popups judge the ready-to-protect state, the
         /// breaker (it must be open), the long-time curve (thermal image) and the settings bank

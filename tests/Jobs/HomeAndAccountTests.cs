@@ -24,49 +24,27 @@ namespace Braroren.Selneren.Tests.Jobs
     /// DataService's update check served by a loopback proxy and its files in a temporary
     /// LocalApplicationData (XDG_DATA_HOME).
     /// </summary>
-    public sealed class HomeAndAccountTests : IDisposable
+    public sealed class HomeAndAccountTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
         private readonly string _dataHome = Directory.CreateTempSubdirectory().FullName;
         private readonly string _savedDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly IServiceProvider _savedProvider = DependencyInjection.ServiceProvider;
         private readonly (UserProfile, ApplicationVersion, string) _savedConstants =
             (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage);
         private readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
 
-        private static ProductDto Product => ConstantsProperties.GetProduct();
-
-        public HomeAndAccountTests()
+        public HomeAndAccountTests() : base(s => s.AddSingleton<IDataService, DataService>())
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
             Directory.CreateDirectory(DataService.RessourcesLocalApplicationDataFolder);
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .AddSingleton<IDataService, DataService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _service.Disconnect();
-            _provider.Dispose();
-            _device.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
-            Environment.SetEnvironmentVariable(PortVariable, null);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _savedDataHome);
             Directory.Delete(_dataHome, true);
-            DependencyInjection.ServiceProvider = _savedProvider;
             (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage) = _savedConstants;
             WebRequest.DefaultWebProxy = _savedProxy;
+            base.Dispose();
         }
 
         [Fact]

@@ -31,55 +31,22 @@ namespace Braroren.Selneren.Tests.Jobs
     /// TestingAndAnalysisTests); the maintenance pages, the countdown and the confirmations start
     /// DispatcherTimers or read WPF resources, so the calls they make are replayed in order.
     /// </summary>
-    public sealed class MaintenanceAndCommandsTests : IDisposable
+    public sealed class MaintenanceAndCommandsTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
         private readonly IDeviceHandler _handler;
-        private readonly IServiceProvider _previousProvider = DependencyInjection.ServiceProvider;
         private readonly SettingsMaintenanceBasicViewModel _basicPage =
             (SettingsMaintenanceBasicViewModel)RuntimeHelpers.GetUninitializedObject(typeof(SettingsMaintenanceBasicViewModel));
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
         private readonly List<object> _pages = [];
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
 
         public MaintenanceAndCommandsTests()
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-            _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
-                _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == name && m.GetParameters().Length == args.Length).Invoke(_service, args));
+            _handler = HandlerProxy();
             // The basic maintenance page starts a DispatcherTimer when built; the alarm save pop-up
             // only reads its SettingsChanged, so an unbuilt instance stands in for it.
             DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).AddSingleton<MainWindowViewModel>()
                 .AddSingleton(_basicPage).AddSingleton<SettingsAlarmsEnergyViewModel>().AddSingleton<SettingsAlarmsMccbViewModel>().BuildServiceProvider();
-            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
-            Given(("Trip unit type", 5), ("Product Range", 1));
-        }
-
-        public void Dispose()
-        {
-            DependencyInjection.ServiceProvider = _previousProvider;
-            _service.Disconnect();
-            _provider.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
-            Environment.SetEnvironmentVariable(PortVariable, null);
-            _device.Dispose();
-        }
-
-        private void Given(params (string Name, long Value)[] values)
-        {
-            foreach (var (name, value) in values)
-                _device.Set(name, value);
+            UseAcbEnergy();
+            Given(("Product Range", 1));
         }
 
         /// <summary>

@@ -26,43 +26,11 @@ namespace Braroren.Selneren.Tests.Jobs
     /// ProductServiceTests). The view models start DispatcherTimers and read WPF resources, so
     /// they cannot run here.
     /// </summary>
-    public sealed class SettingsTests : IDisposable
+    public sealed class SettingsTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
-
         public SettingsTests()
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
-            Given(("Trip unit type", 5));
-        }
-
-        public void Dispose()
-        {
-            _service.Disconnect();
-            _provider.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
-            Environment.SetEnvironmentVariable(PortVariable, null);
-            _device.Dispose();
-        }
-
-        private void Given(params (string Name, long Value)[] values)
-        {
-            foreach (var (name, value) in values)
-                _device.Set(name, value);
+            UseAcbEnergy();
         }
 
         private static AlarmSettingEnergy Row(AlarmSettingEnum setting, string onOff, params (AlarmSettingValueEnum Value, string Actual)[] values) => new()

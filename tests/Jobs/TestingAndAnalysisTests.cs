@@ -27,59 +27,16 @@ namespace Braroren.Selneren.Tests.Jobs
     /// a MainWindowViewModel and a text provider that returns the key; for the others the calls
     /// their commands make are replayed in order.
     /// </summary>
-    public sealed class TestingAndAnalysisTests : IDisposable
+    public sealed class TestingAndAnalysisTests : DeviceTestBase
     {
-        private const string PortVariable = "FTD2XX_TCP_PORT";
-        private readonly DeviceSimulator _device = new();
-        private readonly ServiceProvider _provider;
-        private readonly IProductService _service;
         private readonly IDeviceHandler _handler;
-        private readonly IServiceProvider _previousProvider = DependencyInjection.ServiceProvider;
-        private readonly byte[] _mccbRefinement = File.ReadAllBytes(Utils.RefinmentMCCBFile);
         private readonly List<object> _pages = [];
-
-        private static ProductDto Product => ConstantsProperties.GetProduct();
 
         public TestingAndAnalysisTests()
         {
-            typeof(ConstantsProperties).GetField("_prod", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Environment.SetEnvironmentVariable(PortVariable, _device.Port.ToString());
-            _provider = new ServiceCollection()
-                .AddSingleton<IDeviceManager, DeviceManager>()
-                .AddSingleton<IBusinessService, BusinessService>()
-                .AddSingleton<IProductService, ProductService>()
-                .BuildServiceProvider();
-            _service = _provider.GetRequiredService<IProductService>();
-            _handler = UiRuleTests.DeviceHandlerProxy.Create((name, args) =>
-                _service.GetType().GetMethods().First(m => !m.IsStatic && m.Name == (name == "IsMCCBReadyToProtect" ? "IsMCCBReadReadyToProtect" : name)
-                    && m.GetParameters().Length == args.Length).Invoke(_service, args));
+            _handler = HandlerProxy();
             DependencyInjection.ServiceProvider = new ServiceCollection().AddSingleton(_handler).AddSingleton<MainWindowViewModel>()
                 .AddSingleton<ITextProvider, KeyText>().BuildServiceProvider();
-        }
-
-        public void Dispose()
-        {
-            DependencyInjection.ServiceProvider = _previousProvider;
-            _service.Disconnect();
-            _provider.Dispose();
-            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
-            Environment.SetEnvironmentVariable(PortVariable, null);
-            _device.Dispose();
-        }
-
-        private void Given(params (string Name, long Value)[] values)
-        {
-            foreach (var (name, value) in values)
-                _device.Set(name, value);
-        }
-
-        /// <summary>
-        /// Plays an ACB Sentinel Energy LSIG: the Energy refinement stands in for the FTDI cable's.
-        /// </summary>
-        private void UseAcbEnergy()
-        {
-            File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
-            Given(("Trip unit type", 5));
         }
 
         /// <summary>
