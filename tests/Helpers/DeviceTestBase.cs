@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
@@ -68,6 +69,20 @@ namespace Braroren.Selneren.Tests.Helpers
             File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
             Given(("Trip unit type", 5));
         }
+
+        protected static string RepositoryFolder()
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "Braroren.Selneren.sln"))) folder = folder.Parent;
+            return folder.FullName;
+        }
+
+        /// <summary>
+        /// The keys of each shipped language dictionary.
+        /// </summary>
+        protected static HashSet<string>[] LanguageKeys() =>
+            Directory.GetFiles(Path.Combine(RepositoryFolder(), "005_BrarorenSelnerenApp", "src", "Resources"), "??.xaml")
+                .Select(f => Regex.Matches(File.ReadAllText(f), "x:Key=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToHashSet()).ToArray();
 
         public virtual void Dispose()
         {

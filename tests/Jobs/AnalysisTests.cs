@@ -38,15 +38,6 @@ namespace Braroren.Selneren.Tests.Jobs
             base.Dispose();
         }
 
-        private static HashSet<string>[] LanguageKeys()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "005_BrarorenSelnerenApp")))
-                dir = dir.Parent;
-            return Directory.GetFiles(Path.Combine(dir.FullName, "005_BrarorenSelnerenApp", "src", "Resources"), "??.xaml")
-                .Select(f => Regex.Matches(File.ReadAllText(f), "x:Key=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToHashSet()).ToArray();
-        }
-
         /// <summary>
         /// DiagnoseMccbActiveAlarmViewModel: DiagnoseViewModel reads the type, the alarms tab reads
         /// the active alarms. The type decides which alarms exist, an active one gets its

@@ -280,12 +280,5 @@ namespace Braroren.Selneren.Tests.Jobs
                 (ConstantsProperties.IsCommissioningSelected, ConstantsProperties.DeviceSelected, ConstantsProperties.SelectedBrarorenCadProject) = (commissioning, selected, project);
             }
         }
-
-        private static string RepositoryFolder()
-        {
-            var folder = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(folder.FullName, "Braroren.Selneren.sln"))) folder = folder.Parent;
-            return folder.FullName;
-        }
     }
 }

@@ -181,7 +181,7 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.Equal(["TestingTripCmdAbortedPage", "TestingTripCircuitBreakerOnPage", "TripSwitchOffMccbViewModel", "TripCmdSuccessPage",
                 "TripSwitchOffMccbViewModel", "TestingStartingPage", "TripResetMccbViewModel", "TripCmdFailedPage",
                 "TripResetOcrCircuitBreakerViewModel", "TripCmdSuccessPage", "TripCloseOcrAcknowledgePopupViewModel"], _pages);
-            var main = File.ReadAllText(Path.Combine(FindUp("003_BrarorenSelnerenUI"), "src", "ViewModels", "TestingMainPageViewModel.cs"));
+            var main = File.ReadAllText(Path.Combine(RepositoryFolder(), "003_BrarorenSelnerenUI", "src", "ViewModels", "TestingMainPageViewModel.cs"));
             var handled = Regex.Matches(main, @"(?:case|or) ""([^""]+)""").Select(m => m.Groups[1].Value).ToHashSet();
             Assert.All(_pages, key => Assert.Contains(key, handled));
         }
@@ -249,12 +249,7 @@ namespace Braroren.Selneren.Tests.Jobs
             _handler.ReadActiveAlarmsForEnergy();
 
             Assert.Equal([AlarmEnum.ActivePowerLimit, AlarmEnum.VoltageLimit, AlarmEnum.LSLoad2], Product.ActiveAlarms.Where(a => a.IsActive).Select(a => a.Alarm));
-            var resources = Path.Combine(FindUp("005_BrarorenSelnerenApp"), "src", "Resources");
-            foreach (var language in Directory.GetFiles(resources, "??.xaml"))
-            {
-                var keys = Regex.Matches(File.ReadAllText(language), "x:Key=\"([^\"]+)\"").Select(m => m.Groups[1].Value).ToHashSet();
-                Assert.All(Product.ActiveAlarms, a => Assert.Contains($"ActiveAlarm{a.Alarm}", keys));
-            }
+            Assert.All(LanguageKeys(), keys => Assert.All(Product.ActiveAlarms, a => Assert.Contains($"ActiveAlarm{a.Alarm}", keys)));
         }
 
         /// <summary>
@@ -284,14 +279,6 @@ namespace Braroren.Selneren.Tests.Jobs
         private sealed class KeyText : ITextProvider
         {
             public string GetText(string key) => key;
-        }
-
-        private static string FindUp(string name)
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, name)))
-                dir = dir.Parent;
-            return Path.Combine(dir.FullName, name);
         }
     }
 }

@@ -10,14 +10,8 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		ResetOfCounter,
 		FactoryReset,
 		EraseEventsHistory = 4,
-		EventsRestored = 5,
-		Reset = 6,
-		CountersReset = 7,
-		Erase = 8,
-		ResetMinMaxMeters = 9,
-		ResetCommand = 10,
-		EraseAnimation = 11,
-		EraseAnimationButton = 12,
-		EraseResetCount = 13
+		EraseAnimation = 5,
+		EraseAnimationButton = 6,
+		EraseResetCount = 7
 	}
 }

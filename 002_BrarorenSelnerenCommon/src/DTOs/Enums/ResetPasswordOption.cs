@@ -28,7 +28,6 @@ namespace Braroren.Selneren.Common.DTOs.Enums
 		CommLevel2Password = 19,
 		SystemLevel1Code = 20,
 		SystemLevel2Code = 21,
-		TcpPassword = 22,
 		FactoryDefaultError = 23,
 		FactoryDefaultPanelDisplayPasswordError = 24,
 		FactoryDefaultWebserverPasswordError = 25
