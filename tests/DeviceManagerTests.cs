@@ -1,5 +1,6 @@
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
+using TripUnit;
 using Xunit;
 
 namespace Braroren.Selneren.Tests

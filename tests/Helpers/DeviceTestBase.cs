@@ -9,6 +9,7 @@ using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.UI;
 using Microsoft.Extensions.DependencyInjection;
+using TripUnit;
 
 namespace Braroren.Selneren.Tests.Helpers
 {

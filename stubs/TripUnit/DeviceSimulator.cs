@@ -1,10 +1,13 @@
+// Stand-in for the trip unit at the far end of the FTDI cable (a device is not rebuilt): it plays
+// the device's side of the link on a loopback TCP port, which the FTDI stand-in relays to.
 using System.Net;
 using System.Net.Sockets;
 
-namespace Braroren.Selneren.Tests.Helpers
+namespace TripUnit
 {
     /// <summary>
-    /// Plays the trip unit at the far end of the FTDI stand-in's cable, on a loopback TCP port.
+    /// Plays the trip unit at the far end of the FTDI stand-in's cable, on a loopback TCP port
+    /// (the given one, or any free one).
     /// Link frames are COBS(header, payload, CRC-16 big-endian) then 0x00; each data frame is
     /// acknowledged and answered: connect C0 with C1, echo C2 with C3, data C4 with
     /// [cmd, scmd|0x80, status, data]; disconnect C5 ends the session. Register values live in a
@@ -17,7 +20,7 @@ namespace Braroren.Selneren.Tests.Helpers
     public sealed class DeviceSimulator : IDisposable
     {
         private const byte DevicePid = 1;
-        private readonly TcpListener _listener = new(IPAddress.Loopback, 0);
+        private readonly TcpListener _listener;
         private readonly Dictionary<int, Reg> _registers;
         private readonly Frame[] _frames;
         private readonly Dictionary<(int Reg, string Index), byte[]> _store = new();
@@ -31,22 +34,23 @@ namespace Braroren.Selneren.Tests.Helpers
         public int Echoes { get; private set; }
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
-        public DeviceSimulator()
+        public DeviceSimulator(int port = 0)
         {
-            _registers = TestDictionary.Registers.ToDictionary(r => r.Id);
-            _frames = TestDictionary.Frames;
+            _listener = new(IPAddress.Loopback, port);
+            _registers = TripUnitDictionary.Registers.ToDictionary(r => r.Id);
+            _frames = TripUnitDictionary.Frames;
             _listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
-        public void Set(string name, long value, params long[] index) => Store(TestDictionary.Id(name), Key(index), BitConverter.GetBytes(value));
+        public void Set(string name, long value, params long[] index) => Store(TripUnitDictionary.Id(name), Key(index), BitConverter.GetBytes(value));
 
-        public void SetText(string name, string text, params long[] index) => Store(TestDictionary.Id(name), Key(index), text.Select(c => (byte)c).ToArray());
+        public void SetText(string name, string text, params long[] index) => Store(TripUnitDictionary.Id(name), Key(index), text.Select(c => (byte)c).ToArray());
 
         public long Get(string name, params long[] index)
         {
             lock (_store)
-                return ToLong(_store[(TestDictionary.Id(name), Key(index))]);
+                return ToLong(_store[(TripUnitDictionary.Id(name), Key(index))]);
         }
 
         private static string Key(IEnumerable<long> index) => string.Join("/", index);
@@ -54,7 +58,7 @@ namespace Braroren.Selneren.Tests.Helpers
         public string GetText(string name)
         {
             lock (_store)
-                return new string(_store[(TestDictionary.Id(name), "")].TakeWhile(b => b != 0).Select(b => (char)b).ToArray());
+                return new string(_store[(TripUnitDictionary.Id(name), "")].TakeWhile(b => b != 0).Select(b => (char)b).ToArray());
         }
 
         /// <summary>
@@ -62,7 +66,7 @@ namespace Braroren.Selneren.Tests.Helpers
         /// </summary>
         public long[] Writes(string name)
         {
-            lock (_store) return _writes.Where(w => w.Reg == TestDictionary.Id(name)).Select(w => ToLong(w.Value)).ToArray();
+            lock (_store) return _writes.Where(w => w.Reg == TripUnitDictionary.Id(name)).Select(w => ToLong(w.Value)).ToArray();
         }
 
         /// <summary>

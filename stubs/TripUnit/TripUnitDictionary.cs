@@ -1,7 +1,9 @@
+// Part of the trip unit stand-in: the register and frame model it plays, read from the plain
+// dictionary.
 using System.Globalization;
 using System.Xml.Linq;
 
-namespace Braroren.Selneren.Tests.Helpers
+namespace TripUnit
 {
     /// <summary>
     /// One register: Bits is the width of one item, Length the item count of an array; Min is the
@@ -20,11 +22,11 @@ namespace Braroren.Selneren.Tests.Helpers
 
     /// <summary>
     /// The register and frame model of the shipped dictionary, read from its plain XML source
-    /// (tests/Data/dictionary.xml, copied beside the test assembly).
+    /// (stubs/TripUnit/dictionary.xml, copied beside the assembly).
     /// </summary>
-    public static class TestDictionary
+    public static class TripUnitDictionary
     {
-        private static readonly XElement Root = XElement.Load(Path.Join(AppContext.BaseDirectory, "Data", "dictionary.xml"));
+        private static readonly XElement Root = XElement.Load(Path.Join(AppContext.BaseDirectory, "dictionary.xml"));
 
         public static readonly Reg[] Registers = Root.Element("registers_definition").Elements("register").Select(r => new Reg(
             (int)r.Attribute("id"), (string)r.Attribute("name"), (int)r.Attribute("bit_length"), (int?)r.Attribute("array_length") ?? 0,
