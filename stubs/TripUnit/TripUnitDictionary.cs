@@ -36,7 +36,7 @@ namespace TripUnit
         public static readonly Frame[] Frames = Root.Element("frames_definition").Descendants("subcommand").Select(s => new Frame(
             Hex(s.Parent.Attribute("id")), Hex(s.Attribute("id")), Layout(s.Element("request")), Layout(s.Element("response")))).ToArray();
 
-        private static int Hex(XAttribute id) => int.Parse((string)id, NumberStyles.HexNumber);
+        private static int Hex(XAttribute id) => Convert.ToInt32((string)id, 16);
 
         private static int[] Layout(XElement part) =>
             part.Elements("register").OrderBy(r => (int)r.Attribute("start_bit")).Select(r => (int)r.Attribute("id")).ToArray();

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
@@ -12,6 +13,7 @@ using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Product;
 using Braroren.Selneren.Tests.Helpers;
 using Braroren.Selneren.UI.DTOs;
+using Braroren.Selneren.UI.ViewModels;
 using ExcelDataReader;
 using Helpers;
 using Microsoft.Extensions.DependencyInjection;
@@ -80,29 +82,39 @@ namespace Braroren.Selneren.Tests.Jobs
         /// <summary>
         /// SettingsProtectionEnergyViewModel.SaveDeviceSettings after the user created profile B,
         /// chose the I4t curve, switched short-time i²t on and set neutral to 150 %: dual settings
-        /// on, the profile A batch (the curve as the page's code, neutral as a fraction), the
-        /// profile B batch, then Init rereads both profiles. The curve codes follow the device's
-        /// LtdCurve enum (0 to 4); a code beyond it is refused and the curve stays as it was. The
-        /// digital input the delete-profile-B check compares is read as DualSettings.
+        /// on, the profile A batch (the curve as the page's code, 5 for I4t, neutral as a
+        /// fraction), the profile B batch; the device's LtdCurve enum reads both curves back by
+        /// name. The page's closing reread (Init) sets WPF collection views, so it is made here
+        /// through ProductService. The digital input the delete-profile-B check compares is read
+        /// as DualSettings.
         /// </summary>
         [Fact]
         public void ProtectionEnergy_SavedProfilesAndCurveCodesAreReadBack()
         {
             Given(("Digital Input", 3), ("Dual Settings Bank Selection", 1));
-            _service.SetDualSettingsEnable(true);
-            _service.SetDataForProtectionSettings([new("Ir Factor", "0.8"), new("LTD curve setting", 4), new("I2T Short", 1), new("Neutral coefficient v2", 150m / 100)]);
-            _service.SetDataForProtectionSettings([new("Tr B", "5"), new("LTD curve setting B", 3)]);
+            _service.ReadAllDataForHomePage();
+            var page = (SettingsProtectionEnergyViewModel)RuntimeHelpers.GetUninitializedObject(typeof(SettingsProtectionEnergyViewModel));
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(SettingsProtectionEnergyViewModel).GetField("_deviceHandler", Private).SetValue(page, HandlerProxy());
+            typeof(SettingsProtectionEnergyViewModel).GetField("connectedDevice", Private).SetValue(page, Product);
+            typeof(SettingsProtectionEnergyViewModel).GetProperty("CurrentDualSettingsEnable", Private).SetValue(page, true);
+            DeviceSettingEnergy Edit(ProfileTypeEnum profile, DeviceSettingEnum setting, string value) =>
+                new() { ProfileType = profile, SettingType = DeviceSettingTypeEnum.LongDelay, Setting = setting, ActualValue = value };
+            page.SettingsChanged = [Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.Ir_Factor, "0.8"), Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.LCurve_Type, "I4t"),
+                Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.Tsd, "i²t ON"), Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.In_Factor, "150"),
+                Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.Tr, "5"), Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.LCurve_Type, "I2t")];
+
+            var init = Assert.Throws<TargetInvocationException>(() => typeof(SettingsProtectionEnergyViewModel).GetMethod("SaveDeviceSettings", Private).Invoke(page, null));
+            Assert.IsType<FileNotFoundException>(init.InnerException);
             _service.ReadAllDataForHomePage();
             _service.ReadDeviceSettingsValuesForEnergy();
             _service.ReadValueForCreatingProfileBForEnergy();
             _service.ReadDeviceSettingsValuesForProfileBForEnergy();
 
+            Assert.Equal([5], _device.Writes("LTD curve setting"));
             Assert.Equal((true, "1", DigitalInputEnum.DualSettings), (Product.DualSettingsEnable, Product.DualSettingsBankSelection, Product.DigitalInput));
             Assert.Equal(("0.80", "I4t", true, "150"), (Product.Ir1, Product.LCurveType, Product.I2tShort, Product.In_proc));
             Assert.Equal(("5.0", "I2t"), (Product.Tr_B, Product.LCurveTypeB));
-            _service.SetDataForProtectionSettings([new("LTD curve setting", 5)]);
-            _service.ReadDeviceSettingsValuesForEnergy();
-            Assert.Equal("I4t", Product.LCurveType);
         }
 
         /// <summary>

@@ -1273,16 +1273,16 @@ namespace Braroren.Selneren.UI.ViewModels
 
             // Save Profile A settings
             var profielAList = new List<KeyValuePair<string, object>>();
-            // The device takes the long-time curve as a numeric code, not as text (its LtdCurve
-            // enum, 0 to 4). A curve name missing from this table makes TryGetValue leave ltdValue
-            // at 0, so the device receives the "Thermal image" code.
+            // The device takes the long-time curve as a numeric code, not as text. "I4t" maps to
+            // 5, not 4. A curve name missing from this table makes TryGetValue leave ltdValue at
+            // 0, so the device receives the "Thermal image" code.
             var keyPairs = new Dictionary<string, int>
             {
                 { "Thermal image", 0 },
                 { "I0.02t", 1 },
                 { "It", 2 },
                 { "I2t", 3 },
-                { "I4t", 4 }
+                { "I4t", 5 }
             };
 
             foreach (var setting in SettingsChanged.Where(s => s.ProfileType == ProfileTypeEnum.Profile_A))

@@ -47,9 +47,9 @@ namespace LibSolviZo.Helpers
 			System.Xml.XmlNodeList nodes = doc.SelectNodes(basepath);
 			foreach (XmlNode node in nodes)
 			{
-				// A node without this attribute throws NullReferenceException. Ids are hex, as the
-				// parser reads them; a value that is not hex never matches.
-				var iVal = int.TryParse(node.Attributes[aSearchAtt].Value, System.Globalization.NumberStyles.HexNumber, null, out var iHex) ? iHex : (int?)null;
+				// A node without this attribute throws NullReferenceException; a value that is
+				// neither decimal nor hex never matches.
+				var iVal = Convertor.ConvertStringToInt(node.Attributes[aSearchAtt].Value);
 				var iAttVal = iVal == null ? (long?)null : (long?)iVal;
 				// The first matching node is returned, so later duplicates are never seen.
 				if (iAttVal == iSearchValue)
@@ -69,7 +69,7 @@ namespace LibSolviZo.Helpers
 			System.Xml.XmlNodeList nodes = rootnode.SelectNodes(basepath);
 			foreach (XmlNode node in nodes)
 			{
-				var iVal = int.TryParse(node.Attributes[aSearchAtt].Value, System.Globalization.NumberStyles.HexNumber, null, out var iHex) ? iHex : (int?)null;
+				var iVal = Convertor.ConvertStringToInt(node.Attributes[aSearchAtt].Value);
 				var iAttVal = iVal == null ? (long?)null : (long?)iVal;
 				if (iAttVal == iSearchValue)
 				{
