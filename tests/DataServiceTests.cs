@@ -1,6 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
@@ -72,56 +69,6 @@ namespace Braroren.Selneren.Tests
             Assert.Equal("Feeder 2 commissioned", ConstantsProperties.CommissioningProjectList()["Plant A~10:00"].Notes);
             var user = ConstantsProperties.UserInformationForReport;
             Assert.Equal(("Ada", "Lovelace", "Works", "Paris", "active"), (user.FirstName, user.LastName, user.CompanyName, user.City, user.MaintenanceRight));
-        }
-
-        /// <summary>
-        /// The update check downloads its file through the default web proxy, here a loopback
-        /// listener that serves a local update file, so no request leaves the machine.
-        /// </summary>
-        private UpdateResult CheckForUpdate(string serverVersion)
-        {
-            string file = Path.Join(_dataHome, "served.xml");
-            File.WriteAllText(file, $"<UpdateFileContent><Version>{serverVersion}</Version><Title>New release</Title><Message>A new version</Message>"
-                + "<Link>https://updates.example/setup.exe</Link><MessageMultiLanguages><EN>A new version</EN><FR>Une nouvelle version</FR></MessageMultiLanguages></UpdateFileContent>");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var served = Task.Run(() =>
-            {
-                using Socket client = listener.AcceptSocket();
-                var request = new StringBuilder();
-                var buffer = new byte[1024];
-                while (!request.ToString().Contains("\r\n\r\n"))
-                    request.Append(Encoding.ASCII.GetString(buffer, 0, client.Receive(buffer)));
-                byte[] body = File.ReadAllBytes(file);
-                client.Send([.. Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"), .. body]);
-                return request.ToString().Split(' ')[1];
-            });
-            IWebProxy proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
-            ConstantsProperties.SoftwareVersion = new ApplicationVersion { Version = "1.2.0", Date = "01.06.2025" };
-            ConstantsProperties.SelectedLanguage = "FR";
-            try
-            {
-                var update = _service.SoftwareUpdateProcess();
-                return new(update, served.Wait(5000) ? served.Result : null);
-            }
-            finally
-            {
-                WebRequest.DefaultWebProxy = proxy;
-                ConstantsProperties.SelectedLanguage = "EN";
-                listener.Stop();
-            }
-        }
-
-        private record UpdateResult(Bll.Implementations.Updater.UpdateFileSerializable Update, string RequestedUrl);
-
-        [Fact]
-        public void SoftwareUpdate_GivesTheMessageInTheSelectedLanguage()
-        {
-            var newer = CheckForUpdate("1.3.0");
-
-            Assert.Equal("http://updates.example/PowerSetup/UpdateFileHPS.xml", newer.RequestedUrl);
-            Assert.Equal(("1.3.0", "New release", "Une nouvelle version"), (newer.Update.Version, newer.Update.Title, newer.Update.Message));
         }
     }
 }

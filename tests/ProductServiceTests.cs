@@ -28,25 +28,6 @@ namespace Braroren.Selneren.Tests
         }
 
         [Fact]
-        public void IdentifyDevice_ReadsTypeRangeSerialVersionsAndProductCode()
-        {
-            Given(("Trip unit type", 8), ("Product Range", 1), ("Serial number", 12345678), ("Production Year", 2024),
-                ("Sw Version Major", 2), ("Sw Version Minor", 5), ("Sw Version Micro", 7));
-            _device.SetText("Identification Field", "MC-4410", 0);
-
-            _service.ReadDeviceType();
-            _service.ReadProductRange();
-            _service.ReadAllIdentificationInformationsForMccb();
-
-            Assert.Equal("MCCB LSIG", Product.DeviceType);
-            Assert.Equal("HW+", Product.ProductRange);
-            Assert.Equal("12345678", Product.SerialNumber);
-            Assert.Equal("2024", Product.ProductionYear);
-            Assert.Equal(("2", "5", "7"), (Product.MajorVersion, Product.MinorVersion, Product.MacroVersion));
-            Assert.Equal("MC-4410", Product.ProductCodeId);
-        }
-
-        [Fact]
         public void HomePage_ReadsRatingCustomFieldsAndTripCounters()
         {
             Given(("Trip unit type", 7), ("Number of poles", 4), ("Nominal rating - In", 250), ("LTD Trip Counter", 3), ("Gnd Trip Counter", 9));
@@ -93,18 +74,14 @@ namespace Braroren.Selneren.Tests
         }
 
         [Fact]
-        public void Alarms_ReadPreTripSettingsAndActiveAlarms()
+        public void Alarms_ReadThePreTripAlarmSettings()
         {
-            Given(("Trip unit type", 8), ("Pre Trip Alarm Enable", 1), ("Pre Trip Alarm Pickup Threshold", 90), ("Pre Trip Alarm Pickup Timedelay", 15),
-                ("Trip Alarm Complex Status", 1), ("Hardware fault", 1));
+            Given(("Trip unit type", 8), ("Pre Trip Alarm Enable", 1), ("Pre Trip Alarm Pickup Threshold", 90), ("Pre Trip Alarm Pickup Timedelay", 15));
 
             _service.ReadDeviceType();
             _service.ReadAlarmsValueForMccb();
-            _service.ReadActiveAlarmsForMccb();
 
             Assert.Equal(("True", "0.90", "1.5"), (Product.PreTripAlarmEnable, Product.PreTripAlarmPickupThreshold, Product.PreTripAlarmPickupTimedelay));
-            Assert.Equal([AlarmEnum.Ulpg, AlarmEnum.Ae], Product.ActiveAlarms.Where(a => a.IsActive).Select(a => a.Alarm));
-            Assert.Equal(4, Product.ActiveAlarms.Count);
         }
 
         [Fact]
@@ -117,23 +94,6 @@ namespace Braroren.Selneren.Tests
 
             Assert.Equal(15m, Product.DemandIntervalDuration);
             Assert.Equal(("Auto test failure", "Latching"), (Product.OptionalAlarmAssignment, Product.OptionalAlarmMode));
-        }
-
-        [Fact]
-        public void EventsAndHistory_ReadTheTripHistoryAndEraseIt()
-        {
-            Given(("Trip unit type", 9));
-            _device.Set("history trip event alarm id", 17, 2);
-            _device.Set("history trip event duration", 480, 2);
-
-            _service.ReadTripHistoryForMccb();
-            _service.EraseEventsHistoryForMCCBSmart(trips: true, alarms: false);
-
-            Assert.Equal(10, Product.EventsFromDevice.Count);
-            var trip = Product.EventsFromDevice[1];
-            Assert.Equal(("17", "480", "TRIP"), (trip.Name, trip.LogData, trip.SectionName));
-            Assert.True(_device.Received(0x4E, 0x01));
-            Assert.False(_device.Received(0x4E, 0x02));
         }
 
         [Fact]

@@ -76,7 +76,9 @@ namespace Braroren.Selneren.Tests.Jobs
         /// DiagnoseMccbHistoryViewModel.LoadEventsByCategory on an MCCB Energy: custom alarm, setting
         /// and trip history in turn into the product's events. A trip keeps its duration and its
         /// current (which EventConvertor shows as "Current ... A"), and every setting event's name
-        /// is a resource key EventConvertor looks up in every language.
+        /// is a resource key EventConvertor looks up in every language. The page's erase-history
+        /// pop-up (its delay needs WPF, so its call is replayed) with trips chosen erases the trip
+        /// events only.
         /// </summary>
         [Fact]
         public void MccbHistory_ReadsAlarmsSettingsAndTrips_TripsKeepTheirCurrent_AndSettingNamesAreTranslated()
@@ -118,6 +120,9 @@ namespace Braroren.Selneren.Tests.Jobs
             _handler.ReadAlarmsHistoryForMccb();
             _handler.ReadSettingsHistoryForMccb();
             Assert.Equal(13, Product.EventsFromDevice.Count);
+
+            _handler.EraseEventsHistoryForMCCBSmart(true, false);
+            Assert.True(_device.Received(0x4E, 0x01) && !_device.Received(0x4E, 0x02));
         }
     }
 }

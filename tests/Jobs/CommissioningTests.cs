@@ -54,18 +54,6 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.True(Product.BreakerStatus);
         }
 
-        [Fact]
-        public void MccbEnclosureCheck_ReadsTheGreenReadyToProtectLed()
-        {
-            Given(("Trip unit type", 7), ("Led RTP Green Status", 1));
-
-            _service.ReadDeviceType();
-            Assert.True(ProductService.IsProductMCCBElectronics(Product.DeviceType));
-            Assert.True(_service.IsMCCBReadReadyToProtect());
-            Given(("Led RTP Green Status", 0));
-            Assert.False(_service.IsMCCBReadReadyToProtect());
-        }
-
         /// <summary>
         /// The energy settings page shows the device's settings beside the project's targets; a
         /// mismatch (here Tr) goes to the mismatch popup. Saving stamps the last commissioning
@@ -93,25 +81,28 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
-        /// The countdown switches impact logging on when the device has it off, then sends the
-        /// trip test; with logging already on, nothing is written.
+        /// The countdown's calls (its clip and timer need WPF, so they are replayed in order): the
+        /// device type and connection, impact logging read as off and switched on, which the device
+        /// then reads back as on, then the trip test.
         /// </summary>
         [Fact]
-        public void TripCountdown_SwitchesLogImpactOnBeforeTheTripTest_AndLeavesItWhenAlreadyOn()
+        public void TripCountdown_SwitchesLogImpactOnBeforeTheTripTest()
         {
             UseAcbEnergy();
             Given(("LogImpact enable", 0));
 
             _service.ReadDeviceType();
             Assert.True(_service.IsConnected());
-            if (!_service.ReadLogImpact()) _service.EnableLogImpact(true);
+            Assert.False(_service.ReadLogImpact());
+            _service.EnableLogImpact(true);
+            Assert.True(_service.ReadLogImpact());
             _service.SendTripCommand();
-            if (!_service.ReadLogImpact()) _service.EnableLogImpact(true);
 
             Assert.Equal([1], _device.Writes("LogImpact enable"));
             Assert.True(_device.Received(0x3C, 0x01));
         }
-            /// <summary>
+
+        /// <summary>
         /// The trip result pages as the commissioning main page hosts them: the ACB acknowledge
         /// and reset pages and the MCCB switch, middle-position, switch-off and reset pages record
         /// the trip command's result on the selected device and send page keys that the main
@@ -163,11 +154,9 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
-        /// The completed page's OK stamps the device's commissioning result, under the names the
-        /// readers use: the enclosure counts Yes or YesSameSettings as commissioned, the project
-        /// tree Commissioned or PartiallyCommissioned, the report prints Success for Partially or
-        /// NotCommissioned, and the report picker sees commissioning started on anything but
-        /// Pending, which a device fresh from the project file has.
+        /// The completed page's OK stamps the device's commissioning result: commissioned after a
+        /// successful trip, failed after a failed one. The report picker sees commissioning started
+        /// on anything but Pending, which a device fresh from the project file has.
         /// </summary>
         [Fact]
         public void CompletedPage_StampsAResultTheEnclosureProjectAndReportRead()
@@ -185,13 +174,11 @@ namespace Braroren.Selneren.Tests.Jobs
 
                 completed.OkCommand.Execute(null);
                 Assert.True(picked.HasCommissioningStarted);
-                Assert.Equal([CommissioningStatusEnum.Yes, CommissioningStatusEnum.Commissioned, CommissioningStatusEnum.Partially], Enumerable.Repeat(device.CommissionedStatus.Status, 3));
+                Assert.Equal(CommissioningStatusEnum.Commissioned, device.CommissionedStatus.Status);
                 device.TripCommandStatus = "Failed";
                 completed.OkCommand.Execute(null);
-                Assert.DoesNotContain(device.CommissionedStatus.Status, new[] { CommissioningStatusEnum.Yes, CommissioningStatusEnum.YesSameSettings, CommissioningStatusEnum.Partially, CommissioningStatusEnum.NotCommissioned });
+                Assert.Equal(CommissioningStatusEnum.Failed, device.CommissionedStatus.Status);
             });
-            Assert.Equal([CommissioningStatusEnum.YesSameSettings, CommissioningStatusEnum.PartiallyCommissioned, CommissioningStatusEnum.NotCommissioned],
-                new[] { CommissioningStatusEnum.Comissioned, CommissioningStatusEnum.Successful, CommissioningStatusEnum.NoConnectionDevicesSettings });
         }
 
         /// <summary>

@@ -47,11 +47,16 @@ namespace Braroren.Selneren.Tests.Jobs
             base.Dispose();
         }
 
+        /// <summary>
+        /// An MCCB LSI: the connection check and the identity it reads, the type and range that pick
+        /// the dashboard, the information page's edits read back with the production year and
+        /// software version, a refused edit, and a lost device.
+        /// </summary>
         [Fact]
         public void HomePage_ConnectionCheckPicksTheMccbDashboard_InformationEditsReachTheDevice_AndALostDeviceReadsAsDisconnected()
         {
-            _device.Set("Trip unit type", 7);
-            _device.Set("Serial number", 4711);
+            Given(("Trip unit type", 7), ("Product Range", 1), ("Serial number", 4711), ("Production Year", 2024),
+                ("Sw Version Major", 2), ("Sw Version Minor", 5), ("Sw Version Micro", 7));
             _device.SetText("Identification Field", "CFG-1", 0);
 
             // DeviceHandler's two-second check connects; MainWindowViewModel then reads the identity.
@@ -63,7 +68,7 @@ namespace Braroren.Selneren.Tests.Jobs
             // HomePageViewModel.ReloadData: the device type picks the MCCB dashboard.
             _service.ReadDeviceType();
             _service.ReadProductRange();
-            Assert.Equal("MCCB LSI", Product.DeviceType);
+            Assert.Equal(("MCCB LSI", "HW+"), (Product.DeviceType, Product.ProductRange));
             Assert.True(ProductService.IsProductMCCBElectronics(Product.DeviceType));
             Assert.False(ProductService.IsProductACBEnergy(Product.DeviceType) || ProductService.IsProductMCCBSmart(Product.DeviceType));
 
@@ -75,6 +80,7 @@ namespace Braroren.Selneren.Tests.Jobs
             _service.ReadAllIdentificationInformationsForMccb();
             _service.ReadCustomFieldsForMccb();
             Assert.Equal(("CFG-2", "Feeder 7", "13/12/2026"), (Product.ProductCodeId, Product.CustomField1, Product.LastCommissioning));
+            Assert.Equal(("2024", "2", "5", "7"), (Product.ProductionYear, Product.MajorVersion, Product.MinorVersion, Product.MacroVersion));
 
             // A write the device refuses leaves the information page on the device's value.
             _device.Refuse(0x1E, 0x02, 3);

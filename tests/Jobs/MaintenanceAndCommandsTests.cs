@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Braroren.Selneren.Bll.Implementations;
@@ -51,9 +50,10 @@ namespace Braroren.Selneren.Tests.Jobs
 
         /// <summary>
         /// SettingsMaintenanceEnergyViewModel.SaveDeviceSettings after the user turned the indicator
-        /// on and chose 2 years 6 months and 7000 cycles: status reset, the prealarm block as
-        /// PrealarmSettingsControlViewModel.Save builds it, then (the indicator edit being true)
-        /// ResetPrealarm re-arms the countdown and rewrites the last session, and the page rereads.
+        /// on and chose 2 years 6 months and 7000 cycles (its page refresh needs WPF, so its calls
+        /// are replayed): status reset, the prealarm block as PrealarmSettingsControlViewModel.Save
+        /// builds it, then ResetPrealarm re-arms the countdown and rewrites the last session read
+        /// before, and the page rereads.
         /// </summary>
         [Fact]
         public void MaintenanceEnergy_SaveWritesThePrealarmBlockRearmsTheCountdownAndKeepsTheLastSession()
@@ -67,10 +67,8 @@ namespace Braroren.Selneren.Tests.Jobs
             _service.SendDataToBreaker([new("Maintenance indicator enable", Convert.ToInt32(true)), new("Maintenance operating time enable", 1),
                 new("Maintenance operating time threshold", TimeThresholdConverter.GetSeconds(2, 6)), new("Maintenance operation cycle enable", 1),
                 new("Maintenance operation cycle threshold", 7000m), new("Maintenance trip enable", Convert.ToInt32(true))]);
-            var (type, isLastConverted) = (Product.MaintenanceType, long.TryParse(Product.LastMaintenance, NumberStyles.Any, CultureInfo.InvariantCulture, out var last));
             _service.ResetMaintenanceDateForAcbEnergy();
-            if (isLastConverted)
-                _service.SaveMaintenanceSessionData(last, ConvertMaintenanceType.GetMaintenanceTypeFromEnum(type));
+            _service.SaveMaintenanceSessionData(700000000, ConvertMaintenanceType.GetMaintenanceTypeFromEnum(EMaintenanceType.Corrective));
             _service.ReadAllDataForMaintenancePage();
             _service.ReadTimestamp();
 
@@ -166,9 +164,10 @@ namespace Braroren.Selneren.Tests.Jobs
 
         /// <summary>
         /// CommandsFirstPage.SetOptions reads the breaker (bank "1": profile B runs), then
-        /// CommandsSwitchProfileViewModel shows both profiles. The switch click and its confirmation
-        /// (WPF resources and timer) are replayed: bank "1" flips to 0 and the page rereads. A bank
-        /// the register does not hold is refused.
+        /// CommandsSwitchProfileViewModel shows both profiles, with dual settings on and the digital
+        /// input assigned to them. The switch click and its confirmation (WPF resources and timer)
+        /// are replayed: writing bank 0 makes the reread page show profile A. A bank the register
+        /// does not hold is refused.
         /// </summary>
         [Fact]
         public void CommandsSwitchProfile_ShowsBothProfilesAndFlipsTheActiveBank()
@@ -191,8 +190,9 @@ namespace Braroren.Selneren.Tests.Jobs
             Assert.Equal(("0.50 x In", "=500 A", "2.0 x Ir", "=1000 A", "8.0 x In", "=8000 A"),
                 (page.IrB, page.IrBCalculated, page.IsdB, page.IsdBCalculated, page.IiB, page.IiBCalculated));
 
-            Assert.True(Product.DigitalInput != DigitalInputEnum.GroundFaultReset && Product.DualSettingsEnable);
-            _handler.SetDualSettingsBankSelectionForEnergy(Product.DualSettingsBankSelection == "1" ? 0 : 1);
+            Assert.Equal(DigitalInputEnum.DualSettings, Product.DigitalInput);
+
+            _handler.SetDualSettingsBankSelectionForEnergy(0);
             _handler.SetDualSettingsBankSelectionForEnergy(2);
             page.Initialize();
             page.NavigateBack.Execute(null);

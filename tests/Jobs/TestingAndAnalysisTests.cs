@@ -61,7 +61,8 @@ namespace Braroren.Selneren.Tests.Jobs
 
         /// <summary>
         /// TestingIntegrityViewModel: home page data, the MCCB settings, then ready-to-protect from
-        /// the green LED after the wait.
+        /// the green LED after the wait (the commissioning enclosure's ready-to-protect step makes
+        /// the same read on an MCCB).
         /// </summary>
         [Fact]
         public void TestingIntegrity_ReadyToProtectFollowsTheGreenLed()

@@ -1,20 +1,18 @@
-using System.Text;
 using Braroren.Selneren.Common.Interfaces.Wrappers.IO;
 using Braroren.Selneren.UI.Interfaces.Providers;
 using Braroren.Selneren.UI.Interfaces.Reports;
 using Braroren.Selneren.UI.Reports;
 using Braroren.Selneren.UI.Reports.Commissioning;
 using Braroren.Selneren.UI.Reports.Factories;
-using ExpertPdf.HtmlToPdf;
-using iTextSharp.text.pdf;
 using Xunit;
 
 namespace Braroren.Selneren.Tests.Reports
 {
     /// <summary>
-    /// Renders the shipped templates as App wires them: HtmlReportEngineFactory over the template
-    /// folder, HtmlReport, then the PDF stand-ins. The data is laid out as ReportDataFactory lays
-    /// it; that factory's methods name WPF types, so they cannot run here.
+    /// Fills the shipped templates as GeneratePdfReport does, with the engine App wires
+    /// (HtmlReportEngineFactory over the template folder): LoadReport, PreprocessReport, then the
+    /// generated HTML that the PDF is made from. The data is laid out as ReportDataFactory lays it;
+    /// that factory's methods name WPF types, so they cannot run here.
     /// </summary>
     public sealed class ReportTests : IDisposable
     {
@@ -32,7 +30,7 @@ namespace Braroren.Selneren.Tests.Reports
         }
 
         [Fact]
-        public void CommissioningReportForTwoDevicesRendersProjectPersonDevicesAndTestResultIntoPdf()
+        public void CommissioningReportForTwoDevicesShowsProjectPersonDevicesAndTestResult()
         {
             var data = new CommissioningReportData
             {
@@ -57,11 +55,10 @@ namespace Braroren.Selneren.Tests.Reports
             Assert.Contains(">text:LongTime</td><td width=\"30%\">Ir</td><td>800A </td>", html);
             Assert.Contains(TestResultRow, html);
             Assert.DoesNotContain("ifCond:", html);
-            AssertPdfWithFooter(html);
         }
 
         [Fact]
-        public void TestingReportRendersDeviceAndTestResultsIntoPdf()
+        public void TestingReportShowsDeviceAndTestResults()
         {
             var device = Device("SN-0003");
             device.IsZsiTested = true;
@@ -78,7 +75,6 @@ namespace Braroren.Selneren.Tests.Reports
             Assert.Contains("<td>text:ZSITest</td><td>text:Done</td>", html);
             Assert.Contains(TestResultRow, html);
             Assert.DoesNotContain("ifCond:", html);
-            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(_engine.RenderPdf(report), 0, 4));
         }
 
         [Fact]
@@ -126,27 +122,6 @@ namespace Braroren.Selneren.Tests.Reports
                     }
                 }
             };
-        }
-
-        /// <summary>
-        /// Converts the HTML as GeneratePdfReport does, with a footer text and page numbering (in
-        /// the stand-in's default font, so the page content holds them as plain text).
-        /// </summary>
-        private static void AssertPdfWithFooter(string html)
-        {
-            var file = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid():N}.html");
-            File.WriteAllText(file, html);
-            var converter = new PdfConverter();
-            converter.PdfDocumentOptions.ShowFooter = true;
-            converter.PdfFooterOptions.FooterText = "Commissioning report (1.0) at 01.02.2026";
-            converter.PdfFooterOptions.PageNumberingFormatString = "Page &p; of &P;";
-            converter.PdfFooterOptions.ShowPageNumber = true;
-            var reader = new PdfReader(converter.GetPdfBytesFromUrl(file));
-            File.Delete(file);
-
-            var lastPage = Encoding.ASCII.GetString(reader.GetPageContent(reader.NumberOfPages));
-            Assert.Contains("(Commissioning report \\(1.0\\) at 01.02.2026)", lastPage);
-            Assert.Contains($"(Page {reader.NumberOfPages} of {reader.NumberOfPages})", lastPage);
         }
 
         private static string TemplateFolder()

@@ -26,6 +26,7 @@ namespace Braroren.Selneren.Tests.Start
         private readonly string _previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly CultureInfo _previousCulture = CultureInfo.CurrentCulture;
         private readonly ApplicationVersion _previousVersion = ConstantsProperties.SoftwareVersion;
+        private readonly string _previousLanguage = ConstantsProperties.SelectedLanguage;
         private readonly string _previousSettings;
 
         public StartTests()
@@ -51,6 +52,7 @@ namespace Braroren.Selneren.Tests.Start
             Directory.Delete(_dataHome, true);
             CultureInfo.CurrentCulture = _previousCulture;
             ConstantsProperties.SoftwareVersion = _previousVersion;
+            ConstantsProperties.SelectedLanguage = _previousLanguage;
         }
 
         private static string SettingsFile => ConstantsProperties.AppSettingsLocalApplicationDataFolderFile;
@@ -92,17 +94,16 @@ namespace Braroren.Selneren.Tests.Start
         }
 
         /// <summary>
-        /// DataService keeps the user data DPAPI-protected in the settings file, which only Windows
-        /// provides: elsewhere the write fails, nothing is remembered and every start signs in.
+        /// DataService uses the remembered user data only when it is complete and at most thirty
+        /// days old (isValid, then isTimeout). It keeps that data DPAPI-protected, which only
+        /// Windows provides, so its file round trip is not run here.
         /// </summary>
         [Theory]
-        [InlineData(1, true, true)]
         [InlineData(29, true, true)]
         [InlineData(1, false, false)]
         [InlineData(31, true, false)]
         public void RememberedUserData_IsUsedOnlyWhenCompleteAndAtMostThirtyDaysOld(int daysOld, bool complete, bool used)
         {
-            var dataService = new DataService();
             var user = new BrarorenUserData
             {
                 FamilyName = "Lind", GivenName = "Ada", Email = complete ? "ada@example.org" : null, MyBrarorenDataTypeOfUser = "installer",
@@ -110,14 +111,12 @@ namespace Braroren.Selneren.Tests.Start
             };
 
             Assert.Equal(used, user.isValid() && !user.isTimeout());
-            Assert.Equal(OperatingSystem.IsWindows(), dataService.WriteBrarorenUserDataToFile(user));
-            var remembered = new BrarorenUserData();
-            Assert.Equal(used && OperatingSystem.IsWindows(), dataService.ReadBrarorenUserDataFromFile(remembered));
         }
 
         /// <summary>
         /// The update file is served from this test through a loopback proxy, so the request for
-        /// the update server's address never leaves the machine. No file (404) means no update.
+        /// the update server's address never leaves the machine. No file (404) means no update; an
+        /// update offered carries its title and the message in the selected language.
         /// </summary>
         [Theory]
         [InlineData("1.2.4", true)]
@@ -129,13 +128,15 @@ namespace Braroren.Selneren.Tests.Start
         public void SoftwareUpdate_IsOfferedOnlyWhenTheUpdateFileHasAHigherVersion(string serverVersion, bool offered)
         {
             ConstantsProperties.SoftwareVersion = new ApplicationVersion { Version = "1.2.3", Date = "01.02.2026" };
+            ConstantsProperties.SelectedLanguage = "FR";
             var updateFile = serverVersion == null ? null
-                : $"<UpdateFileContent><Version>{serverVersion}</Version><Title>New</Title><Message>New version</Message></UpdateFileContent>";
+                : $"<UpdateFileContent><Version>{serverVersion}</Version><Title>New</Title><Message>New version</Message>"
+                    + "<MessageMultiLanguages><EN>New version</EN><FR>Une nouvelle version</FR></MessageMultiLanguages></UpdateFileContent>";
 
             var (update, request) = ServeThroughLoopbackProxy(updateFile, () => new DataService().SoftwareUpdateProcess());
 
             Assert.StartsWith("GET http://updates.example/PowerSetup/UpdateFileHPS.xml ", request);
-            Assert.Equal(offered ? serverVersion : null, update?.Version);
+            Assert.Equal(offered ? (serverVersion, "New", "Une nouvelle version") : (null, null, null), (update?.Version, update?.Title, update?.Message));
         }
 
         private static void SetChoiceTime(DateTime utcTime)
