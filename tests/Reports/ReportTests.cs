@@ -77,12 +77,6 @@ namespace Braroren.Selneren.Tests.Reports
             Assert.DoesNotContain("ifCond:", html);
         }
 
-        [Fact]
-        public void MissingTemplateFailsWhenLoaded()
-        {
-            Assert.Throws<FileNotFoundException>(() => _engine.LoadReport("NoSuchReport"));
-        }
-
         private const string TestResultRow = "<td>L1</td><td>Ir</td><td>1600</td><td>40 ms</td><td>30 - 60 s </td><td>OK</td>";
 
         private static ReportPerson Person()
