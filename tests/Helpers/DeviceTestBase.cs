@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
@@ -70,6 +71,11 @@ namespace Braroren.Selneren.Tests.Helpers
             File.Copy(Utils.RefinmentEnergyFile, Utils.RefinmentMCCBFile, overwrite: true);
             Given(("Trip unit type", 5));
         }
+
+        /// <summary>
+        /// A page whose constructor would start WPF timers or views, with no constructor run.
+        /// </summary>
+        protected static T Unbuilt<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
 
         protected static string RepositoryFolder()
         {

@@ -240,8 +240,6 @@ namespace Braroren.Selneren.Tests.Jobs
             }, energy, Unbuilt<CommissioningDeviceSettingsViewModel>());
         }
 
-        private static T Unbuilt<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
-
         /// <summary>
         /// Runs view-model code in commissioning mode with the services its constructors resolve
         /// (the given pages stand in unbuilt, as their constructors start WPF timers).

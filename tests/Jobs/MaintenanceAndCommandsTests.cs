@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
@@ -33,8 +32,7 @@ namespace Braroren.Selneren.Tests.Jobs
     public sealed class MaintenanceAndCommandsTests : DeviceTestBase
     {
         private readonly IDeviceHandler _handler;
-        private readonly SettingsMaintenanceBasicViewModel _basicPage =
-            (SettingsMaintenanceBasicViewModel)RuntimeHelpers.GetUninitializedObject(typeof(SettingsMaintenanceBasicViewModel));
+        private readonly SettingsMaintenanceBasicViewModel _basicPage = Unbuilt<SettingsMaintenanceBasicViewModel>();
         private readonly List<object> _pages = [];
 
         public MaintenanceAndCommandsTests()

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
@@ -93,7 +92,7 @@ namespace Braroren.Selneren.Tests.Jobs
         {
             Given(("Digital Input", 3), ("Dual Settings Bank Selection", 1));
             _service.ReadAllDataForHomePage();
-            var page = (SettingsProtectionEnergyViewModel)RuntimeHelpers.GetUninitializedObject(typeof(SettingsProtectionEnergyViewModel));
+            var page = Unbuilt<SettingsProtectionEnergyViewModel>();
             const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
             typeof(SettingsProtectionEnergyViewModel).GetField("_deviceHandler", Private).SetValue(page, HandlerProxy());
             typeof(SettingsProtectionEnergyViewModel).GetField("connectedDevice", Private).SetValue(page, Product);
