@@ -522,8 +522,11 @@ namespace Braroren.Selneren.Common.Constants
                     new EventDataCalculation() { LogId = "22", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "23", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "24", MultiplierToApplyToData = 0.5 },
+                    new EventDataCalculation() { LogId = "25", MultiplierToApplyToData = 0.5 },
+                    new EventDataCalculation() { LogId = "26", MultiplierToApplyToData = 0.5 },
+                    new EventDataCalculation() { LogId = "27", MultiplierToApplyToData = 0.5 },
+                    new EventDataCalculation() { LogId = "28", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "29", MultiplierToApplyToData = 0.5 },
-                    new EventDataCalculation() { LogId = "30", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "30", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "31", MultiplierToApplyToData = 0.5 },
                     new EventDataCalculation() { LogId = "32", MultiplierToApplyToData = 0.5 },
@@ -581,7 +584,7 @@ namespace Braroren.Selneren.Common.Constants
         /// <summary>
         /// Scaling used instead of the general CUSTOM ALARM entries when the device is an MCCB. Log
         /// ids 1 to 82 and 95 to 121 scale by 0.1, and 83 to 94 and 104 to 105 by 0.01, so raw 5000
-        /// becomes 500 or 50. Log id 10 has no entry here.
+        /// becomes 500 or 50.
         /// </summary>
         private static void InitSectionDataCalculationsForMccbCustomAlarms()
         {
@@ -600,6 +603,7 @@ namespace Braroren.Selneren.Common.Constants
                     new EventDataCalculation() { LogId = "7", MultiplierToApplyToData = 0.1 },
                     new EventDataCalculation() { LogId = "8", MultiplierToApplyToData = 0.1 },
                     new EventDataCalculation() { LogId = "9", MultiplierToApplyToData = 0.1 },
+                    new EventDataCalculation() { LogId = "10", MultiplierToApplyToData = 0.1 },
                     new EventDataCalculation() { LogId = "11", MultiplierToApplyToData = 0.1 },
                     new EventDataCalculation() { LogId = "12", MultiplierToApplyToData = 0.1 },
                     new EventDataCalculation() { LogId = "13", MultiplierToApplyToData = 0.1 },
