@@ -61,7 +61,7 @@ namespace Braroren.Selneren.UI.Auth
 
             // WebView2 calls run on the UI thread. Cookies are cleared first so that each sign-in
             // starts without a prior session.
-            await Application.Current.Dispatcher.InvokeAsync(async ()=>
+            await await Application.Current.Dispatcher.InvokeAsync(async ()=>
             {
                 await WebView.EnsureCoreWebView2Async();
                 WebView.CoreWebView2.CookieManager.DeleteAllCookies();
