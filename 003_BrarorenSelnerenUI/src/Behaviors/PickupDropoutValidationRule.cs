@@ -34,8 +34,12 @@ namespace Braroren.Selneren.UI.Behaviors
                         CultureInfo currentCultureInfo = Thread.CurrentThread.CurrentCulture;
                         // Separators are normalised, then parsed with the thread culture.
                         // NumberStyles.Any also accepts signs, currency symbols and group
-                        // separators. Text that still fails to parse throws FormatException here.
-                        decimal localNumberAsDecimalValue = decimal.Parse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo);
+                        // separators. Text that still fails to parse is rejected as a format error.
+                        decimal localNumberAsDecimalValue;
+                        if (!decimal.TryParse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo, out localNumberAsDecimalValue))
+                        {
+                            return new ValidationResult(false, Application.Current.FindResource("IncorrectFormat").ToString());
+                        }
                         if (localNumberAsDecimalValue >= DropoutWrapper.Dropout)
                         {
                             return ValidationResult.ValidResult;
@@ -48,7 +52,11 @@ namespace Braroren.Selneren.UI.Behaviors
                     if (!string.IsNullOrEmpty((string)value))
                     {
                         CultureInfo currentCultureInfo = Thread.CurrentThread.CurrentCulture;
-                        decimal localNumberAsDecimalValue = decimal.Parse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo);
+                        decimal localNumberAsDecimalValue;
+                        if (!decimal.TryParse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo, out localNumberAsDecimalValue))
+                        {
+                            return new ValidationResult(false, Application.Current.FindResource("IncorrectFormat").ToString());
+                        }
                         if (PickupWrapper.Pickup >= localNumberAsDecimalValue)
                         {
                             return ValidationResult.ValidResult;
@@ -66,7 +74,11 @@ namespace Braroren.Selneren.UI.Behaviors
                 if (!string.IsNullOrEmpty((string) value))
                 {
                     CultureInfo currentCultureInfo = Thread.CurrentThread.CurrentCulture;
-                    decimal localNumberAsDecimalValue = decimal.Parse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo);
+                    decimal localNumberAsDecimalValue;
+                    if (!decimal.TryParse(Utils.ReplaceCurrentSeparatorWithCultureSeparator((string)value), System.Globalization.NumberStyles.Any, currentCultureInfo, out localNumberAsDecimalValue))
+                    {
+                        return new ValidationResult(false, Application.Current.FindResource("IncorrectFormat").ToString());
+                    }
 
                     // These modes need pickup <= dropout, the reverse of "over". With dropout 10,
                     // a typed pickup of 8 passes and 12 fails.
