@@ -15,7 +15,7 @@ namespace Braroren.Selneren.UI.Converters
 
             // Example: MinValue 20, MaxValue 80 and MaxValueUnit "ms" give "[20ms ; 80ms]". Any
             // value that is not a TestItem gives an empty string.
-            return $"[{testItem.MinValue}{"ms"} ; {testItem.MaxValue}{testItem.MaxValueUnit}]";
+            return $"[{testItem.MinValue}{testItem.MaxValueUnit} ; {testItem.MaxValue}{testItem.MaxValueUnit}]";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
