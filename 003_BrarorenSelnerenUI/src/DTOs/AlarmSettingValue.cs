@@ -260,17 +260,17 @@ namespace Braroren.Selneren.UI.DTOs
         /// <summary>
         /// Turns a table cell into a number. "0.5 x" gives 0.5 × product Rating (rating 5 gives
         /// 2.5). "90%" gives 90. Text containing "Fn" gives the grid nominal frequency. Anything
-        /// else must be a plain decimal or Convert throws. Null or empty gives 0.
+        /// else must be a plain decimal or Convert throws. Null, empty or "-" gives 0.
         /// </summary>
         private decimal CalculateMinMaxFromText(string input)
         {
-            if (string.IsNullOrEmpty(input)) return decimal.Zero;
+            if (string.IsNullOrEmpty(input) || input == "-") return decimal.Zero;
             decimal value;
+            // The separator is changed to the culture's one before parsing, so "0,5 x" and
+            // "0.5 x" give the same result.
+            input = Utils.ReplaceCurrentSeparatorWithCultureSeparator(input);
             if (input.ToLower().Contains("x"))
             {
-                // The separator is changed to the culture's one before parsing, so "0,5 x" and
-                // "0.5 x" give the same result. Only this branch does that.
-                input = Utils.ReplaceCurrentSeparatorWithCultureSeparator(input);
                 value = Convert.ToDecimal(input.Split(' ')[0]) * Convert.ToDecimal(ConstantsProperties.GetProduct().Rating);
             }
             else if (input.Contains("%"))
@@ -401,10 +401,9 @@ namespace Braroren.Selneren.UI.DTOs
                     PickUpValue.ActualValue = pickupvalue;
                     DropoutValue.ActualValue = pickupvalue;
                 }
-                // The delays are parsed whatever the threshold branch, so a "-" delay makes
-                // Convert throw and aborts the rest of the refresh.
-                PickUpDelayValue.ActualValue = CalculateMinMaxFromText(item.PickUpDelaydDefault).ToString();
-                DropoutDelayValue.ActualValue = CalculateMinMaxFromText(item.DropOutDelaydDefault).ToString();
+                // A "-" delay is shown as "-" and that delay is locked read-only.
+                PickUpDelayValue.ActualValue = item.PickUpDelaydDefault == "-" ? item.PickUpDelaydDefault : CalculateMinMaxFromText(item.PickUpDelaydDefault).ToString();
+                DropoutDelayValue.ActualValue = item.DropOutDelaydDefault == "-" ? item.DropOutDelaydDefault : CalculateMinMaxFromText(item.DropOutDelaydDefault).ToString();
 
                 PickUpValue.Minimun = CalculateMinMaxFromText(item.MinValueThreshold);
                 DropoutValue.Minimun = CalculateMinMaxFromText(item.MinValueThreshold);
@@ -422,10 +421,10 @@ namespace Braroren.Selneren.UI.DTOs
                 DropoutValue.Step = CalculateMultipleFromText(item.ResolutionThreshold);
                 PickUpValue.IsReadOnly = isReadOnlyPickOut;
                 DropoutValue.IsReadOnly = isReadOnlyPickOut;
-                // The delays follow only the caller's read-only flag, not the "-" rule used for
-                // thresholds.
-                DropoutDelayValue.IsReadOnly = isReadOnly;
-                PickUpDelayValue.IsReadOnly = isReadOnly;
+                // The delays follow the caller's read-only flag and are also locked when their own
+                // default is "-".
+                DropoutDelayValue.IsReadOnly = isReadOnly || item.DropOutDelaydDefault == "-";
+                PickUpDelayValue.IsReadOnly = isReadOnly || item.PickUpDelaydDefault == "-";
             }
             catch (Exception ex)
             {
