@@ -177,7 +177,7 @@ namespace Braroren.Selneren.UI.Helpers
                     newLanguage = "DE";
                 else if (spanish.Parent.Name == currentCulture)
                     newLanguage = "ES";
-                else if (chinese.Parent.Name == currentCulture)
+                else if (chinese.Parent.Name == currentCulture || chinese.Name == currentCulture)
                     newLanguage = "ZH";
                 else if (polish.Parent.Name == currentCulture)
                     newLanguage = "PL";
