@@ -134,10 +134,11 @@ namespace Braroren.Selneren.UI
         }
 
         /// <summary>
-        /// Only the worker is disposed; the dispatcher timer is not stopped here.
+        /// Stops the dispatcher timer and disposes the worker.
         /// </summary>
         public void Dispose()
         {
+            _dispatcherTimer?.Stop();
             _worker.Dispose();
         }
         
@@ -781,6 +782,7 @@ namespace Braroren.Selneren.UI
             // the first poll; the timer starts only afterwards.
             var result = _deviceHandler.IsConnected();
             IsDeviceConnected = result;
+            ConstantsProperties.HasConnected = result;
 
             if (IsDeviceConnected)
             {
@@ -934,6 +936,7 @@ namespace Braroren.Selneren.UI
         {
             // Order matters: the device is disconnected before the container is rebuilt, because
             // the handler held here comes from the old provider.
+            _dispatcherTimer?.Stop();
             _deviceHandler.Disconnect();
             // A new service provider is built so services resolved from the container after logout
             // are new instances rather than the ones from the previous session; this view model
