@@ -140,8 +140,9 @@ namespace Braroren.Selneren.UI.Reports.Factories
                 CompanyName = ConstantsProperties.UserInformationForReport.CompanyName
             };
             var getProduct = Common.Constants.ConstantsProperties.GetProduct();
-            // The joined address is written back to the shared UserInformationForReport object, so
-            // the stored Address holds the postcode, city and country after this line.
+            // The joined address is written back to the shared UserInformationForReport object for
+            // the split below, and the stored Address is restored once the lines are filled.
+            string storedAddress = Common.Constants.ConstantsProperties.UserInformationForReport.Address;
             Common.Constants.ConstantsProperties.UserInformationForReport.Address = Common.Constants.ConstantsProperties.UserInformationForReport.Address + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.Postcode + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.City + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.Country;
             // The address is cut into lines of 35 characters with no word breaks. For example, 80
             // characters give 0–34, 35–69 and 70–79. Anything longer than 70 characters all goes
@@ -164,6 +165,7 @@ namespace Braroren.Selneren.UI.Reports.Factories
             {
                 commissioning.Person.CompanyAddressL1 = ConstantsProperties.UserInformationForReport.Address;
             }
+            Common.Constants.ConstantsProperties.UserInformationForReport.Address = storedAddress;
 
             foreach (var deviceInfo in infoList)
             {
@@ -781,10 +783,9 @@ namespace Braroren.Selneren.UI.Reports.Factories
                         });
                     }
                 }
-                else if (ProductService.IsProductMCCBTm(ConstantsProperties.DeviceSelected?.ProductType))
+                else if (ProductService.IsProductMCCBTm(deviceInfo.ProductType))
                 {
-                    // This branch tests the type of the shared DeviceSelected, not deviceInfo.
-                    // With "?." a null DeviceSelected passes null to the check.
+                    // This branch tests the type of deviceInfo, as the other branches do.
                     reportDevice.IsIntegrityTested = deviceInfo.IsIntegrityTested;
                     reportDevice.ReadyToProtectSelected = Common.ConstantsProperties.TestingCurveChoices.ReadyToProtectSelected;
                     reportDevice.ProtectionFunctionSelected = Common.ConstantsProperties.TestingCurveChoices.ProtectionFunctionSelected;
@@ -995,8 +996,9 @@ namespace Braroren.Selneren.UI.Reports.Factories
                     CompanyName = ConstantsProperties.UserInformationForReport.CompanyName
                 };
 
-                // Same joining and 35-character split as in the commissioning report. It also
-                // writes back to the shared Address.
+                // Same joining and 35-character split as in the commissioning report. The shared
+                // Address is restored once the lines are filled.
+                string storedAddress = Common.Constants.ConstantsProperties.UserInformationForReport.Address;
                 Common.Constants.ConstantsProperties.UserInformationForReport.Address = Common.Constants.ConstantsProperties.UserInformationForReport.Address + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.Postcode + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.City + " , " + Common.Constants.ConstantsProperties.UserInformationForReport.Country;
 
                 if (Common.Constants.ConstantsProperties.UserInformationForReport.Address.Length > 35)
@@ -1017,6 +1019,7 @@ namespace Braroren.Selneren.UI.Reports.Factories
                 {
                     testing.Person.CompanyAddressL1 = ConstantsProperties.UserInformationForReport.Address;
                 }
+                Common.Constants.ConstantsProperties.UserInformationForReport.Address = storedAddress;
 
                 // These type checks take no argument. The family is chosen from the shared
                 // product, not from deviceInfo.ProductType, but the LI and LSIG names below are
