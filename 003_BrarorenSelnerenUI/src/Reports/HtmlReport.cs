@@ -134,7 +134,7 @@ namespace Braroren.Selneren.UI.Reports
                                 break;
                         }
                     }
-                    else if (args[0].GetType().Name == "Int32")
+                    else if (args[0] is int || args[0] is long || args[0] is double || args[0] is decimal)
                     {
                         var testOne = float.Parse(args[0].ToString());
                         var testTwo = float.Parse(args[2].ToString());
