@@ -495,13 +495,16 @@ namespace Braroren.Selneren.UI.ViewModels
                 NavigateEvent("CommissioningEnclosurePage");
             });
 
-            var popUpViewModel =
-                (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true,
-                    true);
-            // FindResource throws if the "LostConnection" key is absent from the application
-            // resources, so that key must stay defined.
-            popUpViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-            _mainWindowViewModel.ChangePopUpVisibility(true);
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var popUpViewModel =
+                    (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true,
+                        true);
+                // FindResource throws if the "LostConnection" key is absent from the application
+                // resources, so that key must stay defined.
+                popUpViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                _mainWindowViewModel.ChangePopUpVisibility(true);
+            });
         }
     }
 }
