@@ -58,8 +58,10 @@ namespace Braroren.Selneren.UI.ViewModels
             if (ConstantsProperties.SelectedBrarorenCadProject.ProductInformations != null)
             {
                 productInformationItem = ConstantsProperties.DeviceSelected;
-                // Neither flag is reset when the product type matches neither string, so both keep
-                // their values from the previously shown device.
+                // Both flags are cleared first, so a product type matching neither string leaves
+                // both false instead of keeping the previous device's values.
+                IsLsigProduct = false;
+                IsLsiProduct = false;
                 if (productInformationItem.ProductType == "ACB Sentinel Energy LSIG")
                 {
                     IsLsigProduct = true;
