@@ -158,7 +158,7 @@ namespace Braroren.Selneren.UI.ViewModels
             EndTestCommand = new RelayCommand(x => EndTest());
             ViewReportCommand = new RelayCommand(x => GenerateReport());
             StopTest = new RelayCommand(x => StopTestCommand());
-            worker.DoWork += TestCommissioningAsync;
+            worker.DoWork += (s, e) => TestCommissioningAsync(s, e).GetAwaiter().GetResult();
             _dataService = dataService;
             _generatePdfReport = generatePdfReportFactory.Create();
             _sProgressTimeLeft = null;
@@ -633,7 +633,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// the steps in the order L1, L2, L3, N, then GF, and finally stores the results. Each
         /// _isCancelRequested check is a point where a stop or skip is honoured.
         /// </summary>
-        private async void TestCommissioningAsync(object sender, DoWorkEventArgs e)
+        private async Task TestCommissioningAsync(object sender, DoWorkEventArgs e)
         {
             // Background polling is stopped for the length of the run. Every exit path starts it
             // again.
@@ -2094,13 +2094,14 @@ namespace Braroren.Selneren.UI.ViewModels
                     _isFromDisconnecting = true;
                     OnExit();
                     _deviceHandler.StartCronJobsForTesting();
-                    // Navigation must run on the UI thread, while this code runs on the worker.
+                    // Navigation and the popup must run on the UI thread, while this code runs on the
+                    // worker.
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         NavigateEvent?.Invoke("CommissioningEnclosurePage");
+                        ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
+                        forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                        _mainWindowViewModel.ChangePopUpVisibility(true);
                     }));
-                    ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
-                    forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-                    _mainWindowViewModel.ChangePopUpVisibility(true);
 
                 }
             }
@@ -2140,10 +2141,10 @@ namespace Braroren.Selneren.UI.ViewModels
                     _deviceHandler.StartCronJobsForTesting();
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         NavigateEvent?.Invoke("CommissioningEnclosurePage");
+                        ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
+                        forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                        _mainWindowViewModel.ChangePopUpVisibility(true);
                     }));
-                    ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
-                    forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-                    _mainWindowViewModel.ChangePopUpVisibility(true);
                 }
             }
             return null;
@@ -2182,10 +2183,10 @@ namespace Braroren.Selneren.UI.ViewModels
                     _deviceHandler.StartCronJobsForTesting();
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         NavigateEvent?.Invoke("CommissioningEnclosurePage");
+                        ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
+                        forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                        _mainWindowViewModel.ChangePopUpVisibility(true);
                     }));
-                    ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
-                    forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-                    _mainWindowViewModel.ChangePopUpVisibility(true);
                 }
             }
             return null;
@@ -2224,10 +2225,10 @@ namespace Braroren.Selneren.UI.ViewModels
                     _deviceHandler.StartCronJobsForTesting();
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         NavigateEvent?.Invoke("CommissioningEnclosurePage");
+                        ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
+                        forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                        _mainWindowViewModel.ChangePopUpVisibility(true);
                     }));
-                    ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
-                    forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-                    _mainWindowViewModel.ChangePopUpVisibility(true);
                 }
             }
             return null;
@@ -2266,10 +2267,10 @@ namespace Braroren.Selneren.UI.ViewModels
                     _deviceHandler.StartCronJobsForTesting();
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         NavigateEvent?.Invoke("CommissioningEnclosurePage");
+                        ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
+                        forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                        _mainWindowViewModel.ChangePopUpVisibility(true);
                     }));
-                    ForthStepCommissioningVerificationViewModel forthStepCommissioningVerificationViewModel = (ForthStepCommissioningVerificationViewModel)_mainWindowViewModel.ChangePopUp(new ForthStepCommissioningVerificationViewModel());
-                    forthStepCommissioningVerificationViewModel.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-                    _mainWindowViewModel.ChangePopUpVisibility(true);
                 }
             }
             return null;
