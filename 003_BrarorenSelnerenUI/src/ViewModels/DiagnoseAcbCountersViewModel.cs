@@ -547,8 +547,8 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// Runs on the background thread. If no device is connected nothing is read and IsLoading
-        /// stays true, since only this branch and OnExit clear it.
+        /// Runs on the background thread. If no device is connected nothing is read;
+        /// ReadDataCompleted then clears IsLoading.
         /// </summary>
         private void ReadData(object sender, DoWorkEventArgs e)
         {
@@ -561,6 +561,11 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsLoading = false;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         public override void Initialize()
@@ -802,10 +807,11 @@ namespace Braroren.Selneren.UI.ViewModels
                 UFtripCounter = product.UFtripCounter;
                 UNBAtripCounter = product.UNBAtripCounter;
                 RPtripCounter = product.RPtripCounter;
+                OHtripCounter = product.OHtripCounter;
                 TotalTripCounter = product.TotalTripCounter;
                 // Adds the energy-model trip counters to the base sum set above. TotalTripCounter
                 // is stored but left out of the sum.
-                SumCountersTripSection = SumCountersTripSection + OVtripCounter + OFtripCounter + INBAtripCounter + UVtripCounter + UFtripCounter + UNBAtripCounter + RPtripCounter;
+                SumCountersTripSection = SumCountersTripSection + OVtripCounter + OFtripCounter + INBAtripCounter + UVtripCounter + UFtripCounter + UNBAtripCounter + RPtripCounter + OHtripCounter;
 
                 AxAbsoluteCounter = product.AxAbsoluteCounter;
                 AxResettableCounter = product.AxResettableCounter;
