@@ -701,6 +701,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// </summary>
         public override void Awake()
         {
+            DiagnoseAcbCountersViewModel.OnExit();
             // Resets the device stop flag and the local cancel flag before a new read. Otherwise a
             // stop requested on an earlier exit would end this load at once.
             _deviceHandler.ResetStopReadingEvents();
@@ -740,8 +741,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// </summary>
         private void ReadData(object sender, DoWorkEventArgs e)
         {
-            // Nothing is read when no device is connected. IsLoading is then left as it was set by
-            // the caller.
+            // Nothing is read when no device is connected; ReadDataCompleted then clears IsLoading.
             if (IsDeviceConnected)
             {
                 LoadEventsByCategory();
@@ -751,6 +751,12 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsLoading = false;
+            if (e.Error != null)
+            {
+                IsLoadingFinished = true;
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         public override void Initialize()
