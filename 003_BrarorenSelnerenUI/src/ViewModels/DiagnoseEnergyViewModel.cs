@@ -31,6 +31,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     // Setting the other flags to false does not call OnExit on their view models,
                     // so each tab's view model is exited explicitly here.
                     IsHistorySelected = false;
+                    IsCountersSelected = false;
                     DiagnoseEnergyHistoryViewModel.OnExit();
                     DiagnoseAcbCountersViewModel.OnExit();
                     ActiveAlarmsViewModel.Awake();
@@ -49,9 +50,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 if (value)
                 {
                     IsHistorySelected = false;
-                    // Both other flags are cleared, but IsActiveAlarmsSelected's setter does not
-                    // clear IsCountersSelected. That is why the alarms and history setters each
-                    // reset only the flags their own branch handles.
+                    // Both other flags are cleared. The alarms and history setters likewise
+                    // clear the other two flags when their own tab is selected.
                     IsActiveAlarmsSelected = false;
                     ActiveAlarmsViewModel.OnExit();
                     DiagnoseEnergyHistoryViewModel.OnExit();
@@ -71,6 +71,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 if (value)
                 {
                     IsActiveAlarmsSelected = false;
+                    IsCountersSelected = false;
                     ActiveAlarmsViewModel.OnExit();
                     DiagnoseAcbCountersViewModel.OnExit();
                     DiagnoseEnergyHistoryViewModel.Awake();
