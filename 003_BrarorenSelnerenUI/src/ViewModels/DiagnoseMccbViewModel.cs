@@ -119,9 +119,11 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public override void Awake()
         {
+            DiagnoseMccbHistoryViewModel.OnExit();
+            DiagnoseMccbCountersViewModel.OnExit();
             ActiveAlarmsViewModel.Awake();
             // Backing fields are set directly to avoid the setter, which would call OnExit on the
-            // other tabs and Awake on the alarms tab a second time.
+            // other tabs again and Awake on the alarms tab a second time.
             _isActiveAlarmsSelected = true;
             _isHistorySelected = false;
             _isCountersSelected = false;
