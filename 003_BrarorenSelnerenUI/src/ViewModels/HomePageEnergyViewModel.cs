@@ -313,7 +313,7 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             _logger.Info("ReadDataForActiveAlarms");
             _deviceHandler.ReadActiveAlarmsForEnergy();
-            LoadActiveAlarms();
+            Application.Current.Dispatcher.Invoke(() => LoadActiveAlarms());
 
             _logger.Info("ReadDataForEvents");
             var readAllEventsResult = _deviceHandler.ReadAllEventDataFromLibraryForEnergy(5);
@@ -322,12 +322,12 @@ namespace Braroren.Selneren.UI.ViewModels
             // whether or not the read succeeded.
             if (readAllEventsResult)
             {
-                LoadEvents();
-                IsLoadingEvents = false;
+                Application.Current.Dispatcher.Invoke(() => LoadEvents());
+                Application.Current.Dispatcher.Invoke(() => { IsLoadingEvents = false; });
             }
             else
             {
-                IsLoadingEvents = false;
+                Application.Current.Dispatcher.Invoke(() => { IsLoadingEvents = false; });
                 // When the event read fails, the connection state is checked again instead of
                 // showing an error here.
                 _deviceHandler.ReevaluateIsDeviceConnected();
