@@ -55,6 +55,7 @@ namespace Braroren.Selneren.UI.ViewModels
         private bool _isLoadingEvents;
         private ICommand _refreshCommand;
         private bool _isStopReadingEventsRequested;
+        private bool _restartReadRequested;
 
         public string DeviceType
         {
@@ -524,11 +525,17 @@ namespace Braroren.Selneren.UI.ViewModels
             Initialize();
 
             // A refresh pressed while a read is still running does not start a second read; the
-            // running read will fill Events when it finishes.
+            // running read will fill Events when it finishes. A read stopped by OnExit is started
+            // again once it ends.
             if (!_readDataForEvents.IsBusy)
             {
                 IsLoadingEvents = true;
                 _readDataForEvents.RunWorkerAsync();
+            }
+            else if (_isStopReadingEventsRequested)
+            {
+                _restartReadRequested = true;
+                IsLoadingEvents = true;
             }
         }
 
@@ -639,15 +646,25 @@ namespace Braroren.Selneren.UI.ViewModels
             }
 
             _deviceHandler.ReevaluateIsDeviceConnected();
-            // Events and IsLoadingEvents are set from the worker thread and depend on WPF
-            // marshalling the property change notifications. When a stop returns early,
-            // IsLoadingEvents is left to OnExit to clear.
-            LoadEvents();
-            IsLoadingEvents = false;
+            // Events and IsLoadingEvents are bound, so they are set on the UI thread. When a stop
+            // returns early, IsLoadingEvents is left to OnExit to clear.
+            Application.Current.Dispatcher.Invoke(() => { LoadEvents(); IsLoadingEvents = false; });
         }
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (_restartReadRequested)
+            {
+                _restartReadRequested = false;
+                IsLoadingEvents = true;
+                _readDataForEvents.RunWorkerAsync();
+                return;
+            }
+
+            if (e.Error != null)
+            {
+                IsLoadingEvents = false;
+            }
         }
 
         public void LoadEvents()
@@ -707,6 +724,7 @@ namespace Braroren.Selneren.UI.ViewModels
             {
                 _deviceHandler.StopReadingEvents();
                 _isStopReadingEventsRequested = true;
+                _restartReadRequested = false;
                 IsLoadingEvents = false;
             }
         }
