@@ -299,6 +299,7 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
         public override void Awake()
         {
             UpdateMaintenanceViewData();
+            _dispatcherTimer?.Start();
         }
 
         public override void Initialize()
@@ -390,7 +391,13 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
 
         private void Update(object sender, EventArgs e)
         {
+            // A tick would rebuild the lists over pending edits, so it waits while the banner
+            // shows; the combo box selections are put back after the reread.
+            if (IsSaveBannerVisible)
+                return;
+            var (years, months, cycles) = (YearsSelectedItem, MonthsSelectedItem, OperationCyclesSelectedItem);
             UpdateMaintenanceViewData(false);
+            (YearsSelectedItem, MonthsSelectedItem, OperationCyclesSelectedItem) = (years, months, cycles);
         }
 
         private void UpdateMaintenanceViewData(bool resetValues = true)
