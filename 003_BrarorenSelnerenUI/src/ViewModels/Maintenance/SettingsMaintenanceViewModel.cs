@@ -120,7 +120,10 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
 				&& !ProductService.IsProductMCCBSmart(actualDevice.DeviceType);
 
 			if (!IsProductCompatible)
+			{
+				SelectedViewModel = null;
 				return;
+			}
 
 				_deviceHandler.ReadAllDataForMaintenancePage();
 
