@@ -121,6 +121,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 _value = value;
                 _valueString = value.ToString();
                 OnPropertyChanged(nameof(Value));
+                OnPropertyChanged(nameof(ValueString));
                 OnPropertyChanged(nameof(InitialValue));
                 OnPropertyChanged(nameof(IsValueChanged));
                 OnPropertyChanged(nameof(BackgroundColor));
