@@ -109,8 +109,8 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// The selection setters raise no change notification, so changing these from code (as
-        /// Reset does) does not move a checkbox that is already shown.
+        /// The selection setters raise change notification, so changing these from code (as
+        /// Reset does) also moves a checkbox that is already shown.
         /// </summary>
         public bool TripCurveSelected
         {
@@ -118,6 +118,7 @@ namespace Braroren.Selneren.UI.ViewModels
             set
             {
                 _tripCurveSelected = value;
+                OnPropertyChanged("TripCurveSelected");
             }
         }
 
@@ -127,6 +128,7 @@ namespace Braroren.Selneren.UI.ViewModels
             set
             {
                 _tripCommandTestSelected = value;
+                OnPropertyChanged("TripCommandTestSelected");
             }
         }
 
@@ -136,6 +138,7 @@ namespace Braroren.Selneren.UI.ViewModels
             set
             {
                 _zsiSelected = value;
+                OnPropertyChanged("ZsiSelected");
             }
         }
 
@@ -145,6 +148,7 @@ namespace Braroren.Selneren.UI.ViewModels
             set
             {
                 _oACSelected = value;
+                OnPropertyChanged("OACSelected");
             }
         }
 
@@ -154,6 +158,7 @@ namespace Braroren.Selneren.UI.ViewModels
             set
             {
                 _ptaSelected = value;
+                OnPropertyChanged("PtaSelected");
             }
         }
 
