@@ -600,6 +600,10 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
                     if (!selectedSourewLatch.CanContactBehaviourBeLatching)
                     {
                         oacConfiguration.ContactBehaviourOptions.Remove(Latching);
+                        if (oacConfiguration.ContactBehaviour.ActualValue == Latching)
+                        {
+                            oacConfiguration.ContactBehaviour.ActualValue = oacConfiguration.ContactBehaviourOptions.First();
+                        }
                     }
                     else if (!oacConfiguration.ContactBehaviourOptions.Contains(Latching))
                     {
