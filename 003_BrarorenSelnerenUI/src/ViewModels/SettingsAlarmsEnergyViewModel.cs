@@ -761,13 +761,13 @@ namespace Braroren.Selneren.UI.ViewModels
                         // resolution, 3.5 becomes 7.
                         if (resolutionString.Contains("0,01") || resolutionString.Contains("0.01"))
                         {
-                            thresholdPickup = (Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 100).ToString();
-                            thresholdDropout = (Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 100).ToString();
+                            thresholdPickup = Math.Round(Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 100).ToString();
+                            thresholdDropout = Math.Round(Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 100).ToString();
                         }
                         if (resolutionString.Contains("0,5") || resolutionString.Contains("0.5"))
                         {
-                            thresholdPickup = (Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 2).ToString();
-                            thresholdDropout = (Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 2).ToString();
+                            thresholdPickup = Math.Round(Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 2).ToString();
+                            thresholdDropout = Math.Round(Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 2).ToString();
                         }
                         // A resolution text of "0.01" also contains "0.1", so it matches this test
                         // too, after the earlier branch has already scaled the value. The checks
@@ -775,8 +775,8 @@ namespace Braroren.Selneren.UI.ViewModels
                         // result.
                         if (resolutionString.Contains("0,10") || resolutionString.Contains("0.10") || resolutionString.Contains("0,1") || resolutionString.Contains("0.1"))
                         {
-                            thresholdPickup = (Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 10).ToString();
-                            thresholdDropout = (Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 10).ToString();
+                            thresholdPickup = Math.Round(Utils.TryConvertToDouble(thresholdPickup, out isDecimalThreshold) * 10).ToString();
+                            thresholdDropout = Math.Round(Utils.TryConvertToDouble(thresholdDropout, out isDecimalThreshold) * 10).ToString();
                         }
                         // A "-" threshold has no numeric value, so the minimum from the
                         // spreadsheet row is sent in its place.
