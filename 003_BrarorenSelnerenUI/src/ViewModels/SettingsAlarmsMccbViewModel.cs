@@ -469,8 +469,8 @@ namespace Braroren.Selneren.UI.ViewModels
                                 // entered as 1,23 is scaled by 100 here and then by 10 again
                                 // further down. Any change to these tests alters the number sent
                                 // to the device.
-                                s = (Utils.TryConvertToDouble(s, out var _) * 100).ToString();
-                                s1 = (Utils.TryConvertToDouble(s1, out var _) * 100).ToString();
+                                s = Math.Round(Utils.TryConvertToDouble(s, out var _) * 100).ToString();
+                                s1 = Math.Round(Utils.TryConvertToDouble(s1, out var _) * 100).ToString();
                             }
 
                             if (_configFromFile.FirstOrDefault(x =>
@@ -483,8 +483,8 @@ namespace Braroren.Selneren.UI.ViewModels
                                 // Resolution "0,5" scales by 2, so a threshold of 3.5 is sent as
                                 // 7. Because "0,5" contains neither "0,1" nor "0.1", this branch
                                 // and the ×10 branch below do not both apply to the same row.
-                                s = (Utils.TryConvertToDouble(s, out var _) * 2).ToString();
-                                s1 = (Utils.TryConvertToDouble(s1, out var _) * 2).ToString();
+                                s = Math.Round(Utils.TryConvertToDouble(s, out var _) * 2).ToString();
+                                s1 = Math.Round(Utils.TryConvertToDouble(s1, out var _) * 2).ToString();
                             }
 
                             if (_configFromFile.FirstOrDefault(x =>
@@ -503,8 +503,8 @@ namespace Braroren.Selneren.UI.ViewModels
                                 // Resolution "0,1" or "0.1" scales by 10, for example 2.3 is sent
                                 // as 23. TryConvertToDouble's result is used even when conversion
                                 // fails.
-                                s = (Utils.TryConvertToDouble(s, out var _) * 10).ToString();
-                                s1 = (Utils.TryConvertToDouble(s1, out var _) * 10).ToString();
+                                s = Math.Round(Utils.TryConvertToDouble(s, out var _) * 10).ToString();
+                                s1 = Math.Round(Utils.TryConvertToDouble(s1, out var _) * 10).ToString();
                             }
 
                             alarm.PickupThreshold = s;
@@ -1088,11 +1088,10 @@ namespace Braroren.Selneren.UI.ViewModels
                                         CultureInfo.InvariantCulture, out var res);
                                     // Percent rules are stored as fractions in the sheet and are
                                     // scaled to percent here, for example 0.05 becomes 5. The
-                                    // resolution is scaled only when the unit cell is exactly "%",
-                                    // whereas the limits and default are scaled when the unit
-                                    // merely contains "%".
+                                    // resolution, limits and default are all scaled when the unit
+                                    // contains "%".
                                     toAdd.ResolutionThreshold =
-                                        reader.GetValue(1).ToString() == "%"
+                                        b
                                             ? (res * 100).ToString()
                                             : reader.GetValue(2).ToString();
                                     double.TryParse(reader.GetValue(3).ToString(), NumberStyles.Any,
