@@ -298,9 +298,9 @@ namespace Braroren.Selneren.UI.ViewModels
                 // as they were.
                 Init();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                _logger.Error(ex, Title + " saving settings to the device failed");
             }
         }
 
