@@ -1082,14 +1082,15 @@ namespace Braroren.Selneren.UI.ViewModels
         }
         private void SaveDeviceSettings()
         {
-            // Any exception from Save is caught here without being logged. In that case no
+            // Any exception from Save is caught and logged here. In that case no
             // verification pop-up is shown.
             try
             {
                 Save();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logger.Error(ex, Title + " failed to save device settings");
 
 
             }
