@@ -258,12 +258,15 @@ namespace Braroren.Selneren.UI.ViewModels
                 if (stDevice != null)
                 {
                     // An Isd change is highlighted only when Ir did not also change, so after an
-                    // Ir change the selection stays on Ir. Isd is a multiple of Ir, so when Ir
-                    // changed the derived short-delay current is not recomputed here.
+                    // Ir change the selection stays on Ir. Isd is a multiple of Ir, so the derived
+                    // short-delay current is recomputed when either of them changed.
                     if (stDevice.ActualValue != product.Isd && !ltIrUpdated)
                     {
                         selectedDevice = stDevice;
                         stIrUpdated = true;
+                    }
+                    if (stDevice.ActualValue != product.Isd || ltIrUpdated)
+                    {
 
                         var nestedStDevice = DeviceSettingsList.FirstOrDefault(x => x.SettingType == DeviceSettingTypeEnum.ShortDelay && x.Setting == DeviceSettingEnum.IsdValue);
 
@@ -295,10 +298,13 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     // An Ii change is not highlighted when Isd was highlighted in this pass, so
                     // the short-delay selection is kept. The derived instantaneous current is
-                    // recomputed only in the branch that highlights.
+                    // recomputed whenever Ii changed.
                     if (instDevice.ActualValue != product.Ii && !stIrUpdated)
                     {
                         selectedDevice = instDevice;
+                    }
+                    if (instDevice.ActualValue != product.Ii)
+                    {
 
                         DeviceSetting nestedinstDevice = DeviceSettingsList.FirstOrDefault(x => x.SettingType == DeviceSettingTypeEnum.Instantaneous && x.Setting == DeviceSettingEnum.LiValue);
 
@@ -350,6 +356,9 @@ namespace Braroren.Selneren.UI.ViewModels
                     if (otherDevice.ActualValue != product.In_proc && !ltIrUpdated)
                     {
                         selectedDevice = otherDevice;
+                    }
+                    if (otherDevice.ActualValue != product.In_proc || ltIrUpdated)
+                    {
                         DeviceSetting nestedOtherDevice =
                             DeviceSettingsList.FirstOrDefault(x =>
                                 x.SettingType == DeviceSettingTypeEnum.Other &&
@@ -575,8 +584,8 @@ namespace Braroren.Selneren.UI.ViewModels
             }
 
             // The bound lookup properties are raised on both the first build and a refresh. In the
-            // first-build path DeviceSettingsList is still empty at this point, and Init assigns
-            // the list after this returns.
+            // first-build path DeviceSettingsList is still empty at this point, so Init raises them
+            // again after it assigns the list.
             UpdateOcrImageOnSettingsChanged();
 
             return values;
@@ -694,6 +703,7 @@ namespace Braroren.Selneren.UI.ViewModels
             var values = InitDefaultValues() ?? new List<DeviceSetting>();
 
             DeviceSettingsList = new ObservableCollection<DeviceSetting>(values);
+            UpdateOcrImageOnSettingsChanged();
 
 
             // CollectionViewSource is a dispatcher-bound object, so its source and grouping are
