@@ -587,7 +587,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 SavedValue = null,
                 Setting = DeviceSettingEnum.ZSI_Std,
                 SettingType = DeviceSettingTypeEnum.Short_Time_Delay,
-                IsEnable = shortProtectionEnabled
+                IsEnable = shortProtectionEnabled,
+                ProfileType = ProfileTypeEnum.Profile_B
             };
             setting.Add(zsiEnabled);
 
@@ -679,7 +680,8 @@ namespace Braroren.Selneren.UI.ViewModels
                     ActualValue = null,
                     SavedValue = null,
                     Setting = DeviceSettingEnum.ZSI_G,
-                    SettingType = DeviceSettingTypeEnum.Ground_Fault
+                    SettingType = DeviceSettingTypeEnum.Ground_Fault,
+                    ProfileType = ProfileTypeEnum.Profile_B
                 };
                 setting.Add(zsiEnabledG);
 
