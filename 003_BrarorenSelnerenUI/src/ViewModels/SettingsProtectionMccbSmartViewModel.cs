@@ -269,7 +269,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 Minimun = min,
                 Maximum = max,
                 Step = 1,
-                MaxLenght = connectedDevice.IrMax.Length,
+                MaxLenght = (connectedDevice.IrMax ?? "").Length,
                 SettingType = DeviceSettingTypeEnum.LongProtectionSettings
             };
             deviceSettingsList.Add(IrDeviceSetting);
@@ -313,7 +313,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 DecimalNumber = 1,
                 Minimun = isdMin,
                 Maximum = isdMax,
-                MaxLenght = connectedDevice.IsdMax.Length,
+                MaxLenght = (connectedDevice.IsdMax ?? "").Length,
                 Step = (decimal)0.5,
                 IsEnable = settingsStatus
             });
@@ -376,7 +376,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 DecimalNumber = 1,
                 Minimun = imMin,
                 Maximum = iiMax,
-                MaxLenght = connectedDevice.IiMax.Length,
+                MaxLenght = (connectedDevice.IiMax ?? "").Length,
                 Step = (decimal)0.5,
                 IsEnable = settingsStatus
             });
@@ -412,7 +412,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 DecimalNumber = 1,
                 Maximum = igMax,
                 Step = (decimal)0.5,
-                MaxLenght = connectedDevice.IgMax.Length,
+                MaxLenght = (connectedDevice.IgMax ?? "").Length,
                 IsEnable = settingsStatus
             });
 
