@@ -281,7 +281,9 @@ namespace Braroren.Selneren.UI.ViewModels
                         }
                     }
                     else if (SelectedViewModel == null ||
-                             SelectedViewModel.GetType() == typeof(SettingsProtectionEnergyViewModel))
+                             SelectedViewModel.GetType() == typeof(SettingsProtectionEnergyViewModel) ||
+                             SelectedViewModel.GetType() == typeof(SettingsProtectionMccbSmartViewModel) ||
+                             SelectedViewModel.GetType() == typeof(SettingsProtectionMccbElectronicsViewModel))
                     {
                         SelectedViewModel = null;
                         BasicViewModel.Initialize();
