@@ -70,6 +70,7 @@ namespace Braroren.Selneren.UI.ViewModels
             {
                 _isInhibitAuthorized = value;
                 OnPropertyChanged("IsInhibitAuthorized");
+                OnPropertyChanged("IsInhibitNotAuthorized");
             }
         }
 
