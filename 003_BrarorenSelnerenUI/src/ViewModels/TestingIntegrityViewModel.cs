@@ -363,6 +363,7 @@ namespace Braroren.Selneren.UI.ViewModels
         public override void OnExit()
         {
             _isCancelRequested = true;
+            _wasStopTestRequested = true;
             worker.CancelAsync();
             _deviceHandler.StartCronJobsForTesting();
         }
@@ -432,8 +433,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 return;
             }
             // On a lost link this stops the worker, leaves the page, and shows
-            // the "LostConnection" warning popup. Navigation goes through the dispatcher because
-            // this callback does not run on the UI thread.
+            // the "LostConnection" warning popup. Navigation and the popup go through the
+            // dispatcher because this callback does not run on the UI thread.
             OnExit();
             _timeLeftUpdateTimer.StopTimer();
             Application.Current.Dispatcher.Invoke(() =>
@@ -445,10 +446,13 @@ namespace Braroren.Selneren.UI.ViewModels
                 }
                 NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
             });
-            var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
-                .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
-            popup.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-            _mainWindowViewModel.ChangePopUpVisibility(true);
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
+                    .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
+                popup.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                _mainWindowViewModel.ChangePopUpVisibility(true);
+            });
             
         }
 
@@ -710,10 +714,13 @@ namespace Braroren.Selneren.UI.ViewModels
                 }
                 NavigateEvent?.Invoke(TestingNavigationPage.TestingStartingPage);
             });
-            var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
-                .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
-            popup.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
-            _mainWindowViewModel.ChangePopUpVisibility(true);
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                var popup = (ForthStepCommissioningVerificationViewModel) _mainWindowViewModel
+                    .ChangePopUp(new ForthStepCommissioningVerificationViewModel(), true, true);
+                popup.SetWarningText(Application.Current.FindResource("LostConnection").ToString());
+                _mainWindowViewModel.ChangePopUpVisibility(true);
+            });
         }
 
         /// <summary>
