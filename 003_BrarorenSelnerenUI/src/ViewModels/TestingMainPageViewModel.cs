@@ -195,7 +195,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
             // The breaker-on page and the countdown page share state, so moving from breaker-on to
             // countdown keeps both alive; any other target exits both.
-            if (previousViewModel?.Name == nameof(CommissioningTripCircuitBreakerOnViewModel) && view != nameof(CommissioningTripCountdownViewModel))
+            if (previousViewModel?.Name == nameof(CommissioningTripCircuitBreakerOnViewModel) && view != "TestingTripCountdownViewModel")
             {
                 CommissioningTripCircuitBreakerOnViewModel.OnExit();
                 CommissioningTripCountdownViewModel.OnExit();
