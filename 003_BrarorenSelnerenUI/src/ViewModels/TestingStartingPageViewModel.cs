@@ -654,16 +654,28 @@ namespace Braroren.Selneren.UI.ViewModels
                 _mainWindowViewModel.ChangePopUpVisibility(null);
             }
         }
-        private void GeneratePdfReport()
+        private async void GeneratePdfReport()
         {
             _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
             if (!_mainWindowViewModel.PopUpVisibility)
             {
                 _mainWindowViewModel.ChangePopUpVisibility(null);
             }
-            // Not awaited: the method returns at once, and the report finishes and closes the
-            // popup later.
-            GenerateReportAsync();
+            // The report finishes and closes the popup later; a failure closes it, and is logged
+            // and shown.
+            try
+            {
+                await GenerateReportAsync();
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetCurrentClassLogger().Error(ex);
+                if (_mainWindowViewModel.PopUpVisibility)
+                {
+                    _mainWindowViewModel.ChangePopUpVisibility(null);
+                }
+                MessageBox.Show(ex.Message);
+            }
         }
         private void SetTestingOptionsVisibility(ProductDto connectedDevice)
         {
@@ -752,13 +764,13 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
         /// <summary>
-        /// Runs on the worker thread, so the IsDeviceConnected setter and any popups and navigation
-        /// it triggers also run off the UI thread.
+        /// Runs on the worker thread; the IsDeviceConnected setter, with any popups and navigation
+        /// it triggers, is dispatched to the UI thread.
         /// </summary>
         private void ReloadData(object sender, DoWorkEventArgs e)
         {
             bool isConnected = _deviceHandler.IsConnected();
-            IsDeviceConnected = isConnected;
+            Application.Current.Dispatcher.Invoke(() => IsDeviceConnected = isConnected);
         }
         private void OnSelectClicked()
         {
