@@ -17,10 +17,10 @@ namespace Braroren.Selneren.UI.Views
             me.Source = new Uri("Images/1-BRANCHEMENT PERIPHERIQUE_02.mp4", UriKind.RelativeOrAbsolute);
         }
 
-        private void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        private async void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {
             // Waits three seconds after the clip ends before the popup is hidden.
-            Thread.Sleep(3000);
+            await System.Threading.Tasks.Task.Delay(3000);
             if (this.DataContext != null)
             {
                 ((ConnectPopupViewModel)this.DataContext).ChangePopUpVisibility(false);
