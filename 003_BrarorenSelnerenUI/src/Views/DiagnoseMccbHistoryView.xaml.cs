@@ -124,10 +124,10 @@ namespace Braroren.Selneren.UI.Views
                         string eventDescription = evt.Description;
                         string eventData = evt.Data;
 
-                        // Only the description is quoted. Embedded quotes aren't doubled, and Data
-                        // isn't quoted at all.
-                        if (eventDescription.Contains(separator))
-                            eventDescription = $@"""{eventDescription}""";
+                        // The description and Data are quoted when needed, with embedded quotes
+                        // doubled.
+                        eventDescription = EscapeCsvField(eventDescription, separator);
+                        eventData = EscapeCsvField(eventData, separator);
 
                         // Timestamp goes in the ProductDate column and UserDate in the Timestamp
                         // column, in that order. Dates use a fixed format, for example 05/03/2024
@@ -146,6 +146,13 @@ namespace Braroren.Selneren.UI.Views
                 // the user instead of being rethrown.
                 MessageBox.Show(exception.Message);
             }
+        }
+
+        private static string EscapeCsvField(string value, string separator)
+        {
+            if (value == null || !(value.Contains(separator) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")))
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }
