@@ -102,7 +102,7 @@ namespace Braroren.Selneren.UI.Views.UserControls
                 {
                     this.Step3TextBlock.Visibility =
                             this.Step3Image.Visibility =
-                            this.Step2TextBlock.Visibility = Visibility.Collapsed;
+                            this.Step2Arrow.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
