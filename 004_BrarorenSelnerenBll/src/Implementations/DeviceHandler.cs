@@ -147,10 +147,20 @@ namespace Braroren.Selneren.Bll.Implementations
             }
 
             IsLibraryWorking = true;
-            // Only this poll, the constructor and ReevaluateIsDeviceConnected update the cached
-            // connection state.
-            _isDeviceConnected = _productService.IsConnected().Value;
-            IsLibraryWorking = false;
+            try
+            {
+                // Only this poll, the constructor and ReevaluateIsDeviceConnected update the cached
+                // connection state.
+                _isDeviceConnected = _productService.IsConnected().Value;
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetCurrentClassLogger().Trace(ex.Message);
+            }
+            finally
+            {
+                IsLibraryWorking = false;
+            }
         }
         #endregion
 
@@ -213,26 +223,42 @@ namespace Braroren.Selneren.Bll.Implementations
         {
             while (IsLibraryWorking) { }
             IsLibraryWorking = true;
-            var result = _productService.ReadAllEventDataFromLibrary(offset);
-            IsLibraryWorking = false;
-            return result;
+            try
+            {
+                return _productService.ReadAllEventDataFromLibrary(offset);
+            }
+            finally
+            {
+                IsLibraryWorking = false;
+            }
         }
 
         public bool ReadAllEventDataFromLibraryForEnergy(int offset = 0)
         {
             while (IsLibraryWorking) { }
             IsLibraryWorking = true;
-            var result = _productService.ReadAllEventDataFromLibraryForEnergy(offset);
-            IsLibraryWorking = false;
-            return result;
+            try
+            {
+                return _productService.ReadAllEventDataFromLibraryForEnergy(offset);
+            }
+            finally
+            {
+                IsLibraryWorking = false;
+            }
         }
 
         public void ReadEvent(string eventName, int offset = 0)
         {
             while (IsLibraryWorking) { }
             IsLibraryWorking = true;
-            _productService.ReadEvent(eventName, offset);
-            IsLibraryWorking = false;
+            try
+            {
+                _productService.ReadEvent(eventName, offset);
+            }
+            finally
+            {
+                IsLibraryWorking = false;
+            }
         }
 
         public void LoadingEventsStopRequested()
