@@ -268,8 +268,8 @@ namespace Braroren.Selneren.Bll.Implementations
                     "Output contact counter"
                 };
 
-                // The list is replaced with an empty one here and nothing is added in this loop.
-                ConstantsProperties.GetProduct().OacSettings = new List<OacSetting>();
+                // The list is replaced with an empty one here only when none exists, and nothing is added in this loop.
+                ConstantsProperties.GetProduct().OacSettings = ConstantsProperties.GetProduct().OacSettings ?? new List<OacSetting>();
 
                 // Contact indexes 0 to 4 map, in order, to OacEnum values and to the DO1 to DO5
                 // counters below.
