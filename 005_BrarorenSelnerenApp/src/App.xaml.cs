@@ -70,7 +70,7 @@ namespace Braroren.Selneren.App
             }
 
             // After this base path
-            _applicationPath = Directory.GetCurrentDirectory();
+            _applicationPath = AppContext.BaseDirectory;
             // optional: false makes Build throw when the user file is missing. reloadOnChange
             // keeps Configuration current, but the version, language and update values copied into
             // ConstantsProperties during startup are read only once.
@@ -261,9 +261,9 @@ namespace Braroren.Selneren.App
             // The engine is created here rather than by the container, so it is built before the
             // provider exists and gets the same text provider and file wrapper instances.
             IReportEngineFactory reportEngineFactory = new HtmlReportEngineFactory(textProvider, fileWrapper);
-            // Templates are found relative to the working directory captured in the constructor,
-            // not the install folder. Starting from another folder changes which templates are
-            // used.
+            // Templates are found relative to the install folder captured in the constructor,
+            // not the working directory. Starting from another folder does not change which
+            // templates are used.
             IReportEngine reportEngine = reportEngineFactory.Create(Path.Combine(_applicationPath, "Reports", "Templates"));
             DependencyInjection.ServiceCollection().AddSingleton(reportEngine);
 
