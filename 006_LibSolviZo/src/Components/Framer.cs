@@ -232,6 +232,7 @@ namespace LibSolviZo.Components
 
                 List<TramInfo> framesData = null;
                 long nbDataBytesFrame = -1;
+                var scmdId = bpipFrame.data.scmd_id;
                 if (isParamsOk)
                 {
                     Log(LocalLogLevel.Level1, "Encode", $"Encoding '{bpipFrame.name}' frame");
@@ -241,11 +242,11 @@ namespace LibSolviZo.Components
 
                     if (blsAResponse)
                     {
-                        bpipFrame.data.scmd_id = (byte)(bpipFrame.data.scmd_id | (byte)0x80);
+                        scmdId = (byte)(scmdId | (byte)0x80);
                         framesData = bpipFrame.data.response;
                         nbDataBytesFrame = bpipFrame.data.resp_size;
 
-                        if (bpipFrame.data.cmd_id == 0xE0 && bpipFrame.data.scmd_id == 128)
+                        if (bpipFrame.data.cmd_id == 0xE0 && scmdId == 128)
                         {
                             var protocol_version = _Parser.ProtocolVersionList;
                             clDataArgs.Add("701", protocol_version[0]);
@@ -266,7 +267,7 @@ namespace LibSolviZo.Components
 
                 if (isParamsOk)
                 {
-                    byte[] cmdHeader = StructConverter.Pack("BB", [bpipFrame.data.cmd_id, bpipFrame.data.scmd_id]);
+                    byte[] cmdHeader = StructConverter.Pack("BB", [bpipFrame.data.cmd_id, scmdId]);
 
                     bool blCheckErrorCode = true;
                     if (blsAResponse)
@@ -539,9 +540,9 @@ namespace LibSolviZo.Components
         {
             ConfigRegister result = null;
 
-            if (key is String && _mRegisters.Exists(x => x.alias.ToLower() == Convert.ToString(key).ToLower()))
+            if (key is String && _mRegisters.Exists(x => x.alias?.ToLower() == Convert.ToString(key).ToLower()))
             {
-                result = _mRegisters.Find(x => x.alias.ToLower() == Convert.ToString(key).ToLower());
+                result = _mRegisters.Find(x => x.alias?.ToLower() == Convert.ToString(key).ToLower());
             }
             else if (key is String && _mRegisters.Exists(x => x.name.ToLower() == Convert.ToString(key).ToLower()))
             {
@@ -913,7 +914,7 @@ namespace LibSolviZo.Components
                     byte[] iBuf = StructConverter.PackSingle(iFormat, iScaledValue);
 
                     for (int j = 0; j < nbBytes; j++)
-                        aBuf[iByteNb + i + j] |= iBuf[j];
+                        aBuf[iByteNb + i * nbBytes + j] |= iBuf[j];
                 }
             }
             else
@@ -1020,14 +1021,14 @@ namespace LibSolviZo.Components
 
                 if (48 == aRegister.bit_length)
                 {
-                    // Unpack decodes only the first field of "LH", so the low 32 bits and the
-                    // high 16 bits that EncodeValue packs are read one at a time.
+                    // The low 32 bits and the high 16 bits that EncodeValue packs as "LH" are
+                    // read one at a time.
                     long firstValue = Convert.ToInt64(StructConverter.Unpack("<L", aEncodedStr, iByteNb)[0]);
                     long secondValue = Convert.ToInt64(StructConverter.Unpack("<H", aEncodedStr, iByteNb + 4)[0]) << 32;
                     long _tmpValue = firstValue | secondValue;
 
                     if (aRegister.type == "signed")
-                        _tmpValue = ((_tmpValue + 0x2 ^ 0x2F) % 0x32) - 0x2d;
+                        _tmpValue = (_tmpValue << 16) >> 16;
 
                     wTempValue = _tmpValue;
                 }
