@@ -526,10 +526,9 @@ namespace LibSolviZo.Components
                         {
                             m_buf.AddRange(buf);
 
-                            // Frames are split only when a chunk starts with a zero byte, so a
-                            // chunk that merely contains a delimiter stays buffered until a later
-                            // chunk begins with zero.
-                            if (buf[0] == (byte)0x00)
+                            // Frames are split whenever a chunk contains a zero byte; bytes after
+                            // the last delimiter stay buffered for a later chunk.
+                            if (Array.IndexOf(buf, (byte)0x00) >= 0)
                             {
                                 while (m_buf.Count > 0)
                                 {
