@@ -571,7 +571,10 @@ namespace LibSolviZo.Components
                 //vérifie si la révision indiquée dans le registre refiné est la même que celle dans la verion dite 'dictionary'
                 // check if register refinment file and dictionary file have the same version
                 object wRefRev = Convertor.ToNumber(aRegNode.Attributes.GetNamedItem("reg_revision").Value);
-                if (wRefRev is string && !(aRegister.reg_revision is string)) _BadRegisters.Add(aRegister);
+                if (wRefRev is string || aRegister.reg_revision is string)
+                {
+                    if (Convert.ToString(wRefRev) != Convert.ToString(aRegister.reg_revision)) _BadRegisters.Add(aRegister);
+                }
                 else
                 {
                     if (Convert.ToInt64(wRefRev) != Convert.ToInt64(aRegister.reg_revision)) _BadRegisters.Add(aRegister);
