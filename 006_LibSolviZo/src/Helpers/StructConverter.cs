@@ -49,11 +49,10 @@ namespace LibSolviZo.Helpers
                 buffer = BitConverter.GetBytes((ushort)o);
             }
 
-            // An sbyte is unboxed here as byte; an unboxing cast needs the exact type, so a boxed
-            // sbyte throws.
+            // An sbyte is unboxed as sbyte and then stored as its raw byte.
             if (o is byte || o is sbyte)
             {
-                buffer = new[] { (byte)o };
+                buffer = new[] { o is sbyte ? unchecked((byte)(sbyte)o) : (byte)o };
             }
 
             return buffer;
@@ -189,9 +188,8 @@ namespace LibSolviZo.Helpers
                         System.Diagnostics.Debug.WriteLine("  Added unsigned 16-bit integer.");
                         break;
                     case 'b':
-                        // 'b' is converted to byte, not sbyte, so a negative item makes
-                        // Convert.ToByte throw OverflowException.
-                        objectsList.Add((byte)Convert.ToByte(bytes[nCounter]));
+                        // 'b' is converted to sbyte, so a negative item is kept.
+                        objectsList.Add((sbyte)Convert.ToSByte(bytes[nCounter]));
                         System.Diagnostics.Debug.WriteLine("  Added signed byte");
                         break;
                     case 'B':
@@ -199,8 +197,9 @@ namespace LibSolviZo.Helpers
                         System.Diagnostics.Debug.WriteLine("  Added unsigned byte");
                         break;
                     case 'x':
+                        objectsList.Add((byte)0);
                         System.Diagnostics.Debug.WriteLine("  Ignoring a byte");
-                        break;// do nothing with this byte, it is padding
+                        break;// padding, written as a zero byte
                     default:
                         throw new ArgumentException("You should not be here.");
                 }
@@ -264,8 +263,7 @@ namespace LibSolviZo.Helpers
                 fmt = fmt.Substring(1);
             }
 
-            // In this method 'i' and 'I' count as 2 bytes and are read as 16-bit values, unlike in
-            // Pack, where they are 4 bytes.
+            // In this method 'i' and 'I' count as 4 bytes and are read as 32-bit values, as in Pack.
             var nExpectedLength = 0;
             // determine expected array length
             foreach (var character in fmt.ToCharArray())
@@ -279,10 +277,10 @@ namespace LibSolviZo.Helpers
                         break;
                     case 'l':
                     case 'L':
-                        nExpectedLength += 4;
-                        break;
                     case 'i':
                     case 'I':
+                        nExpectedLength += 4;
+                        break;
                     case 'h':
                     case 'H':
                         nExpectedLength += 2;
@@ -302,21 +300,21 @@ namespace LibSolviZo.Helpers
             // Extra bytes beyond the expected length are allowed and ignored; too few throw.
             if (bytes.Length < nExpectedLength)
                 throw new ArgumentException("The number of bytes provided does not match the total length of the format string.");
-            if (bFlipEndianness)
-                bytes = bytes.Reverse<byte>().ToArray<byte>();
-
             var objectsList = new List<object>();
 
             // process items
             System.Diagnostics.Debug.WriteLine("Processing byte array...");
-            // Only the first format character is decoded, and the whole expected length is given
-            // to it; "LH" reads 6 bytes as one 32-bit value.
-            char firstCharacter = fmt[0];
-
+            // Each format character is decoded in turn from its own bytes.
+            var nOffset = 0;
+            foreach (char firstCharacter in fmt)
+            {
             object o = null;
-            // BitConverter reads from the start of this slice, so with more than one field it sees
-            // only the bytes of the first.
-            var range_bytes = Utils.GetSubArray(bytes, 0, nExpectedLength);
+            // BitConverter reads from the start of this slice, which holds only this field's bytes.
+            var nSize = "qQ".IndexOf(firstCharacter) >= 0 ? 8 : "lLiI".IndexOf(firstCharacter) >= 0 ? 4 : "hH".IndexOf(firstCharacter) >= 0 ? 2 : 1;
+            var range_bytes = bytes.Skip(nOffset).Take(nSize).ToArray();
+            if (bFlipEndianness)
+                range_bytes = range_bytes.Reverse<byte>().ToArray<byte>();
+            nOffset += nSize;
             switch (firstCharacter)
             {
                 case 'q':
@@ -336,11 +334,11 @@ namespace LibSolviZo.Helpers
                     System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
                     break;
                 case 'i':
-                    o = BitConverter.ToInt16(range_bytes, 0);
+                    o = BitConverter.ToInt32(range_bytes, 0);
                     System.Diagnostics.Debug.WriteLine("  Added signed 32-bit integer.");
                     break;
                 case 'I':
-                    o = BitConverter.ToUInt16(range_bytes, 0);
+                    o = BitConverter.ToUInt32(range_bytes, 0);
                     System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
                     break;
                 case 'h':
@@ -352,8 +350,8 @@ namespace LibSolviZo.Helpers
                     System.Diagnostics.Debug.WriteLine("  Added unsigned 16-bit integer.");
                     break;
                 case 'b':
-                    // 'b' gives a byte with no sign, the same as 'B'.
-                    o = range_bytes[0];
+                    // 'b' gives a signed byte.
+                    o = (sbyte)range_bytes[0];
                     System.Diagnostics.Debug.WriteLine("  Added signed byte");
                     break;
                 case 'B':
@@ -369,6 +367,7 @@ namespace LibSolviZo.Helpers
 
             // For 'x' the value is still null and is added as a null entry.
             objectsList.Add(o);
+            }
 
             return objectsList.ToArray();
         }
