@@ -38,7 +38,7 @@ namespace LibSolviZo.Helpers
 				strFormat += (aType == "signed" ? "l" : "L");
 			else if (aNbByte <= 6)
 				strFormat += "LH";
-			else if (aNbByte == 8)
+			else if (aNbByte <= 8)
 				strFormat += (aType == "signed" ? "q" : "Q");
 
 			return strFormat;
@@ -53,9 +53,9 @@ namespace LibSolviZo.Helpers
 			else if (sFormat.IndexOf("h") != -1)
 				return typeof(short);
 			else if (sFormat.IndexOf("B") != -1)
-				return typeof(sbyte);
-			else if (sFormat.IndexOf("b") != -1)
 				return typeof(byte);
+			else if (sFormat.IndexOf("b") != -1)
+				return typeof(sbyte);
 			else if (sFormat.IndexOf("L") != -1)
 				return typeof(uint);
 			else if (sFormat.IndexOf("l") != -1)
