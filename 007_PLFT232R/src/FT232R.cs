@@ -218,6 +218,11 @@ namespace PLFT232R
                             break;
                         }
 
+                        if (written_bytes == 0)
+                        {
+                            break;
+                        }
+
                         // Advances by what the driver reports, so a partial write is resumed from
                         // the first unsent byte.
                         current_index_to_write = current_index_to_write + (int)written_bytes;
