@@ -5,6 +5,7 @@ using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.Dependency;
 using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Common.DTOs.Alarms;
 using Braroren.Selneren.Common.DTOs.Data;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.UI.DTOs;
@@ -96,6 +97,40 @@ namespace Braroren.Selneren.Tests.UI
 
             Assert.Equal((tests, seconds, firstShare, firstTime, secondsAfterFirst),
                 (handler.NumberOfTests, (int)estimate.TotalSeconds, handler.Value, testTime, (int)handler.TimeEstimationToTestingCompletion.TotalSeconds));
+        }
+
+        /// <summary>
+        /// A custom alarm's type choice takes its threshold limits and default from that type's
+        /// CustomAlarms.xlsx row (the Power Factor row as the energy alarm page reads it), also in
+        /// a language whose decimal separator is a comma.
+        /// </summary>
+        [Fact]
+        public void CustomAlarmType_TakesTheLimitsOfItsSheetRow_InACommaCulture()
+        {
+            var previousCulture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var type = new AlarmSettingValue
+                {
+                    AlarmSettingValueEnum = AlarmSettingValueEnum.CustomAlarmType,
+                    Types = ["Power Factor"],
+                    TypeOption1Relations = new() { ["Power Factor"] = ["PF total"] },
+                    TypeOption2Relations = new() { [Tuple.Create("Power Factor", "PF total")] = ["Lagging"] },
+                    CustomConfigList = [new() { TypeOfMeasure = "Power Factor", Option1 = "PF total", Option2 = "Lagging", FormaThreshold = "", ResolutionThreshold = "0.01",
+                        MinValueThreshold = "0.5", MaxValueThreshold = "1", PickUpAndDropOutThresholdDefault = "0.9", FormaTimeDelay = "s", ResolutionTimeDelay = "1 s",
+                        MinValueTimeDelay = "1", MaxValueTimeDelay = "3000", PickUpDelaydDefault = "10", DropOutDelaydDefault = "10" }],
+                    Option1Setting = new(), Option2Setting = new(), PickUpValue = new(), DropoutValue = new(), PickUpDelayValue = new(), DropoutDelayValue = new()
+                };
+
+                type.ActualValue = "Power Factor";
+
+                Assert.Equal(("0.90", 0.5m, 1m, 0.01m), (type.PickUpValue.ActualValue, type.PickUpValue.Minimun, type.PickUpValue.Maximum, type.PickUpValue.Step));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = previousCulture;
+            }
         }
 
         [Fact]
