@@ -211,8 +211,8 @@ namespace Braroren.Selneren.Tests.Jobs
         /// <summary>
         /// The energy settings page reads tsd and tg in milliseconds; they are compared with the
         /// project's targets in seconds with their i²t state, as the basic page shows them, and the
-        /// mismatch pop-up lists them so. The no-connection energy page's Ir1 row is the one its
-        /// Lr1Setting shows.
+        /// mismatch pop-up lists them so. The no-connection energy page builds ground-fault rows
+        /// only for a device that has them, and its Ir1 row is the one its Lr1Setting shows.
         /// </summary>
         [Fact]
         public void EnergySettingsPages_CompareDelaysInTheTargetsSecondsAndFindTheirIr1Row()
@@ -230,12 +230,17 @@ namespace Braroren.Selneren.Tests.Jobs
                 warning.SetIncorrectlyConfiguredSettingsForEnergy();
                 Assert.Equal(("0.40, i²t OFF", "0.40, i²t ON"), warning.SettingsIncorrectlyConfigured.Select(r => (r.ActualValue, r.TargetValue)).Single());
 
-                ConstantsProperties.DeviceSelected.ProductType = "ACB Sentinel Energy LSI";
                 ConstantsProperties.DeviceSelected.CommissionedDeviceSettings = new DictionaryOfSettingsWithValuesItem { Ir1 = "0.8" };
                 ConstantsProperties.SelectedBrarorenCadProject = new BrarorenCadProject { ProductInformations = [] };
                 var noConnection = Unbuilt<CommissioningNoConnectionEnergyDeviceSettingsViewModel>();
-                noConnection.DeviceSettingsList = (System.Collections.ObjectModel.ObservableCollection<DeviceSettingEnergy>)typeof(CommissioningNoConnectionEnergyDeviceSettingsViewModel)
-                    .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(noConnection, null);
+                var initDefaultValues = typeof(CommissioningNoConnectionEnergyDeviceSettingsViewModel).GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance);
+                // An LSIG device has ground-fault rows; an MCCB electronics one opened after it has none.
+                ConstantsProperties.DeviceSelected.ProductType = "ACB Sentinel Energy LSIG";
+                Assert.Contains((IEnumerable<DeviceSettingEnergy>)initDefaultValues.Invoke(noConnection, null), r => r.Setting == DeviceSettingEnum.Ig);
+                ConstantsProperties.DeviceSelected.ProductType = "MCCB LSI";
+                Assert.DoesNotContain((IEnumerable<DeviceSettingEnergy>)initDefaultValues.Invoke(noConnection, null), r => r.Setting == DeviceSettingEnum.Ig);
+                ConstantsProperties.DeviceSelected.ProductType = "ACB Sentinel Energy LSI";
+                noConnection.DeviceSettingsList = (System.Collections.ObjectModel.ObservableCollection<DeviceSettingEnergy>)initDefaultValues.Invoke(noConnection, null);
                 Assert.Equal("0.8", noConnection.Lr1Setting?.EditableDeviceSettingValue);
             }, energy, Unbuilt<CommissioningDeviceSettingsViewModel>());
         }
