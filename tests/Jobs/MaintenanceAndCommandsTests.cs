@@ -134,6 +134,28 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
+        /// SettingsMaintenanceViewModel's connection poll (its DispatcherTimer needs WPF, so the
+        /// tick is called on an unbuilt page): the basic page was shown for an ACB that went away,
+        /// and an MCCB, which the page does not serve, connects: no child page stays selected.
+        /// </summary>
+        [Fact]
+        public void MaintenanceHost_AnIncompatibleDeviceConnectingClearsTheEarlierPage()
+        {
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            var host = Unbuilt<SettingsMaintenanceViewModel>();
+            typeof(SettingsMaintenanceViewModel).GetField("_deviceHandler", Private).SetValue(host, _handler);
+            typeof(SettingsMaintenanceViewModel).GetField("_mainWindowViewModel", Private).SetValue(host, DependencyInjection.ServiceProvider.GetRequiredService<MainWindowViewModel>());
+            typeof(SettingsMaintenanceViewModel).GetField("<BasicViewModel>k__BackingField", Private).SetValue(host, _basicPage);
+            host.SelectedViewModel = _basicPage;
+            Given(("Trip unit type", 8));
+
+            typeof(SettingsMaintenanceViewModel).GetMethod("UpdateViewModelData", Private).Invoke(host, [null, EventArgs.Empty]);
+
+            Assert.True(host.IsDeviceConnected && !host.IsProductCompatible);
+            Assert.Null(host.SelectedViewModel);
+        }
+
+        /// <summary>
         /// MainWindowViewModel keeps pop-ups by Name. The basic maintenance page's save warning must
         /// not be the one the alarm page opened earlier (its actions would cancel or save the alarm
         /// page), and shown again it lists the page's current changes. Likewise the connect pop-up a
