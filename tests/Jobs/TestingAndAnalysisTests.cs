@@ -217,7 +217,7 @@ namespace Braroren.Selneren.Tests.Jobs
         /// <summary>
         /// The testing report button's popup (SelectTestForReportViewModel): it offers only the
         /// tests run, the first box stands for the integrity test on an MCCB, and View report hands
-        /// the choice on to the report action.
+        /// the choice on to the report action; reopening it unticks the boxes on screen too.
         /// </summary>
         [Fact]
         public void TestingReport_OffersTheTestsRunAndHandsTheChoiceOn()
@@ -235,6 +235,12 @@ namespace Braroren.Selneren.Tests.Jobs
 
             Assert.True(reported && Product.IsReportFromTestingPage && Product.IsIntegrityTestedSelected);
             Assert.False(Product.IsTrippingCurveTestedSelected || Product.IsTrippingCommandTestedSelected);
+
+            var shown = new List<string>();
+            popup.PropertyChanged += (_, e) => shown.Add(e.PropertyName);
+            popup.Awake();
+            Assert.False(popup.TripCurveSelected);
+            Assert.Contains(nameof(popup.TripCurveSelected), shown);
         }
 
         /// <summary>
