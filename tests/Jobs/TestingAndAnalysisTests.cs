@@ -267,7 +267,7 @@ namespace Braroren.Selneren.Tests.Jobs
         public void AcbCounters_ReadTheTripAndOutputContactCounters()
         {
             UseAcbEnergy();
-            Given(("Operating time", 7200), ("LTD Trip Counter", 3), ("OV trip counter", 2), ("Total Trip Counter", 9));
+            Given(("Operating time", 7200), ("LTD Trip Counter", 3), ("OV trip counter", 2), ("OH trip counter", 4), ("Total Trip Counter", 9));
             _device.Set("Output contact counter", 14, 2);
 
             _handler.ReadOacConfigurations();
@@ -275,6 +275,7 @@ namespace Braroren.Selneren.Tests.Jobs
             _handler.ReadOacCounters();
 
             Assert.Equal(("ACB Sentinel Energy LSIG", "7200", 3, 2, 9), (Product.DeviceType, Product.OperationgTime, Product.LtdTripCounter, Product.OVtripCounter, Product.TotalTripCounter));
+            Assert.Equal(4, Product.OHtripCounter);
             Assert.Equal(14, Product.DO3Counter);
             // The counter read keeps the contact settings the configuration read filled.
             Assert.Equal(5, Product.OacSettings.Count);

@@ -76,6 +76,7 @@ namespace Braroren.Selneren.Bll.Implementations
                 propertyNames.Add("UF trip counter");
                 propertyNames.Add("UNBA trip counter");
                 propertyNames.Add("RP trip counter");
+                propertyNames.Add("OH trip counter");
                 propertyNames.Add("Total Trip Counter");
                 propertyNames.Add("Pre-trip alarm 2 counter");
                 propertyNames.Add("Custom alarm 1 counter");
@@ -194,6 +195,10 @@ namespace Braroren.Selneren.Bll.Implementations
                         if (int.TryParse(device["RP trip counter"].ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out intValue))
                         {
                             ConstantsProperties.GetProduct().RPtripCounter = intValue;
+                        }
+                        if (int.TryParse(device["OH trip counter"].ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out intValue))
+                        {
+                            ConstantsProperties.GetProduct().OHtripCounter = intValue;
                         }
                         if (int.TryParse(device["Total Trip Counter"].ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out intValue))
                         {
