@@ -85,7 +85,8 @@ namespace Braroren.Selneren.Tests.Jobs
         /// fraction), the profile B batch; the device's LtdCurve enum reads both curves back by
         /// name. The page's closing reread (Init) sets WPF collection views, so it is made here
         /// through ProductService. The digital input the delete-profile-B check compares is read
-        /// as DualSettings.
+        /// as DualSettings. A profile B ZSI row set by an imported file is not sent (the device has
+        /// no profile B ZSI key), so profile A's ZSI is left alone.
         /// </summary>
         [Fact]
         public void ProtectionEnergy_SavedProfilesAndCurveCodesAreReadBack()
@@ -99,9 +100,13 @@ namespace Braroren.Selneren.Tests.Jobs
             typeof(SettingsProtectionEnergyViewModel).GetProperty("CurrentDualSettingsEnable", Private).SetValue(page, true);
             DeviceSettingEnergy Edit(ProfileTypeEnum profile, DeviceSettingEnum setting, string value) =>
                 new() { ProfileType = profile, SettingType = DeviceSettingTypeEnum.LongDelay, Setting = setting, ActualValue = value };
+            page.DeviceSettingEnergyList = [];
+            page.DeviceSettingEnergyProfileBList = (ObservableCollection<DeviceSettingEnergy>)typeof(SettingsProtectionEnergyViewModel).GetMethod("InitDefaultValuesProfileB", Private).Invoke(page, null);
+            var zsiB = page.DeviceSettingEnergyProfileBList.Single(s => s.Setting == DeviceSettingEnum.ZSI_Std);
+            zsiB.ActualValue = "ON";
             page.SettingsChanged = [Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.Ir_Factor, "0.8"), Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.LCurve_Type, "I4t"),
                 Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.Tsd, "i²t ON"), Edit(ProfileTypeEnum.Profile_A, DeviceSettingEnum.In_Factor, "150"),
-                Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.Tr, "5"), Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.LCurve_Type, "I2t")];
+                Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.Tr, "5"), Edit(ProfileTypeEnum.Profile_B, DeviceSettingEnum.LCurve_Type, "I2t"), zsiB];
 
             var init = Assert.Throws<TargetInvocationException>(() => typeof(SettingsProtectionEnergyViewModel).GetMethod("SaveDeviceSettings", Private).Invoke(page, null));
             Assert.IsType<FileNotFoundException>(init.InnerException);
@@ -111,9 +116,30 @@ namespace Braroren.Selneren.Tests.Jobs
             _service.ReadDeviceSettingsValuesForProfileBForEnergy();
 
             Assert.Equal([5], _device.Writes("LTD curve setting"));
+            Assert.Empty(_device.Writes("Logical Selectivity Short"));
             Assert.Equal((true, "1", DigitalInputEnum.DualSettings), (Product.DualSettingsEnable, Product.DualSettingsBankSelection, Product.DigitalInput));
             Assert.Equal(("0.80", "I4t", true, "150"), (Product.Ir1, Product.LCurveType, Product.I2tShort, Product.In_proc));
             Assert.Equal(("5.0", "I2t"), (Product.Tr_B, Product.LCurveTypeB));
+        }
+
+        /// <summary>
+        /// SettingsProtectionMccbSmartViewModel.Init when the MCCB smart unit is lost after the
+        /// dashboard read, so no valid ranges are read: the rows are still built, with no length
+        /// limit on the range-limited values. (Init's closing view-source step is WPF.)
+        /// </summary>
+        [Fact]
+        public void ProtectionMccbSmart_PageIsBuiltWhenNoValidRangesWereRead()
+        {
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Given(("Trip unit type", 9));
+            _service.ReadAllDataForHomePageForMccb();
+            _device.Dispose();
+            _service.ReadDeviceSettingsValuesForMccbSmart();
+
+            var rows = (ObservableCollection<DeviceSettingEnergy>)typeof(SettingsProtectionMccbSmartViewModel)
+                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Unbuilt<SettingsProtectionMccbSmartViewModel>(), null);
+            Assert.Null(Product.IrMax);
+            Assert.Equal(0, rows.Single(s => s.Setting == DeviceSettingEnum.LongProtectionSettings).MaxLenght);
         }
 
         /// <summary>
