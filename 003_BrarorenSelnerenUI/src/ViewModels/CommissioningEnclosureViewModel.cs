@@ -312,11 +312,11 @@ namespace Braroren.Selneren.UI.ViewModels
         {
             // A null result means the state could not be read, so the last known state is kept.
             // This handler runs on a BackgroundWorker thread, so the IsDeviceConnected setter and
-            // everything it calls run off the UI thread.
+            // everything it calls are dispatched to the UI thread.
             bool? connected = _deviceHandler.IsConnected();
             if (connected != null)
             {
-                IsDeviceConnected = (bool)connected;
+                Application.Current.Dispatcher.Invoke(() => IsDeviceConnected = (bool)connected);
             }
         }
         private void DeviceClickedEventListClick(object obj)
