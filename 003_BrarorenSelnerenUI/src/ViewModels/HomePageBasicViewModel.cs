@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Braroren.Selneren.Bll;
@@ -570,13 +571,13 @@ namespace Braroren.Selneren.UI.ViewModels
             if (_deviceHandler.ReadAllEventDataFromLibrary(5))
             {
                 
-                LoadEvents();
+                Application.Current.Dispatcher.Invoke(() => LoadEvents());
 
-                IsLoadingEvents = false;
+                Application.Current.Dispatcher.Invoke(() => { IsLoadingEvents = false; });
             }
             else
             {
-                IsLoadingEvents = false;
+                Application.Current.Dispatcher.Invoke(() => { IsLoadingEvents = false; });
                 _deviceHandler.ReevaluateIsDeviceConnected();
             }
 
