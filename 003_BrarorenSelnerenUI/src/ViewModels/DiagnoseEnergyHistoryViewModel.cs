@@ -566,7 +566,7 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
         /// <summary>
-        /// When disconnected, nothing is read and IsLoading stays true.
+        /// When disconnected, nothing is read; ReadDataCompleted then clears IsLoading.
         /// </summary>
         private void ReadData(object sender, DoWorkEventArgs e)
         {
@@ -580,6 +580,12 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsLoading = false;
+            if (e.Error != null)
+            {
+                IsLoadingFinished = true;
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         public override void Initialize()
