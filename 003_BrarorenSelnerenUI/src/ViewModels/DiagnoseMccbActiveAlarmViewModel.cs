@@ -339,6 +339,11 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsLoading = false;
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         public override void Initialize()
