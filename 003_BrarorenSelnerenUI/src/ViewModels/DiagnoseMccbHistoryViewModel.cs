@@ -558,7 +558,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadData(object sender, DoWorkEventArgs e)
         {
-            // When no device is connected, nothing is read and IsLoading stays true until OnExit.
+            // When no device is connected, nothing is read; ReadDataCompleted then clears IsLoading.
             if (IsDeviceConnected)
             {
                 LoadEventsByCategory();
@@ -569,6 +569,12 @@ namespace Braroren.Selneren.UI.ViewModels
 
         private void ReadDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsLoading = false;
+            if (e.Error != null)
+            {
+                IsLoadingFinished = true;
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         public override void Initialize()
