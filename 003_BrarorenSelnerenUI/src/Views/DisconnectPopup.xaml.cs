@@ -17,10 +17,10 @@ namespace Braroren.Selneren.UI.Views
             me.Source = new System.Uri("Images/1-BRANCHEMENT PERIPHERIQUE_03.mp4", System.UriKind.RelativeOrAbsolute);
         }
 
-        private void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
+        private async void MediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {
-            // Holds the last frame for three seconds. This blocks the UI thread for that time.
-            Thread.Sleep(3000);
+            // Holds the last frame for three seconds without blocking the UI thread.
+            await System.Threading.Tasks.Task.Delay(3000);
             // With no DataContext, a new view model is created only to close the popup.
             if(DataContext != null)
                 ((DisconnectPopupViewModel)DataContext).ChangePopUpVisibility(false);
