@@ -141,12 +141,10 @@ namespace Braroren.Selneren.UI.Views
                         string sDescription = item.Description;
                         string sData = item.Data;
 
-                        // Only the description is quoted when it holds the separator. Embedded
-                        // quotes are not doubled, and Data is written as it is.
-                        if (sDescription.Contains(separator))
-                        {
-                            sDescription = string.Format("\"{0}\"", sDescription);
-                        }
+                        // The description and Data are quoted when needed, with embedded quotes
+                        // doubled.
+                        sDescription = EscapeCsvField(sDescription, separator);
+                        sData = EscapeCsvField(sData, separator);
 
                         // The event type's name is itself a resource key, so every enum value
                         // needs a matching resource or FindResource throws. The column order must
@@ -168,6 +166,13 @@ namespace Braroren.Selneren.UI.Views
                 // in a message box and no file is written.
                 MessageBox.Show(ex.Message);
             }
+        }
+
+        private static string EscapeCsvField(string value, string separator)
+        {
+            if (value == null || !(value.Contains(separator) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")))
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }
