@@ -71,8 +71,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
         /// <summary>
-        /// Runs on a worker thread; the disconnect branch marshals navigation to the UI dispatcher,
-        /// the breaker-open branch invokes NavigateEvent directly.
+        /// Runs on a worker thread; both branches marshal navigation to the UI dispatcher.
         /// </summary>
         private void ReloadData(object sender, DoWorkEventArgs e)
         {
@@ -82,12 +81,15 @@ namespace Braroren.Selneren.UI.ViewModels
                 // reports open.
                 if (CommissioningTripViewModel.IsBreakerOpen(_deviceHandler, out var isBreakerOpen) && isBreakerOpen && !_developerHelper.DevelopmentWorkaroundEnabled)
                 {
-                    if (IsCommissioningSelected)
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
-                        NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripSecondPage);
-                        return;
-                    }
-                    NavigateEvent?.Invoke(TestingNavigationPage.TestingTripSecondPage);
+                        if (IsCommissioningSelected)
+                        {
+                            NavigateEvent?.Invoke(CommissioningNavigationPage.CommissioningTripSecondPage);
+                            return;
+                        }
+                        NavigateEvent?.Invoke(TestingNavigationPage.TestingTripSecondPage);
+                    });
                 }
             }
             else
