@@ -1565,7 +1565,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 // ExcelDataReader needs the code-page encoding provider registered before it can
                 // read the workbook.
                 Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-                using (var stream = System.IO.File.Open("Resources/CustomAlarms.xlsx", System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (var stream = System.IO.File.Open(System.IO.Path.Join(Bll.Implementations.DataService.RessourcesFolder, "CustomAlarms.xlsx"), System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     using (var reader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream))
                     {

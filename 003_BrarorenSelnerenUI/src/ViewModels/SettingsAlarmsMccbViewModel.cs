@@ -1031,7 +1031,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
                 // Begin reading XLS file here
-                using (var stream = File.Open("Resources/CustomAlarmsMccb.xlsx", FileMode.Open, FileAccess.Read))
+                using (var stream = File.Open(Path.Join(Bll.Implementations.DataService.RessourcesFolder, "CustomAlarmsMccb.xlsx"), FileMode.Open, FileAccess.Read))
                 {
                     // Auto-detect format, supports:
                     //  - Binary Excel files (2.0-2003 format; *.xls)
