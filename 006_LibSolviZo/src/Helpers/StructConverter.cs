@@ -306,67 +306,67 @@ namespace LibSolviZo.Helpers
             System.Diagnostics.Debug.WriteLine("Processing byte array...");
             // Each format character is decoded in turn from its own bytes.
             var nOffset = 0;
-            foreach (char firstCharacter in fmt)
+            foreach (char character in fmt)
             {
-            object o = null;
-            // BitConverter reads from the start of this slice, which holds only this field's bytes.
-            var nSize = "qQ".IndexOf(firstCharacter) >= 0 ? 8 : "lLiI".IndexOf(firstCharacter) >= 0 ? 4 : "hH".IndexOf(firstCharacter) >= 0 ? 2 : 1;
-            var range_bytes = bytes.Skip(nOffset).Take(nSize).ToArray();
-            if (bFlipEndianness)
-                range_bytes = range_bytes.Reverse<byte>().ToArray<byte>();
-            nOffset += nSize;
-            switch (firstCharacter)
-            {
-                case 'q':
-                    o = BitConverter.ToInt64(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added signed 64-bit integer.");
-                    break;
-                case 'Q':
-                    o = BitConverter.ToUInt64(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added unsigned 64-bit integer.");
-                    break;
-                case 'l':
-                    o = BitConverter.ToInt32(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added signed 32-bit integer.");
-                    break;
-                case 'L':
-                    o = BitConverter.ToUInt32(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
-                    break;
-                case 'i':
-                    o = BitConverter.ToInt32(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added signed 32-bit integer.");
-                    break;
-                case 'I':
-                    o = BitConverter.ToUInt32(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
-                    break;
-                case 'h':
-                    o = BitConverter.ToInt16(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added signed 16-bit integer.");
-                    break;
-                case 'H':
-                    o = BitConverter.ToUInt16(range_bytes, 0);
-                    System.Diagnostics.Debug.WriteLine("  Added unsigned 16-bit integer.");
-                    break;
-                case 'b':
-                    // 'b' gives a signed byte.
-                    o = (sbyte)range_bytes[0];
-                    System.Diagnostics.Debug.WriteLine("  Added signed byte");
-                    break;
-                case 'B':
-                    o = (byte)range_bytes[0];
-                    System.Diagnostics.Debug.WriteLine("  Added unsigned byte");
-                    break;
-                case 'x':
-                    System.Diagnostics.Debug.WriteLine("  Ignoring a byte");
-                    break;// do nothing with this byte, it is padding
-                default:
-                    throw new ArgumentException("You should not be here.");
-            }
+                object o = null;
+                // BitConverter reads from the start of this slice, which holds only this field's bytes.
+                var nSize = "qQ".IndexOf(character) >= 0 ? 8 : "lLiI".IndexOf(character) >= 0 ? 4 : "hH".IndexOf(character) >= 0 ? 2 : 1;
+                var range_bytes = bytes.Skip(nOffset).Take(nSize).ToArray();
+                if (bFlipEndianness)
+                    range_bytes = range_bytes.Reverse<byte>().ToArray<byte>();
+                nOffset += nSize;
+                switch (character)
+                {
+                    case 'q':
+                        o = BitConverter.ToInt64(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added signed 64-bit integer.");
+                        break;
+                    case 'Q':
+                        o = BitConverter.ToUInt64(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added unsigned 64-bit integer.");
+                        break;
+                    case 'l':
+                        o = BitConverter.ToInt32(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added signed 32-bit integer.");
+                        break;
+                    case 'L':
+                        o = BitConverter.ToUInt32(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
+                        break;
+                    case 'i':
+                        o = BitConverter.ToInt32(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added signed 32-bit integer.");
+                        break;
+                    case 'I':
+                        o = BitConverter.ToUInt32(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added unsignedsigned 32-bit integer.");
+                        break;
+                    case 'h':
+                        o = BitConverter.ToInt16(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added signed 16-bit integer.");
+                        break;
+                    case 'H':
+                        o = BitConverter.ToUInt16(range_bytes, 0);
+                        System.Diagnostics.Debug.WriteLine("  Added unsigned 16-bit integer.");
+                        break;
+                    case 'b':
+                        // 'b' gives a signed byte.
+                        o = (sbyte)range_bytes[0];
+                        System.Diagnostics.Debug.WriteLine("  Added signed byte");
+                        break;
+                    case 'B':
+                        o = (byte)range_bytes[0];
+                        System.Diagnostics.Debug.WriteLine("  Added unsigned byte");
+                        break;
+                    case 'x':
+                        System.Diagnostics.Debug.WriteLine("  Ignoring a byte");
+                        break;// do nothing with this byte, it is padding
+                    default:
+                        throw new ArgumentException("You should not be here.");
+                }
 
-            // For 'x' the value is still null and is added as a null entry.
-            objectsList.Add(o);
+                // For 'x' the value is still null and is added as a null entry.
+                objectsList.Add(o);
             }
 
             return objectsList.ToArray();
