@@ -207,7 +207,7 @@ namespace LibSolviZo.Components
         /// <param name="oCommand"></param>
         /// <param name="pDataArgs"></param>
         /// <returns></returns>
-        public IEnumerable<byte> Encode(object oCommand, Dictionary<string, object> pDataArgs, bool blsAResponse)
+        public IEnumerable<byte> Encode(object oCommand, Dictionary<string, object> pDataArgs, bool isAResponse)
         {
             try
             {
@@ -238,9 +238,9 @@ namespace LibSolviZo.Components
                     Log(LocalLogLevel.Level1, "Encode", $"Encoding '{bpipFrame.name}' frame");
 
                     if (oCommand is int)
-                        blsAResponse = ((int)oCommand & 0x80) == 0x80;
+                        isAResponse = ((int)oCommand & 0x80) == 0x80;
 
-                    if (blsAResponse)
+                    if (isAResponse)
                     {
                         scmdId = (byte)(scmdId | (byte)0x80);
                         framesData = bpipFrame.data.response;
@@ -270,7 +270,7 @@ namespace LibSolviZo.Components
                     byte[] cmdHeader = StructConverter.Pack("BB", [bpipFrame.data.cmd_id, scmdId]);
 
                     bool blCheckErrorCode = true;
-                    if (blsAResponse)
+                    if (isAResponse)
                     {
                         byte[] errorCode = StructConverter.PackSingle("B", clDataArgs["Error Code"]);
                         cmdHeader = cmdHeader.Concat(errorCode).ToArray();
