@@ -409,7 +409,8 @@ namespace LibSolviZo.Components
                     }
                     // The zip pairs write frames with the read index list, which is always empty
                     // here. So the loop only sends anything if Utils.Zip pads the shorter list.
-                    // Item1 is taken from the write list and Item2 is used as the frame id.
+                    // Item1 comes from the read index list (null past its end) and Item2, from the
+                    // write list, is the frame id.
                     foreach (var t in Utils.Zip(write_pindex_list, read_pindex_list.ToList()))
                     {
                         read_pindex = t.Item1;
@@ -562,8 +563,8 @@ namespace LibSolviZo.Components
                 }
 
                 // The idx values are cast to int, so any index value that is not an int throws.
-                // Item1 here is the frame id, but it is read as param, and Item2 is read as the
-                // frame.
+                // Item1 is the index value (null past its end), read as param, and Item2 is the
+                // read frame.
                 foreach (var tmp in Utils.Zip(read_frames, ((Dictionary<string, object>)idx).Values.ToList().Select(s => (int)s).ToList()))
                 {
                     object param = tmp.Item1;
