@@ -201,15 +201,15 @@ namespace Braroren.Selneren.UI.Helpers
         }
         
         /// <summary>
-        /// Rebuilds the test list for a new run and resets progress. When productService or
+        /// Rebuilds the test list for a new run and resets progress. When deviceHandler or
         /// connectedDevice is null, the previous list is kept and only the counters are cleared.
         /// </summary>
-        public void StartTesting(IDeviceHandler productService, ProductDto connectedDevice, bool isLtdTestPointSkipped = false, bool isIntegrityTest = false)
+        public void StartTesting(IDeviceHandler deviceHandler, ProductDto connectedDevice, bool isLtdTestPointSkipped = false, bool isIntegrityTest = false)
         {
             _dValue = 0;
             _nNumberOfTestsExecuted = 0;
             
-            if (productService == null || connectedDevice == null)
+            if (deviceHandler == null || connectedDevice == null)
             {
                 return;
             }
@@ -381,11 +381,11 @@ namespace Braroren.Selneren.UI.Helpers
             {
                 testData = _testDataList[i];
                 // Set duration value
-                dProgressValue = productService.GetTestTrippingTimeMaxValue(testData.TestTarget);
+                dProgressValue = deviceHandler.GetTestTrippingTimeMaxValue(testData.TestTarget);
                 // Each test gets its maximum trip time plus AdditionalTestTime plus 600 ms. For
                 // example, 2000 + 400 + 600 gives 3000 ms. In an integrity run the curve tests
                 // keep the Duration they were created with.
-                testData.Duration = (isIntegrityTest == false) ? dProgressValue + productService.AdditionalTestTime + 600 : testData.Duration;
+                testData.Duration = (isIntegrityTest == false) ? dProgressValue + deviceHandler.AdditionalTestTime + 600 : testData.Duration;
                 dAllTestDurationMs += testData.Duration;
             }
             for (int i = 0; i < (_testDataList?.Count ?? 0); i++)

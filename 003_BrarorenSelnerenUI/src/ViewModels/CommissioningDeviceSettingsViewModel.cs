@@ -564,10 +564,10 @@ namespace Braroren.Selneren.UI.ViewModels
         /// <summary>
         /// Initializes a new instance of the <see cref="CommissioningDeviceSettingsViewModel"/> class.
         /// </summary>
-        /// <param name="productService">The productService<see cref="IDeviceHandler"/></param>
-        public CommissioningDeviceSettingsViewModel(IDeviceHandler productService)
+        /// <param name="deviceHandler">The deviceHandler<see cref="IDeviceHandler"/></param>
+        public CommissioningDeviceSettingsViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
             InitDispacher();
             // The main window view model is taken from the global service provider rather than
             // from the constructor.

@@ -150,9 +150,9 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public TestCurveStatus TestCurveStatus { get => _testCurveStatus; set { _testCurveStatus = value; OnPropertyChanged(nameof(TestCurveStatus)); } }
 
-        public CommissioningTestSecondScreenViewModel(IDeviceHandler productService, IGeneratePdfReportFactory generatePdfReportFactory, IDataService dataService)
+        public CommissioningTestSecondScreenViewModel(IDeviceHandler deviceHandler, IGeneratePdfReportFactory generatePdfReportFactory, IDataService dataService)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
             NavigateBack = new RelayCommand(OnNavigateBack);
             NextClickedEvent = new RelayCommand(x => OnNextClicked());
             EndTestCommand = new RelayCommand(x => EndTest());

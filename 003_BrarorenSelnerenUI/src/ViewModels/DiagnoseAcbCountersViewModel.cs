@@ -470,9 +470,9 @@ namespace Braroren.Selneren.UI.ViewModels
         /// The command and worker handlers are wired once here; the worker is reused for every
         /// refresh, so handlers must not be added again elsewhere or each read would run twice.
         /// </summary>
-        public DiagnoseAcbCountersViewModel(IDeviceHandler productService)
+        public DiagnoseAcbCountersViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
             this.RefreshPageCommand = new RelayCommand(o => this.RefreshPage());
 
             _readData.DoWork += this.ReadData;

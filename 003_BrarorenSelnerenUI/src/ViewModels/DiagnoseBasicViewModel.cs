@@ -143,9 +143,9 @@ namespace Braroren.Selneren.UI.ViewModels
         /// <summary>
         ///     Initializes a new instance of the <see cref="DiagnoseBasicViewModel" /> class.
         /// </summary>
-        public DiagnoseBasicViewModel(IDeviceHandler productService)
+        public DiagnoseBasicViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
 
             var serviceProvider = DependencyInjection.ServiceProvider;
             _mainWindowViewModel = serviceProvider.GetRequiredService<MainWindowViewModel>();

@@ -66,9 +66,9 @@ public class DiagnoseEnergyActiveAlarmViewModel : DiagnoseBaseViewModel, IDataEr
     public bool IsClearFilterEnabled => !string.IsNullOrEmpty(KeywordFilter) || DateFromFilter != null || DateToFilter != null;
     #endregion
 
-    public DiagnoseEnergyActiveAlarmViewModel(IDeviceHandler productService)
+    public DiagnoseEnergyActiveAlarmViewModel(IDeviceHandler deviceHandler)
     {
-        _deviceHandler = productService;
+        _deviceHandler = deviceHandler;
         _eventConverter = new EventConvertor();
 
         ClearFiltersCommand = new RelayCommand(o => ClearFilters());

@@ -90,9 +90,9 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        public DiagnoseEnergyHistoryViewModel(IDeviceHandler productService)
+        public DiagnoseEnergyHistoryViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
 
             IServiceProvider services = DependencyInjection.ServiceProvider;
             _mainWindowViewModel = services.GetRequiredService<MainWindowViewModel>();

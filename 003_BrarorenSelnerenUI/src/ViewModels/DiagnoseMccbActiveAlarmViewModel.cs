@@ -72,9 +72,9 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public bool IsClearFilterEnabled => !string.IsNullOrEmpty(KeywordFilter);
 
-        public DiagnoseMccbActiveAlarmViewModel(IDeviceHandler productService)
+        public DiagnoseMccbActiveAlarmViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
             _eventConverter = new EventConvertor();
             ClearFiltersCommand = new RelayCommand(o =>
             {

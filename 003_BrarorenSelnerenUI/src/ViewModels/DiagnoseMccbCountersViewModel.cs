@@ -331,9 +331,9 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public bool IsClearFilterEnabled => !string.IsNullOrEmpty(KeywordFilter);
 
-        public DiagnoseMccbCountersViewModel(IDeviceHandler productService)
+        public DiagnoseMccbCountersViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
 
             RefreshPageCommand = new RelayCommand(o =>
             {

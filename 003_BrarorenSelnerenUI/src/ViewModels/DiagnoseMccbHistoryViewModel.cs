@@ -278,9 +278,9 @@ namespace Braroren.Selneren.UI.ViewModels
 
         public override string Title => "DiagnoseMccbHistoryViewModel";
 
-        public DiagnoseMccbHistoryViewModel(IDeviceHandler productService)
+        public DiagnoseMccbHistoryViewModel(IDeviceHandler deviceHandler)
         {
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
             IServiceProvider serviceProvider = DependencyInjection.ServiceProvider;
             _mainWindowViewModel = serviceProvider.GetRequiredService<MainWindowViewModel>();
             _eventConverter = new EventConvertor();

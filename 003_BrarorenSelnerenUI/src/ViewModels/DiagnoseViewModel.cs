@@ -76,10 +76,10 @@ namespace Braroren.Selneren.UI.ViewModels
         #endregion
 
         #region Constructor
-        public DiagnoseViewModel(IDeviceHandler productService)
+        public DiagnoseViewModel(IDeviceHandler deviceHandler)
         {
 
-            _deviceHandler = productService;
+            _deviceHandler = deviceHandler;
 
             // Resolves from the static container rather than from the constructor. The child view
             // models and the main window come from the same provider.

@@ -248,9 +248,9 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
         private string _sZeroItemYears = _sEmptyItem;
         private string _sZeroItemMonths = _sEmptyItem;
 
-        public SettingsMaintenanceBasicViewModel(IDeviceHandler productService, MainWindowViewModel mainWindowViewModel)
+        public SettingsMaintenanceBasicViewModel(IDeviceHandler deviceHandler, MainWindowViewModel mainWindowViewModel)
         {
-            _deviceHandler = productService ?? throw new ArgumentNullException(nameof(productService));
+            _deviceHandler = deviceHandler ?? throw new ArgumentNullException(nameof(deviceHandler));
             _mainWindowViewModel = mainWindowViewModel ?? throw new ArgumentNullException(nameof(mainWindowViewModel));
 
             EraseHistoryCommand = new RelayCommand(x => { EraseHistory(); });

@@ -151,12 +151,12 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
 
 		public IList<SettingsMaintenanceChangedEntry> SettingsChanged { get; } = new ObservableCollection<SettingsMaintenanceChangedEntry>();
 
-		public SettingsMaintenanceEnergyViewModel(IDeviceHandler productService, MainWindowViewModel mainWindowViewModel,
+		public SettingsMaintenanceEnergyViewModel(IDeviceHandler deviceHandler, MainWindowViewModel mainWindowViewModel,
 			IColorProvider colorProvider, ITextProvider textProvider)
 		{
 			if (colorProvider == null) throw new ArgumentNullException(nameof(colorProvider));
 
-			_deviceHandler = productService ?? throw new ArgumentNullException(nameof(productService));
+			_deviceHandler = deviceHandler ?? throw new ArgumentNullException(nameof(deviceHandler));
 			_mainWindowViewModel = mainWindowViewModel ?? throw new ArgumentNullException(nameof(mainWindowViewModel));
 			_textProvider = textProvider ?? throw new ArgumentNullException(nameof(textProvider));
 			
