@@ -47,7 +47,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _worker.DoWork += (ReloadData);
             _previousPage = dependency.GetRequiredService<CommissioningViewModel>();
             _commisioningEnclosureViewModel = dependency.GetRequiredService<CommissioningEnclosureViewModel>();
-            InitDispacher();
+            InitDispatcher();
         }
 
         public void Dispose()
@@ -78,7 +78,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

@@ -70,7 +70,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// <summary>
         /// The timer fires every 3 seconds. It is started in Awake and stopped in OnExit.
         /// </summary>
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += new EventHandler(CronJob);
@@ -568,7 +568,7 @@ namespace Braroren.Selneren.UI.ViewModels
         public CommissioningDeviceSettingsViewModel(IDeviceHandler deviceHandler)
         {
             _deviceHandler = deviceHandler;
-            InitDispacher();
+            InitDispatcher();
             // The main window view model is taken from the global service provider rather than
             // from the constructor.
             var services = DependencyInjection.ServiceProvider;

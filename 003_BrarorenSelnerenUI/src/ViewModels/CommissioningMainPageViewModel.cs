@@ -69,7 +69,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _deviceHandler = _serviceProvider.GetRequiredService<IDeviceHandler>();
             _worker.DoWork += CheckConnection;
 
-            InitDispacher();
+            InitDispatcher();
 
             var serviceProvider = DependencyInjection.ServiceProvider;
 
@@ -452,7 +452,7 @@ namespace Braroren.Selneren.UI.ViewModels
             CommissioningTestSecondScreenViewModel.OnExit();
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

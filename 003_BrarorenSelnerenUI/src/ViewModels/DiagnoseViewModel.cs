@@ -98,7 +98,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _worker.DoWork += ReloadData;
             _worker.RunWorkerCompleted += ReloadDataCompleted;
 
-            InitDispacher();
+            InitDispatcher();
 
         }
         public void Dispose()
@@ -109,7 +109,7 @@ namespace Braroren.Selneren.UI.ViewModels
         #endregion
 
         #region Init
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

@@ -357,7 +357,7 @@ namespace Braroren.Selneren.UI.ViewModels
         #region CronJob
         private DispatcherTimer _dispatcherTimer;
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             // DispatcherTimer setup
             _dispatcherTimer = new DispatcherTimer();
@@ -531,7 +531,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _readDataForEvents.RunWorkerCompleted += ReadDataForEventsCompleted;
 
             // The timer is created here but only started in Awake, and it is stopped in OnExit.
-            InitDispacher();
+            InitDispatcher();
         }
 
         /// <summary>

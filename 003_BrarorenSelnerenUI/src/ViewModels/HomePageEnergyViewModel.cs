@@ -98,7 +98,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _readDataForEvents.RunWorkerCompleted += ReadDataCompleted;
 
 
-            InitDispacher();
+            InitDispatcher();
         }
         #endregion Constructors
 
@@ -212,7 +212,7 @@ namespace Braroren.Selneren.UI.ViewModels
         }
 
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

@@ -112,7 +112,7 @@ namespace Braroren.Selneren.UI.ViewModels
             EnergyViewModel = _serviceProvider.GetRequiredService<HomePageEnergyViewModel>();
             MccbViewModel = _serviceProvider.GetRequiredService<HomePageMccbViewModel>();
 
-            InitDispacher();
+            InitDispatcher();
 
             // When this is not the first load, polling starts only when Awake is called.
             if (isFirstTimeLoadHomePage)
@@ -121,7 +121,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

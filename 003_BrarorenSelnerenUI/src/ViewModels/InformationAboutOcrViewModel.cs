@@ -377,7 +377,7 @@ namespace Braroren.Selneren.UI.ViewModels
             // ReloadData runs once per subscription on each tick.
             _worker.DoWork += ReloadData;
 
-            InitDispacher();
+            InitDispatcher();
 
             // A date is built only when both parts are present and not one of the device's
             // placeholder values "N/A" or "KO". Any other non-numeric text makes Convert.ToInt32
@@ -513,7 +513,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 IsDeviceConnected = isDeviceConnected.Value;
             }
         }
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += CronJob;

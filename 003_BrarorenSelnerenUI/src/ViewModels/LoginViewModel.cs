@@ -62,7 +62,7 @@ namespace Braroren.Selneren.UI.ViewModels
             _dataService.ReadUserInformationFile();
 
             SignInTextVisibility = false;
-            InitDispacher();
+            InitDispatcher();
         }
 
         public void Dispose()
@@ -74,7 +74,7 @@ namespace Braroren.Selneren.UI.ViewModels
         /// The timer is not kept in a field. It saves commissioning data every five seconds for as
         /// long as the dispatcher keeps it running, including after sign-in.
         /// </summary>
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             var dispatcherTimer = new DispatcherTimer();
             dispatcherTimer.Tick += dispatcherTimer_Tick;

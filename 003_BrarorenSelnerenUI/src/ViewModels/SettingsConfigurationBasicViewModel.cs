@@ -147,7 +147,7 @@ namespace Braroren.Selneren.UI.ViewModels
             SyncNowButtonVisibility = true;
 
             // The timer is only created here; Initialize starts it and OnExit stops it.
-            InitDispacher();
+            InitDispatcher();
         }
 
         public override void Awake() { }
@@ -282,7 +282,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += Compare;

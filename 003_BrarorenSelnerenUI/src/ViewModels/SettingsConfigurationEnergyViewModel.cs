@@ -247,7 +247,7 @@ namespace Braroren.Selneren.UI.ViewModels
 
 
             // Only creates the timer. It does not run until Awake.
-            InitDispacher();
+            InitDispatcher();
         }
 
         /// <summary>
@@ -603,7 +603,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += Compare;

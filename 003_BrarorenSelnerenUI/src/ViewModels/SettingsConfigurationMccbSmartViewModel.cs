@@ -413,7 +413,7 @@ namespace Braroren.Selneren.UI.ViewModels
             Init();
             // The timer is created here but only started by Awake or Initialize, so nothing polls
             // the device until the page is shown.
-            InitDispacher();
+            InitDispatcher();
         }
 
         #endregion Constructor
@@ -736,7 +736,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             // Every tick reads the device timestamp, so the device is polled once per second while
             // the page is active.

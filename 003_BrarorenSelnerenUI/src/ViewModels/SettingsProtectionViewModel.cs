@@ -66,7 +66,7 @@ namespace Braroren.Selneren.UI.ViewModels
             }
         }
 
-        private void InitDispacher()
+        private void InitDispatcher()
         {
             _dispatcherTimer = new DispatcherTimer();
             _dispatcherTimer.Tick += (CronJob);
@@ -185,7 +185,7 @@ namespace Braroren.Selneren.UI.ViewModels
             EnergyViewModel = serviceProvider.GetRequiredService<SettingsProtectionEnergyViewModel>();
             MccbSmartViewModel = serviceProvider.GetRequiredService<SettingsProtectionMccbSmartViewModel>();
             MCCBElectronicsViewModel = serviceProvider.GetRequiredService<SettingsProtectionMccbElectronicsViewModel>();
-            InitDispacher();
+            InitDispatcher();
         }
 
         public void Dispose()

@@ -59,7 +59,7 @@ namespace Braroren.Selneren.Bll.Implementations
             // The timers are started before the first connection read. Their ticks are queued on
             // this thread's dispatcher, so they cannot interleave with the rest of the
             // constructor.
-            InitDispacherIsConnected();
+            InitDispatcherIsConnected();
             InitKeepLibraryAlive();
 
             // Holds the flag during the first connection read so that no timer tick or caller
@@ -94,7 +94,7 @@ namespace Braroren.Selneren.Bll.Implementations
         /// <summary>
         /// Method for DispatcherTimer
         /// </summary>
-        private void InitDispacherIsConnected()
+        private void InitDispatcherIsConnected()
         {
             _isConnectedDispatcher = new DispatcherTimer();
             _isConnectedDispatcher.Tick += CheckConnection;
