@@ -505,11 +505,11 @@ namespace LibSolviZo.Components
                 List<byte> m_buf = new List<byte>();
                 Stopwatch sw = new Stopwatch();
                 sw.Start(); //starts the stopwatch
-                long Dureesans100 = sw.ElapsedMilliseconds;
+                long elapsedMilliseconds = sw.ElapsedMilliseconds;
 
 
-                while ((Dureesans100 < 1100 || !isDatalinkAck)
-                    && !(Dureesans100 >= 100 && !isDatalinkAck) && !(isNetworkAck && isDatalinkAck) && !(isDatalinkAck && isOnlyDatalinkAckNeeded))
+                while ((elapsedMilliseconds < 1100 || !isDatalinkAck)
+                    && !(elapsedMilliseconds >= 100 && !isDatalinkAck) && !(isNetworkAck && isDatalinkAck) && !(isDatalinkAck && isOnlyDatalinkAckNeeded))
                 {
 
                     try
@@ -519,9 +519,9 @@ namespace LibSolviZo.Components
                         // unassigned.
                         _PLink.Read(out buf);
 
-                        Dureesans100 = sw.ElapsedMilliseconds;
+                        elapsedMilliseconds = sw.ElapsedMilliseconds;
 
-                        this._Logger?.Log(LocalLogLevel.Level1, "WaitResponse", "Data_Lue : ", $"{Utils.SprintBuffer(Convertor.ByteArrayToString(buf))} + TimeSpan in ms : {Dureesans100} + isNetworkAck : {isNetworkAck} + isDatalinkAck : {isDatalinkAck}");
+                        this._Logger?.Log(LocalLogLevel.Level1, "WaitResponse", "Data_Lue : ", $"{Utils.SprintBuffer(Convertor.ByteArrayToString(buf))} + TimeSpan in ms : {elapsedMilliseconds} + isNetworkAck : {isNetworkAck} + isDatalinkAck : {isDatalinkAck}");
                         if (buf.Length > 0)
                         {
                             m_buf.AddRange(buf);
@@ -601,7 +601,7 @@ namespace LibSolviZo.Components
                             }
                         }
 
-                        Dureesans100 = sw.ElapsedMilliseconds;
+                        elapsedMilliseconds = sw.ElapsedMilliseconds;
 
                     }
                     catch (Exception)
