@@ -923,11 +923,11 @@ namespace LibSolviZo.Components
                 byte[] iBuf;
                 if (aRegister.bit_length == 48)
                 {
-                    long iFirstValue = iScaledValue & 0xFFFF00000000;
-                    iFirstValue = iFirstValue >> 32;
-                    long iSecondValue = iScaledValue & 0xFFFFFFFF;
+                    long iHighValue = iScaledValue & 0xFFFF00000000;
+                    iHighValue = iHighValue >> 32;
+                    long iLowValue = iScaledValue & 0xFFFFFFFF;
 
-                    iBuf = StructConverter.Pack(iFormat, new object[] { iSecondValue, iFirstValue });
+                    iBuf = StructConverter.Pack(iFormat, new object[] { iLowValue, iHighValue });
                 }
                 else
                 {
@@ -1023,9 +1023,9 @@ namespace LibSolviZo.Components
                 {
                     // The low 32 bits and the high 16 bits that EncodeValue packs as "LH" are
                     // read one at a time.
-                    long firstValue = Convert.ToInt64(StructConverter.Unpack("<L", aEncodedStr, iByteNb)[0]);
-                    long secondValue = Convert.ToInt64(StructConverter.Unpack("<H", aEncodedStr, iByteNb + 4)[0]) << 32;
-                    long _tmpValue = firstValue | secondValue;
+                    long lowValue = Convert.ToInt64(StructConverter.Unpack("<L", aEncodedStr, iByteNb)[0]);
+                    long highValue = Convert.ToInt64(StructConverter.Unpack("<H", aEncodedStr, iByteNb + 4)[0]) << 32;
+                    long _tmpValue = lowValue | highValue;
 
                     if (aRegister.type == "signed")
                         _tmpValue = (_tmpValue << 16) >> 16;
