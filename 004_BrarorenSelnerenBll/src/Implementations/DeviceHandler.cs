@@ -30,7 +30,7 @@ namespace Braroren.Selneren.Bll.Implementations
         /// thread that built this handler, so the constructor has to run on a thread that has a
         /// dispatcher.
         /// </summary>
-        private DispatcherTimer _isConnectedDispatcher;
+        private DispatcherTimer _isConnectedTimer;
         /// <summary>
         /// Ticks every second, but RunEcho only sends an echo when the library has been idle long
         /// enough. The one-second interval only controls how soon after the idle limit the echo
@@ -96,10 +96,10 @@ namespace Braroren.Selneren.Bll.Implementations
         /// </summary>
         private void InitDispatcherIsConnected()
         {
-            _isConnectedDispatcher = new DispatcherTimer();
-            _isConnectedDispatcher.Tick += CheckConnection;
-            _isConnectedDispatcher.Interval = new TimeSpan(0, 0, 2);
-            _isConnectedDispatcher.Start();
+            _isConnectedTimer = new DispatcherTimer();
+            _isConnectedTimer.Tick += CheckConnection;
+            _isConnectedTimer.Interval = new TimeSpan(0, 0, 2);
+            _isConnectedTimer.Start();
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Braroren.Selneren.Bll.Implementations
         public void Disconnect()
         {
             _productService.Disconnect();
-            _isConnectedDispatcher.Stop();
+            _isConnectedTimer.Stop();
             _keepLibraryAlive.Stop();
         }
 
@@ -1128,7 +1128,7 @@ namespace Braroren.Selneren.Bll.Implementations
         /// </summary>
         public void StopCronJobsForTesting()
         {
-            _isConnectedDispatcher.Stop();
+            _isConnectedTimer.Stop();
             _keepLibraryAlive.Stop();
         }
 
@@ -1136,9 +1136,9 @@ namespace Braroren.Selneren.Bll.Implementations
         {
             // Starts each timer only if it is stopped. Calling Start again on a running
             // DispatcherTimer would restart its interval.
-            if (!_isConnectedDispatcher.IsEnabled)
+            if (!_isConnectedTimer.IsEnabled)
             {
-                _isConnectedDispatcher.Start();
+                _isConnectedTimer.Start();
             }
 
             if (!_keepLibraryAlive.IsEnabled)
