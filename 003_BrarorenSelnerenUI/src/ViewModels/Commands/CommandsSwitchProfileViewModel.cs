@@ -169,10 +169,10 @@ namespace Braroren.Selneren.UI.ViewModels.Commands
                 var calculated = GetCalculatedValue(product.IrFactorA, decimalRating);
                 // Profile B's Isd is based on B's own computed Ir, not A's. For example, In 100
                 // with IrFactorA 0.8 gives Ir 80 A, and Isd_B 2 then gives 160 A.
-                var decimalIrFactorA = Utils.TryConvertToDecimal(calculated, out var _);
+                var decimalIrB = Utils.TryConvertToDecimal(calculated, out var _);
                 IrBCalculated = "=" + calculated + " A";
                 IsdB = product.Isd_B + " x Ir";
-                IsdBCalculated = "=" + GetCalculatedValue(product.Isd_B, decimalIrFactorA) + " A";
+                IsdBCalculated = "=" + GetCalculatedValue(product.Isd_B, decimalIrB) + " A";
                 IiB = product.Ii_B + " x In";
                 IiBCalculated = "=" + GetCalculatedValue(product.Ii_B, decimalRating) + " A";
             }
