@@ -591,13 +591,13 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
                     // The selected source is found by matching its localized display text, so two
                     // alarms whose resources render to the same text cannot be told apart, and a
                     // text matching no available source makes First throw.
-                    var selectedSourewLatch = OacSignalSources.First(o => Application.Current.FindResource(SignalSourceKey(o.Alarm)).ToString()
+                    var selectedSource = OacSignalSources.First(o => Application.Current.FindResource(SignalSourceKey(o.Alarm)).ToString()
                     == oacConfiguration.SignalSource.ActualValue);
 
                     // Sources that cannot latch drop the Latching option; sources that can get it
                     // back once, since Contains stops a duplicate entry when the same source is
                     // chosen again.
-                    if (!selectedSourewLatch.CanContactBehaviourBeLatching)
+                    if (!selectedSource.CanContactBehaviourBeLatching)
                     {
                         oacConfiguration.ContactBehaviourOptions.Remove(Latching);
                         if (oacConfiguration.ContactBehaviour.ActualValue == Latching)
@@ -610,12 +610,12 @@ namespace Braroren.Selneren.UI.ViewModels.Settings.Configuration.Oac
                         oacConfiguration.ContactBehaviourOptions.Add(Latching);
                     }
 
-                    oacConfiguration.ContactBehaviour.IsEnable = !selectedSourewLatch.IsContactBehaviourLatching;
+                    oacConfiguration.ContactBehaviour.IsEnable = !selectedSource.IsContactBehaviourLatching;
 
                     // A source that forces latching also overwrites the chosen behaviour with
                     // Latching, which raises PropertyChanged on that setting and comes back
                     // through this handler as a non-source change.
-                    if (selectedSourewLatch.IsContactBehaviourLatching)
+                    if (selectedSource.IsContactBehaviourLatching)
                     {
                         oacConfiguration.ContactBehaviour.ActualValue = Latching;
                     }
