@@ -417,9 +417,9 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
                 DateTime dtCurrentTimestamp = new(2000, 1, 1);
                 DateTime dtNextMaintenance = new(2000, 1, 1);
 
-                if (!string.IsNullOrEmpty(product.LastMaintenance) && double.TryParse(product.LastMaintenance, NumberStyles.Any, CultureInfo.InvariantCulture, out var dSecons) && dSecons > 0)
+                if (!string.IsNullOrEmpty(product.LastMaintenance) && double.TryParse(product.LastMaintenance, NumberStyles.Any, CultureInfo.InvariantCulture, out var dSeconds) && dSeconds > 0)
                 {
-                    dtLastMaintenance = dtLastMaintenance.AddSeconds(dSecons);
+                    dtLastMaintenance = dtLastMaintenance.AddSeconds(dSeconds);
                     LastMaintenance = $"{dtLastMaintenance.ToShortDateString()} - {MaintenanceTypeConverter.GetEMaintenanceTypeAsString(product.MaintenanceType)}";
                 }
                 else
@@ -432,11 +432,11 @@ namespace Braroren.Selneren.UI.ViewModels.Maintenance
                 // The cycles countdown is shown exactly as the device reports it. The due date is
                 // the current device timestamp plus the remaining seconds.
                 if (product.MaintenanceIndicatorEnable && !string.IsNullOrEmpty(product.MaintenanceOperatingTimeCountdown) && !string.IsNullOrEmpty(product.MaintenanceOperationCycleCountdown)
-                    && double.TryParse(product.MaintenanceOperatingTimeCountdown, NumberStyles.Any, CultureInfo.InvariantCulture, out dSecons) && double.TryParse(product.TimestampUser, NumberStyles.Any, CultureInfo.InvariantCulture, out var dCurrentTimestamp))
+                    && double.TryParse(product.MaintenanceOperatingTimeCountdown, NumberStyles.Any, CultureInfo.InvariantCulture, out dSeconds) && double.TryParse(product.TimestampUser, NumberStyles.Any, CultureInfo.InvariantCulture, out var dCurrentTimestamp))
                 {
                     dtCurrentTimestamp = dtCurrentTimestamp.AddSeconds(dCurrentTimestamp);
                     dtNextMaintenance = dtNextMaintenance.AddSeconds(dCurrentTimestamp);
-                    dtNextMaintenance = dtNextMaintenance.AddSeconds(dSecons);
+                    dtNextMaintenance = dtNextMaintenance.AddSeconds(dSeconds);
 
                     // A due date on the same calendar day as the device clock still counts as
                     // upcoming and shows 0 days. Any earlier date falls through to "not
