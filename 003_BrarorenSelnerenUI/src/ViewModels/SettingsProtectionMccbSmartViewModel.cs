@@ -227,7 +227,7 @@ namespace Braroren.Selneren.UI.ViewModels
         private ObservableCollection<DeviceSettingEnergy> InitDefaultValues()
         {
             var calcBase = 1;
-            var kilo = 100;
+            var percent = 100;
             ObservableCollection<DeviceSettingEnergy> deviceSettingsList = null;
             IrDeviceSetting = null;
             deviceSettingsList = new ObservableCollection<DeviceSettingEnergy>();
@@ -456,7 +456,7 @@ namespace Braroren.Selneren.UI.ViewModels
                     Unit = "A"
                 };
                 // The neutral multiplier is Ir / 100 because In_proc is a percentage of Ir.
-                neutralStatus.ActualOnOffValue = GetCalculatedValue(DeviceSettingEnum.NpsFactor, connectedDevice.In_proc, IrDeviceSetting.Calculation / (decimal)kilo);
+                neutralStatus.ActualOnOffValue = GetCalculatedValue(DeviceSettingEnum.NpsFactor, connectedDevice.In_proc, IrDeviceSetting.Calculation / percent);
                 neutralStatus.Setting = DeviceSettingEnum.NeutralProtectionState;
                 neutralStatus.SettingType = DeviceSettingTypeEnum.NeutralFaultModSettings;
                 deviceSettingsList.Add(neutralStatus);
@@ -465,7 +465,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 {
                     ActualValue = connectedDevice.In_proc,
                     SavedValue = connectedDevice.In_proc,
-                    Multiplier = IrDeviceSetting.Calculation / (decimal)kilo,
+                    Multiplier = IrDeviceSetting.Calculation / percent,
                     Unit = "% Ir",
                     Minimun = 50,
                     Maximum = 100,
