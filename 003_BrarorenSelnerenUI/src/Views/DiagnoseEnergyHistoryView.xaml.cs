@@ -143,8 +143,8 @@ namespace Braroren.Selneren.UI.Views
 
                         // The description and Data are quoted when needed, with embedded quotes
                         // doubled.
-                        sDescription = EscapeCsvField(sDescription, separator);
-                        sData = EscapeCsvField(sData, separator);
+                        sDescription = DiagnoseMccbHistoryView.EscapeCsvField(sDescription, separator);
+                        sData = DiagnoseMccbHistoryView.EscapeCsvField(sData, separator);
 
                         // The event type's name is itself a resource key, so every enum value
                         // needs a matching resource or FindResource throws. The column order must
@@ -166,13 +166,6 @@ namespace Braroren.Selneren.UI.Views
                 // in a message box and no file is written.
                 MessageBox.Show(ex.Message);
             }
-        }
-
-        private static string EscapeCsvField(string value, string separator)
-        {
-            if (value == null || !(value.Contains(separator) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")))
-                return value;
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }

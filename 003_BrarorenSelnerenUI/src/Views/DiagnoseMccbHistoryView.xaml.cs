@@ -148,7 +148,7 @@ namespace Braroren.Selneren.UI.Views
             }
         }
 
-        private static string EscapeCsvField(string value, string separator)
+        internal static string EscapeCsvField(string value, string separator)
         {
             if (value == null || !(value.Contains(separator) || value.Contains("\"") || value.Contains("\n") || value.Contains("\r")))
                 return value;
