@@ -174,8 +174,7 @@ namespace Braroren.Selneren.UI.ViewModels
                 else
                 {
                     StartDeviceDataDispatcher();
-                    _mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), true, true);
-                    StopDeviceDataDispatcher();
+                    ((CommissioningTripDeviceDisconnectedViewModel)_mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), true, true))?.SetNotifyOnClosePopup(x => StopDeviceDataDispatcher());
                     _mainWindowViewModel?.ChangePopUpVisibility(true);
                 }
             }

@@ -252,11 +252,10 @@ namespace Braroren.Selneren.UI.ViewModels
                 }
                 else
                 {
-                    // The timer is started and then stopped around the popup change, so polling
-                    // does not keep running afterwards.
+                    // The timer polls while the popup is shown and is stopped when it closes, so
+                    // polling does not keep running afterwards.
                     StartDeviceDataDispatcher();
-                    _mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), true, true);
-                    StopDeviceDataDispatcher();
+                    ((CommissioningTripDeviceDisconnectedViewModel)_mainWindowViewModel?.ChangePopUp(new CommissioningTripDeviceDisconnectedViewModel(), true, true))?.SetNotifyOnClosePopup(x => StopDeviceDataDispatcher());
                     _mainWindowViewModel?.ChangePopUpVisibility(true);
                 }
             }
