@@ -30,8 +30,7 @@ public partial class ChangePasswordPopUpView
             return;
         }
 
-        // Emptying the box hides the reveal icon but leaves the view model's Password at its last
-        // non-empty value.
+        // Emptying the box hides the reveal icon and empties the view model's Password.
         if (((PasswordBox)sender).Password.Length > 0)
         {
             this.ImageShowHide.Visibility = Visibility.Visible;
@@ -42,6 +41,7 @@ public partial class ChangePasswordPopUpView
         else
         {
             this.ImageShowHide.Visibility = Visibility.Hidden;
+            ((dynamic)this.DataContext).Password = string.Empty;
         }
     }
 
@@ -65,6 +65,7 @@ public partial class ChangePasswordPopUpView
         else
         {
             this.ImageShowHideConfirm.Visibility = Visibility.Hidden;
+            ((dynamic)this.DataContext).PasswordConfirm = string.Empty;
         }
     }
 
