@@ -1,7 +1,4 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Interfaces;
 using Braroren.Selneren.Common;
@@ -30,7 +27,6 @@ namespace Braroren.Selneren.Tests.Jobs
         private readonly string _savedDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly (UserProfile, ApplicationVersion, string) _savedConstants =
             (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage);
-        private readonly IWebProxy _savedProxy = WebRequest.DefaultWebProxy;
 
         public HomeAndAccountTests() : base(s => s.AddSingleton<IDataService, DataService>())
         {
@@ -43,7 +39,6 @@ namespace Braroren.Selneren.Tests.Jobs
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _savedDataHome);
             Directory.Delete(_dataHome, true);
             (ConstantsProperties.CurrentUserProfile, ConstantsProperties.SoftwareVersion, ConstantsProperties.SelectedLanguage) = _savedConstants;
-            WebRequest.DefaultWebProxy = _savedProxy;
             base.Dispose();
         }
 
@@ -128,7 +123,7 @@ namespace Braroren.Selneren.Tests.Jobs
             ConstantsProperties.CurrentUserProfile = new UserProfile("1", "Ada", "Lind", "ada@example.org", "Lind Electric", "1 Rue Haute", "75001", "Paris", "France", "active");
             string update = "<UpdateFileContent><Version>1.3.0</Version><Title>New release</Title><Message>A new version</Message>"
                 + "<MessageMultiLanguages><DE>Eine neue Version</DE></MessageMultiLanguages></UpdateFileContent>";
-            using var server = ServeUpdateFiles(update, update, null);
+            using var server = new LoopbackUpdateServer(update, update, null);
 
             var account = new UserAccountViewModel(null);
 
@@ -156,32 +151,6 @@ namespace Braroren.Selneren.Tests.Jobs
             var bare = new UserAccountViewModel(null);
             Assert.False(bare.IsCompanyDataAvailable);
             Assert.Equal((false, "1.2.0"), (bare.IsUpdateButtonEnable, bare.LastVersion));
-        }
-
-        /// <summary>
-        /// Answers the update check's downloads in turn through the default web proxy, a loopback
-        /// listener, so no request leaves the machine; a null body answers 404 (nothing published).
-        /// </summary>
-        private static TcpListener ServeUpdateFiles(params string[] bodies)
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Task.Run(() =>
-            {
-                foreach (string body in bodies)
-                {
-                    using Socket client = listener.AcceptSocket();
-                    var request = new StringBuilder();
-                    var buffer = new byte[1024];
-                    while (!request.ToString().Contains("\r\n\r\n"))
-                        request.Append(Encoding.ASCII.GetString(buffer, 0, client.Receive(buffer)));
-                    byte[] content = Encoding.UTF8.GetBytes(body ?? "");
-                    client.Send([.. Encoding.ASCII.GetBytes($"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\n"
-                        + $"Content-Length: {content.Length}\r\nConnection: close\r\n\r\n"), .. content]);
-                }
-            });
-            WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
-            return listener;
         }
     }
 }

@@ -1,12 +1,10 @@
 using System.Globalization;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Braroren.Selneren.Bll;
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Bll.Implementations.Updater;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
+using Braroren.Selneren.Tests.Helpers;
 using Braroren.Selneren.UI.Helpers;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
@@ -115,7 +113,7 @@ namespace Braroren.Selneren.Tests.Start
 
         /// <summary>
         /// The update file is served from this test through a loopback proxy, so the request for
-        /// the update server's address never leaves the machine. No file (404) means no update; an
+        /// the update server's address, made over HTTPS, never leaves the machine. No file (404) means no update; an
         /// update offered carries its title and the message in the selected language.
         /// </summary>
         [Theory]
@@ -135,7 +133,7 @@ namespace Braroren.Selneren.Tests.Start
 
             var (update, request) = ServeThroughLoopbackProxy(updateFile, () => new DataService().SoftwareUpdateProcess());
 
-            Assert.StartsWith("GET http://updates.example/PowerSetup/UpdateFileHPS.xml ", request);
+            Assert.Equal("CONNECT updates.example:443 HTTP/1.1 | GET /PowerSetup/UpdateFileHPS.xml HTTP/1.1", request);
             Assert.Equal(offered ? (serverVersion, "New", "Une nouvelle version") : (null, null, null), (update?.Version, update?.Title, update?.Message));
         }
 
@@ -146,38 +144,11 @@ namespace Braroren.Selneren.Tests.Start
             File.WriteAllText(SettingsFile, json.ToString());
         }
 
-#pragma warning disable SYSLIB0014 // DataService downloads with WebClient, which takes WebRequest's default proxy.
         private static (UpdateFileSerializable, string) ServeThroughLoopbackProxy(string body, Func<UpdateFileSerializable> download)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var served = Task.Run(async () =>
-            {
-                using var client = await listener.AcceptTcpClientAsync();
-                using var stream = client.GetStream();
-                var reader = new StreamReader(stream, Encoding.ASCII);
-                var requestLine = await reader.ReadLineAsync();
-                while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
-                {
-                }
-                var content = Encoding.UTF8.GetBytes(body ?? "");
-                var head = $"HTTP/1.1 {(body == null ? "404 Not Found" : "200 OK")}\r\nContent-Length: {content.Length}\r\nConnection: close\r\n\r\n";
-                await stream.WriteAsync(Encoding.ASCII.GetBytes(head).Concat(content).ToArray());
-                return requestLine;
-            });
-            var previousProxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}");
-            try
-            {
-                var update = download();
-                return (update, served.Wait(5000) ? served.Result : null);
-            }
-            finally
-            {
-                WebRequest.DefaultWebProxy = previousProxy;
-                listener.Stop();
-            }
+            using var server = new LoopbackUpdateServer(body);
+            var update = download();
+            return (update, server.Requests.TryTake(out string request, 5000) ? request : null);
         }
-#pragma warning restore SYSLIB0014
     }
 }

@@ -22,7 +22,7 @@ namespace Braroren.Selneren.Bll.Implementations
 {
     public class DataService : IDataService
     {
-        private const string ConstantUrlUpdateFile = "http://updates.example/PowerSetup/UpdateFileHPS.xml";
+        private const string ConstantUrlUpdateFile = "https://updates.example/PowerSetup/UpdateFileHPS.xml";
 
         public static string RessourcesFolder => Path.Join(AppContext.BaseDirectory, "Resources");
         public static string RessourcesLocalApplicationDataFolder => Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Braroren", "Braroren Power setup");
