@@ -307,10 +307,18 @@ namespace Braroren.Selneren.Bll.Implementations
         {
             if (tokens.Length > index && !string.IsNullOrEmpty(tokens[index]))
             {
-                return tokens[index];
+                return Uri.UnescapeDataString(tokens[index]);
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Commas separate the stored fields, so each field is written escaped.
+        /// </summary>
+        private static string EscapeUserData(string value)
+        {
+            return Uri.EscapeDataString(value ?? string.Empty);
         }
 
         public bool RemoveBrarorenUserDataFromFile()
@@ -352,17 +360,17 @@ namespace Braroren.Selneren.Bll.Implementations
                 dynamic jsonObj = JsonConvert.DeserializeObject(json);
                 try
                 {
-                    string userdataToEncrypt = brarorenUserData.FamilyName + ","
-                                + brarorenUserData.GivenName + ","
-                                + brarorenUserData.Email + ","
-                                + brarorenUserData.MyBrarorenDataTypeOfUser + ","
-                                + brarorenUserData.UpdatedAt + ","
-                                + brarorenUserData.CompanyName + ","
-                                + brarorenUserData.Address + ","
-                                + brarorenUserData.Postcode + ","
-                                + brarorenUserData.City + ","
-                                + brarorenUserData.Country + ","
-                                + brarorenUserData.MaintenanceRight;
+                    string userdataToEncrypt = EscapeUserData(brarorenUserData.FamilyName) + ","
+                                + EscapeUserData(brarorenUserData.GivenName) + ","
+                                + EscapeUserData(brarorenUserData.Email) + ","
+                                + EscapeUserData(brarorenUserData.MyBrarorenDataTypeOfUser) + ","
+                                + EscapeUserData(brarorenUserData.UpdatedAt) + ","
+                                + EscapeUserData(brarorenUserData.CompanyName) + ","
+                                + EscapeUserData(brarorenUserData.Address) + ","
+                                + EscapeUserData(brarorenUserData.Postcode) + ","
+                                + EscapeUserData(brarorenUserData.City) + ","
+                                + EscapeUserData(brarorenUserData.Country) + ","
+                                + EscapeUserData(brarorenUserData.MaintenanceRight);
                     string encryptedUserdata = ProtectData.Encrypt(userdataToEncrypt);
 
                     jsonObj["BrarorenUserData"]["userdata"] = encryptedUserdata;
