@@ -110,7 +110,9 @@ namespace Braroren.Selneren.UI.ViewModels
                     // The tick runs once per Start because it stops its own timer first. Clearing
                     // the other flags goes through their setters, which call each tab's OnExit or
                     // OnPageUnloaded.
-                    _dispatcherTimerAnimationForAlarms.Tick += (sender, e) =>
+                    // The lambda captures only this, so it equals the handler an earlier
+                    // selection added; removing that first keeps one handler on the timer.
+                    EventHandler tick = (sender, e) =>
                     {
                         _dispatcherTimerAnimationForAlarms.Stop();
 
@@ -121,6 +123,8 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsConfigurationSelected = false;
                         IsPasswordSettingsSelected = false;
                     };
+                    _dispatcherTimerAnimationForAlarms.Tick -= tick;
+                    _dispatcherTimerAnimationForAlarms.Tick += tick;
 
                     // The full-screen transparent loading pop-up covers the two-second interval
                     // set in the constructor before the new tab is initialised.
@@ -200,7 +204,9 @@ namespace Braroren.Selneren.UI.ViewModels
                         LogManager.GetCurrentClassLogger().Info("This case should never happen (GeneralSettingsViewModel - IsAdvancedProtectionSettingsSelected)");
                     }
 
-                    _dispatcherTimerAnimationForAdvancedProtection.Tick += (sender, e) =>
+                    // The lambda captures only this, so it equals the handler an earlier
+                    // selection added; removing that first keeps one handler on the timer.
+                    EventHandler tick = (sender, e) =>
                     {
                         _dispatcherTimerAnimationForAdvancedProtection.Stop();
 
@@ -211,6 +217,8 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsConfigurationSelected = false;
                         IsPasswordSettingsSelected = false;
                     };
+                    _dispatcherTimerAnimationForAdvancedProtection.Tick -= tick;
+                    _dispatcherTimerAnimationForAdvancedProtection.Tick += tick;
 
                     _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
@@ -299,7 +307,9 @@ namespace Braroren.Selneren.UI.ViewModels
                         LogManager.GetCurrentClassLogger().Info("This case should never happen (GeneralSettingsViewModel - IsConfigurationSelected)");
                     }
 
-                    _dispatcherTimerAnimationForConfiguration.Tick += (sender, e) =>
+                    // The lambda captures only this, so it equals the handler an earlier
+                    // selection added; removing that first keeps one handler on the timer.
+                    EventHandler tick = (sender, e) =>
                     {
                         _dispatcherTimerAnimationForConfiguration.Stop();
 
@@ -310,6 +320,8 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsAdvancedProtectionSettingsSelected = false;
                         IsPasswordSettingsSelected = false;
                     };
+                    _dispatcherTimerAnimationForConfiguration.Tick -= tick;
+                    _dispatcherTimerAnimationForConfiguration.Tick += tick;
 
                     _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
@@ -388,7 +400,9 @@ namespace Braroren.Selneren.UI.ViewModels
                         LogManager.GetCurrentClassLogger().Info("This case should never happen (GeneralSettingsViewModel - IsPasswordSettingsSelected)");
                     }
 
-                    _dispatcherTimerAnimationForPasswords.Tick += (sender, e) =>
+                    // The lambda captures only this, so it equals the handler an earlier
+                    // selection added; removing that first keeps one handler on the timer.
+                    EventHandler tick = (sender, e) =>
                     {
                         _dispatcherTimerAnimationForPasswords.Stop();
 
@@ -399,6 +413,8 @@ namespace Braroren.Selneren.UI.ViewModels
                         IsAlarmsSelected = false;
                         IsConfigurationSelected = false;
                     };
+                    _dispatcherTimerAnimationForPasswords.Tick -= tick;
+                    _dispatcherTimerAnimationForPasswords.Tick += tick;
 
                     _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
                     _mainWindowViewModel.ChangePopUpVisibility(true);
@@ -513,7 +529,9 @@ namespace Braroren.Selneren.UI.ViewModels
 
             // On the tick, the other flags are cleared before the protection page is initialised,
             // so their exit handlers run first.
-            _dispatcherTimerAnimationForProtection.Tick += (sender, e) =>
+            // The lambda captures only this, so it equals the handler an earlier
+            // selection added; removing that first keeps one handler on the timer.
+            EventHandler tick = (sender, e) =>
             {
                 _dispatcherTimerAnimationForProtection.Stop();
 
@@ -525,6 +543,8 @@ namespace Braroren.Selneren.UI.ViewModels
                 ProtectionViewModel.Initialize();
                 ProtectionViewModel.SelectedTab = nameof(SettingsProtectionViewModel);
             };
+            _dispatcherTimerAnimationForProtection.Tick -= tick;
+            _dispatcherTimerAnimationForProtection.Tick += tick;
 
             _mainWindowViewModel.ChangePopUp(new ChargeAnimationViewModel(), true, true);
             _mainWindowViewModel.ChangePopUpVisibility(true);
