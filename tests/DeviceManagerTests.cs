@@ -94,6 +94,17 @@ namespace Braroren.Selneren.Tests
             Assert.Null(_manager.Echo());
         }
 
+        [Theory]
+        [InlineData(new byte[] { 0x02, 0xAA, 0x00 })]
+        [InlineData(new byte[] { 0x03, 0xAA, 0xBB, 0x00 })]
+        public void GetData_SkipsAShortNoiseFrameBeforeTheAnswer(byte[] noise)
+        {
+            Assert.True(_manager.IsConnected());
+            _device.Noise(noise);
+
+            Assert.Equal(250m, _manager.GetData(["Ir"])["Ir"]);
+        }
+
         [Fact]
         public void GetData_RejectsAnUnknownAlias()
         {

@@ -87,6 +87,11 @@ namespace TripUnit
             lock (_store) _refusals[(cmd, scmd)] = status;
         }
 
+        /// <summary>
+        /// Puts these bytes on the line as they are, as noise on the cable would.
+        /// </summary>
+        public void Noise(params byte[] bytes) => _client.Send(bytes);
+
         private void Store(int reg, string index, byte[] bytes)
         {
             lock (_store) _store[(reg, index)] = bytes.Concat(new byte[_registers[reg].Bytes]).Take(_registers[reg].Bytes).ToArray();

@@ -416,9 +416,9 @@ namespace LibSolviZo.Components
                 if (checkdone)
                     dl.dec_buf = Convertor.ByteArrayToString(retour.ToArray());
 
-                // At least a header and a CRC must remain for the frame to be checked. Anything
-                // shorter is marked invalid.
-                if ((dl.dec_buf != null) && (dl.dec_buf.Length > 2))
+                // At least a header and a CRC must remain, besides the extra delimiter, for the
+                // frame to be checked. Anything shorter is marked invalid.
+                if ((dl.dec_buf != null) && (dl.dec_buf.Length / 2 > _DH_size + _DT_size))
                 {
                     byte[] tbuffer = Convertor.getBytesFromString(dl.dec_buf);
                     // Drops the extra delimiter appended after the final run.
