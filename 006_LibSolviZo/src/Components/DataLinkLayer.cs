@@ -390,9 +390,9 @@ namespace LibSolviZo.Components
                 while (index < buffer.Count)
                 {
                     int val = Convert.ToInt32(buffer[index]);
-                    // A code byte must not point past the end of the buffer. Otherwise the frame
-                    // is rejected and index records where decoding stopped.
-                    if (((index + val) <= buffer.Count) || (val == 1))
+                    // A code byte must not be zero or point past the end of the buffer. Otherwise
+                    // the frame is rejected and index records where decoding stopped.
+                    if ((val > 0) && (((index + val) <= buffer.Count) || (val == 1)))
                     {
                         int valsize = val - 1;
                         index++;
