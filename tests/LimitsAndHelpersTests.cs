@@ -1,12 +1,14 @@
 using Braroren.Selneren.Bll.Implementations;
 using Braroren.Selneren.Common.DTOs.Enums;
 using Braroren.Selneren.Common.Helpers;
+using LibSolviZo.Helpers;
 using Xunit;
 
 namespace Braroren.Selneren.Tests
 {
     /// <summary>
-    /// BusinessService's trip-time limits and Common's service-code and serial-number helpers.
+    /// BusinessService's trip-time limits, Common's service-code and serial-number helpers and the
+    /// protocol library's StructConverter.
     /// </summary>
     public class LimitsAndHelpersTests
     {
@@ -34,6 +36,17 @@ namespace Braroren.Selneren.Tests
             Assert.Equal("5103", helper.GenerateMasterHash("MC12345678"));
             Assert.NotEqual(helper.GenerateMasterHash("MC12345678"), helper.GenerateMasterHash("MC12345679"));
             Assert.Equal(string.Empty, helper.GenerateMasterHash(" "));
+        }
+
+        [Theory]
+        [InlineData("H")]
+        [InlineData("<H")]
+        [InlineData(">H")]
+        public void StructConverter_UnpackReadsBackWhatPackWroteWithTheSameFormat(string format)
+        {
+            byte[] packed = StructConverter.PackSingle(format, (ushort)0x1234);
+
+            Assert.Equal((ushort)0x1234, StructConverter.Unpack(format, packed)[0]);
         }
 
         [Theory]

@@ -81,14 +81,15 @@ namespace LibSolviZo.Helpers
         }
 
         /// <summary>
-        /// Returns true only for "&lt;"; "&gt;" and a format without a marker both give false.
+        /// Returns true for "&lt;" and false for "&gt;"; a format without a marker gives the
+        /// machine's own order, true on a little-endian machine.
         /// </summary>
         private static bool parseFormatEndianType(string fmt)
         {
             if (fmt.Length < 1)
                 throw new ArgumentException("Format string cannot be empty.");
 
-            var bFlipEndianness = false;
+            var bFlipEndianness = BitConverter.IsLittleEndian;
             if (fmt.Substring(0, 1) == "<")
             {
                 bFlipEndianness = true;
@@ -377,11 +378,11 @@ namespace LibSolviZo.Helpers
             var objs = new List<byte>();
             var bFlipEndianness = parseFormatEndianType(format);
             // Bytes are reversed when the marker's endianness differs from the machine's. "<" is
-            // true and ">" is false, so on a little-endian machine only ">" reverses.
+            // true, ">" is false and no marker is the machine's own, so on a little-endian machine
+            // only ">" reverses.
             var bNeedAlterEndianness = bFlipEndianness != BitConverter.IsLittleEndian;
 
-            // Without a marker bFlipEndianness is false, so the recovery format starts with ">"
-            // even though the bytes were not reversed.
+            // Without a marker the bytes keep the machine's order, which the recovery format names.
             var resultingFmt = (bFlipEndianness ? "<" : ">");
             object[] castedItems = castItemsForFormat(format, items);
             foreach (var o in castedItems)
