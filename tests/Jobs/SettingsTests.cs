@@ -143,6 +143,37 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
+        /// SettingsProtectionMccbElectronicsViewModel.ReloadData, as the settings page's refresh
+        /// calls it after ReadDeviceSettingsValuesForMCCB, on a four-pole MCCB LSI whose rows Init
+        /// built: after the Ir dial alone moved, the ampere rows derived from Ir (Isd x Ir, neutral
+        /// % x Ir) follow; after Isd and Ii moved together, so does Ii x In.
+        /// </summary>
+        [Fact]
+        public void ProtectionMccbElectronics_ReloadRecomputesTheAmpereRows()
+        {
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Given(("Trip unit type", 7), ("Number of poles", 4), ("Nominal rating In", 250), ("Ir", 200), ("Short Protection", 1), ("Isd Factor", 100),
+                ("Instantaneous Protection", 1), ("Ii Factor", 80), ("Neutral Protection", 1), ("Neutral coefficient", 50));
+            _service.ReadDeviceSettingsValuesForMCCB();
+            var page = Unbuilt<SettingsProtectionMccbElectronicsViewModel>();
+            page.DeviceSettingsList = new((List<DeviceSetting>)typeof(SettingsProtectionMccbElectronicsViewModel)
+                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
+            (string, string, string) Amperes() => (page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.Ssd).ActualValue,
+                page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.S185).ActualValue, page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.Si).ActualValue);
+            Assert.Equal(("2000", "100", "2000"), Amperes());
+
+            Given(("Ir", 160));
+            _service.ReadDeviceSettingsValuesForMCCB();
+            page.ReloadData();
+            Assert.Equal(("1600", "80", "2000"), Amperes());
+
+            Given(("Isd Factor", 50), ("Ii Factor", 100));
+            _service.ReadDeviceSettingsValuesForMCCB();
+            page.ReloadData();
+            Assert.Equal(("800", "80", "2500"), Amperes());
+        }
+
+        /// <summary>
         /// SettingsProtectionBasicView's ZSI dropdown sets the row's SelectedOnOffValue; only a
         /// changed choice on a ZSI row calls the page back (ZsiSettingChanged, which opens
         /// ZsiSettingConfirmationViewModel); the page's own refresh (SetSelectedOnOffValue) and

@@ -296,24 +296,23 @@ namespace Braroren.Selneren.UI.ViewModels
 
                 if (lsdSetting is not null)
                 {
-                    if (lsdSetting.ActualValue != ConnectedDevice.Isd)
+                    if (lsdSetting.ActualValue != ConnectedDevice.Isd || isLrNotEqual)
                     {
-                        // Ssd is recomputed only in this case. When Ir_A also changed, the Isd
-                        // value is still stored, but the computed Ssd row keeps its previous
-                        // value.
+                        // Ssd is recomputed when Isd or Ir_A changed. Only an Isd change without
+                        // an Ir_A change takes the highlight.
                         if (!isLrNotEqual)
                         {
                             changedSetting = lsdSetting;
                             isLsdNotEqual = true;
+                        }
 
-                            var tsdSetting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Short && x.Setting == DeviceSettingEnum.Ssd; });
-                            if(tsdSetting1 is not null)
-                            {
-                                // Ssd is Isd times Ir in amperes. For example, Isd 10 with Ir 250
-                                // gives 2500. It shows "OFF" when short protection is switched
-                                // off.
-                                tsdSetting1.ActualValue = ConnectedDevice.ShortProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.Isd, ConnectedDevice.Isd, ir);
-                            }
+                        var tsdSetting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Short && x.Setting == DeviceSettingEnum.Ssd; });
+                        if(tsdSetting1 is not null)
+                        {
+                            // Ssd is Isd times Ir in amperes. For example, Isd 10 with Ir 250
+                            // gives 2500. It shows "OFF" when short protection is switched
+                            // off.
+                            tsdSetting1.ActualValue = ConnectedDevice.ShortProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.Isd, ConnectedDevice.Isd, ir);
                         }
                     }
                     lsdSetting.ActualValue = ConnectedDevice.Isd;
@@ -343,13 +342,13 @@ namespace Braroren.Selneren.UI.ViewModels
                         if(!isLsdNotEqual)
                         {
                             changedSetting = liSetting;
-                            var siSetting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Instantaneous && x.Setting == DeviceSettingEnum.Si; });
-                            if (siSetting1 is not null)
-                            {
-                                // Si is Ii times the rating. For example, Ii 8 with a rating of
-                                // 160 gives 1280 A.
-                                siSetting1.ActualValue = ConnectedDevice.InstantaneousProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.Ii, ConnectedDevice.Ii, rating);
-                            }
+                        }
+                        var siSetting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Instantaneous && x.Setting == DeviceSettingEnum.Si; });
+                        if (siSetting1 is not null)
+                        {
+                            // Si is Ii times the rating. For example, Ii 8 with a rating of
+                            // 160 gives 1280 A.
+                            siSetting1.ActualValue = ConnectedDevice.InstantaneousProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.Ii, ConnectedDevice.Ii, rating);
                         }
                     }
                     liSetting.ActualValue = ConnectedDevice.Ii;
@@ -390,19 +389,19 @@ namespace Braroren.Selneren.UI.ViewModels
 
                 if (inSetting is not null)
                 {
-                    if (inSetting.ActualValue != ConnectedDevice.In_proc)
+                    if (inSetting.ActualValue != ConnectedDevice.In_proc || isLrNotEqual)
                     {
                         if (!isLrNotEqual)
                         {
                             changedSetting = inSetting;
-                            var s185Setting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Neutral && x.Setting == DeviceSettingEnum.S185; });
-                            if (s185Setting1 is not null)
-                            {
-                                // In_proc is a percentage of Ir, so the multiplier is Ir/100. For
-                                // example, 50 % with Ir 250 gives 125 A. GetCalculatedValue caps
-                                // the result at RatingPlugIN.
-                                s185Setting1.ActualValue = ConnectedDevice.NeutralProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.In, ConnectedDevice.In_proc, ir / 100);
-                            }
+                        }
+                        var s185Setting1 = DeviceSettingsList.FirstOrDefault(x => { return x.SettingType == DeviceSettingTypeEnum.Neutral && x.Setting == DeviceSettingEnum.S185; });
+                        if (s185Setting1 is not null)
+                        {
+                            // In_proc is a percentage of Ir, so the multiplier is Ir/100. For
+                            // example, 50 % with Ir 250 gives 125 A. GetCalculatedValue caps
+                            // the result at RatingPlugIN.
+                            s185Setting1.ActualValue = ConnectedDevice.NeutralProtectionActive == "OFF" ? "OFF" : GetCalculatedValue(DeviceSettingEnum.In, ConnectedDevice.In_proc, ir / 100);
                         }
                     }
                     inSetting.ActualValue = ConnectedDevice.In_proc;
