@@ -207,6 +207,7 @@ namespace Braroren.Selneren.UI.ViewModels
             var result = InitDefaultValues() ?? new List<DeviceSetting>();
 
             DeviceSettingsList = new ObservableCollection<DeviceSetting>(result);
+            UpdateOcrImageOnSettingsChanged();
 
             // CollectionViewSource is a WPF object and must be changed on the UI thread. Invoke
             // blocks until the grouping is set, so the selection is reset only after that.
