@@ -174,6 +174,29 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
+        /// The same reload on a three-pole MCCB LSIG after the Ig dial moved: LgSetting, the
+        /// ground row the page offers for that device, is raised with the other row properties.
+        /// </summary>
+        [Fact]
+        public void ProtectionMccbElectronics_ReloadRaisesTheGroundRowOfAThreePoleLsig()
+        {
+            File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
+            Given(("Trip unit type", 8), ("Number of poles", 3), ("Nominal rating In", 250), ("Ground Protection", 1), ("Ig Factor", 40));
+            _service.ReadDeviceSettingsValuesForMCCB();
+            var page = Unbuilt<SettingsProtectionMccbElectronicsViewModel>();
+            page.DeviceSettingsList = new((List<DeviceSetting>)typeof(SettingsProtectionMccbElectronicsViewModel)
+                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
+            var raised = new List<string>();
+            page.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+
+            Given(("Ig Factor", 60));
+            _service.ReadDeviceSettingsValuesForMCCB();
+            page.ReloadData();
+            Assert.Contains(nameof(page.LgSetting), raised);
+            Assert.Equal((DeviceSettingEnum.Sg, "150"), (page.LgSetting.Setting, page.LgSetting.ActualValue));
+        }
+
+        /// <summary>
         /// SettingsProtectionBasicView's ZSI dropdown sets the row's SelectedOnOffValue; only a
         /// changed choice on a ZSI row calls the page back (ZsiSettingChanged, which opens
         /// ZsiSettingConfirmationViewModel); the page's own refresh (SetSelectedOnOffValue) and

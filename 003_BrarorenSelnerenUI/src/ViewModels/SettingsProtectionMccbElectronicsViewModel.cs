@@ -621,6 +621,7 @@ namespace Braroren.Selneren.UI.ViewModels
             OnPropertyChanged("TsdSetting");
             OnPropertyChanged("LiSetting");
             OnPropertyChanged("InSetting");
+            OnPropertyChanged("LgSetting");
         }
 
         /// <summary>
