@@ -143,6 +143,18 @@ namespace Braroren.Selneren.Tests.Jobs
         }
 
         /// <summary>
+        /// The MCCB electronics page with the rows its Init builds (InitDefaultValues); the rest of
+        /// Init sets WPF collection views.
+        /// </summary>
+        private static SettingsProtectionMccbElectronicsViewModel ElectronicsPageWithItsRows()
+        {
+            var page = Unbuilt<SettingsProtectionMccbElectronicsViewModel>();
+            page.DeviceSettingsList = new((List<DeviceSetting>)typeof(SettingsProtectionMccbElectronicsViewModel)
+                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
+            return page;
+        }
+
+        /// <summary>
         /// SettingsProtectionMccbElectronicsViewModel.ReloadData, as the settings page's refresh
         /// calls it after ReadDeviceSettingsValuesForMCCB, on a four-pole MCCB LSI whose rows Init
         /// built: after the Ir dial alone moved, the ampere rows derived from Ir (Isd x Ir, neutral
@@ -155,9 +167,7 @@ namespace Braroren.Selneren.Tests.Jobs
             Given(("Trip unit type", 7), ("Number of poles", 4), ("Nominal rating In", 250), ("Ir", 200), ("Short Protection", 1), ("Isd Factor", 100),
                 ("Instantaneous Protection", 1), ("Ii Factor", 80), ("Neutral Protection", 1), ("Neutral coefficient", 50));
             _service.ReadDeviceSettingsValuesForMCCB();
-            var page = Unbuilt<SettingsProtectionMccbElectronicsViewModel>();
-            page.DeviceSettingsList = new((List<DeviceSetting>)typeof(SettingsProtectionMccbElectronicsViewModel)
-                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
+            var page = ElectronicsPageWithItsRows();
             (string, string, string) Amperes() => (page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.Ssd).ActualValue,
                 page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.S185).ActualValue, page.DeviceSettingsList.Single(s => s.Setting == DeviceSettingEnum.Si).ActualValue);
             Assert.Equal(("2000", "100", "2000"), Amperes());
@@ -183,9 +193,7 @@ namespace Braroren.Selneren.Tests.Jobs
             File.WriteAllBytes(Utils.RefinmentMCCBFile, _mccbRefinement);
             Given(("Trip unit type", 8), ("Number of poles", 3), ("Nominal rating In", 250), ("Ground Protection", 1), ("Ig Factor", 40));
             _service.ReadDeviceSettingsValuesForMCCB();
-            var page = Unbuilt<SettingsProtectionMccbElectronicsViewModel>();
-            page.DeviceSettingsList = new((List<DeviceSetting>)typeof(SettingsProtectionMccbElectronicsViewModel)
-                .GetMethod("InitDefaultValues", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null));
+            var page = ElectronicsPageWithItsRows();
             var raised = new List<string>();
             page.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
 

@@ -1,7 +1,6 @@
 using System.Globalization;
 using Braroren.Selneren.Bll;
 using Braroren.Selneren.Bll.Implementations;
-using Braroren.Selneren.Bll.Implementations.Updater;
 using Braroren.Selneren.Common.Constants;
 using Braroren.Selneren.Common.DTOs;
 using Braroren.Selneren.Tests.Helpers;
@@ -113,8 +112,9 @@ namespace Braroren.Selneren.Tests.Start
 
         /// <summary>
         /// The update file is served from this test through a loopback proxy, so the request for
-        /// the update server's address, made over HTTPS, never leaves the machine. No file (404) means no update; an
-        /// update offered carries its title and the message in the selected language.
+        /// the update server's address, made over HTTPS, never leaves the machine. No file (404)
+        /// means no update; an update offered carries its title and the message in the selected
+        /// language.
         /// </summary>
         [Theory]
         [InlineData("1.2.4", true)]
@@ -131,8 +131,10 @@ namespace Braroren.Selneren.Tests.Start
                 : $"<UpdateFileContent><Version>{serverVersion}</Version><Title>New</Title><Message>New version</Message>"
                     + "<MessageMultiLanguages><EN>New version</EN><FR>Une nouvelle version</FR></MessageMultiLanguages></UpdateFileContent>";
 
-            var (update, request) = ServeThroughLoopbackProxy(updateFile, () => new DataService().SoftwareUpdateProcess());
+            using var server = new LoopbackUpdateServer(updateFile);
+            var update = new DataService().SoftwareUpdateProcess();
 
+            Assert.True(server.Requests.TryTake(out string request, 5000));
             Assert.Equal("CONNECT updates.example:443 HTTP/1.1 | GET /PowerSetup/UpdateFileHPS.xml HTTP/1.1", request);
             Assert.Equal(offered ? (serverVersion, "New", "Une nouvelle version") : (null, null, null), (update?.Version, update?.Title, update?.Message));
         }
@@ -142,13 +144,6 @@ namespace Braroren.Selneren.Tests.Start
             var json = JObject.Parse(File.ReadAllText(SettingsFile));
             json["UpdateOption"]["dontShowMeAgainUtcDateTime"] = utcTime.ToString(CultureInfo.InvariantCulture);
             File.WriteAllText(SettingsFile, json.ToString());
-        }
-
-        private static (UpdateFileSerializable, string) ServeThroughLoopbackProxy(string body, Func<UpdateFileSerializable> download)
-        {
-            using var server = new LoopbackUpdateServer(body);
-            var update = download();
-            return (update, server.Requests.TryTake(out string request, 5000) ? request : null);
         }
     }
 }
